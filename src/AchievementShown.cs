@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AchievementShown : MonoBehaviour {
+
+	public void AchievementDisplayed() {
+		GameServiceManager.Instance.BannerShown ();
+	}
+}

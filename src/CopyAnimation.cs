@@ -1,0 +1,58 @@
+/*
+ * Copies the local scale, the AnimatedAlpha value, or both from a scene object found by name onto
+ * this object every frame.
+ */
+using UnityEngine;
+
+public class CopyAnimation : MonoBehaviour
+{
+	public bool copyScale;
+	public bool copyAlpha;
+	public string objectToCopy;
+
+	private Transform animationObjectTransform;
+	private AnimatedAlpha animationObjectAlpha;
+	private AnimatedAlpha animatedAlpha;
+	
+	void Start ()
+	{
+		// GameObject.Find only searches active objects, so the named object must be active when
+		// Start runs.
+		Transform o = GameObject.Find(objectToCopy).transform;
+		if(copyScale)
+		{
+			if(o)
+				animationObjectTransform = o;
+		}
+		
+		if(copyAlpha)
+		{
+			if(o)
+			{
+				animationObjectAlpha = o.gameObject.GetComponent<AnimatedAlpha>();
+				animatedAlpha = gameObject.GetComponent<AnimatedAlpha>();
+			}
+		}
+	}
+
+	void Update()
+	{
+		if(copyScale)
+		{
+			if(animationObjectTransform)
+			{
+				transform.localScale = animationObjectTransform.localScale;
+			}
+		}
+		
+		if(copyAlpha)
+		{
+			// Alpha is copied only when both objects carry an AnimatedAlpha; otherwise that part
+			// does nothing.
+			if(animationObjectAlpha && animatedAlpha)
+			{
+				animatedAlpha.alpha = animationObjectAlpha.alpha;
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+
+public class DisableSpriteOnStart : MonoBehaviour {
+	
+	void Start () {
+		GetComponent<SpriteRenderer>().enabled = false;
+	}
+}

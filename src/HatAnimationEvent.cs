@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class HatAnimationEvent : MonoBehaviour {
+
+	public Hat hat;
+
+	public void ReadyForDestruction() {
+		hat.ReadyForDestruction();
+	}
+}

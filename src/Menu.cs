@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using UnityEngine;
+public class Menu : MonoBehaviour
+{
+    private float pushInTime;
+    private float pushOutTime;
+    public string menuID;
+    private bool transitioning;
+    private List<MenuAnimation> menuAnimations = new List<MenuAnimation>();
+    private void Awake()
+    {
+        MenuAnimation[] componentsInChildren = base.GetComponentsInChildren<MenuAnimation>();
+        for (int i = 0; i < componentsInChildren.Length; i++)
+        {
+            MenuAnimation item = componentsInChildren[i];
+            this.menuAnimations.Add(item);
+        }
+    }
+    private void OnEnable()
+    {
+        this.pushInTime = 0f;
+        this.pushOutTime = 0f;
+    }
+    private void Update()
+    {
+        if (this.pushInTime > 0f)
+        {
+            this.pushInTime -= Time.deltaTime;
+            if (this.pushInTime <= 0f)
+            {
+                UIManager.Instance.MenuHasMovedIn(this);
+                this.transitioning = false;
+                this.pushInTime = 0f;
+            }
+        }
+        else if (this.pushOutTime > 0f)
+        {
+            this.pushOutTime -= Time.deltaTime;
+            if (this.pushOutTime <= 0f)
+            {
+                UIManager.Instance.MenuHasMovedOut(this);
+                this.transitioning = false;
+                this.pushOutTime = 0f;
+            }
+        }
+    }
+    public void PushIn()
+    {
+        this.transitioning = true;
+        for (int i = 0; i < this.menuAnimations.Count; i++)
+        {
+            float num = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveIn);
+            if (num > this.pushInTime)
+            {
+                this.pushInTime = num;
+            }
+        }
+    }
+    public void PushOut()
+    {
+        this.transitioning = true;
+        for (int i = 0; i < this.menuAnimations.Count; i++)
+        {
+            float num = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveOut);
+            if (num > this.pushOutTime)
+            {
+                this.pushOutTime = num;
+            }
+        }
+    }
+    public bool isInTransition()
+    {
+        return this.transitioning;
+    }
+}

@@ -1,0 +1,93 @@
+using UnityEngine;
+using System.Collections.Generic;
+using Heyzap;
+
+public class Popup_DebugMenu : MonoBehaviour 
+{
+	public UILabel titleLabel;
+	private Popup popup;  
+	
+	#region MonoFunctions
+	
+	void Start ()
+	{
+		popup = GetComponent<Popup>();
+	}
+
+	#endregion
+
+	#region Public Functions
+	
+	public void OnClickClose()
+	{
+		popup.PopOut();
+	}
+
+	void OnEnable()
+	{
+		titleLabel.text = "Debug Menu.";
+	}
+
+	public void OnClickBuyPremium()
+	{
+		GameManager.Instance.premiumPurchased = true;
+		titleLabel.text = "Premium unlocked.";
+	}
+
+	public void OnClickUnlockAllLevels()
+	{
+		GameManager.Instance.UnlockAllWorldsAndLevels();
+		Messenger.Broadcast<UIState> ("UI Event", UIState.RefreshWorldSelect);
+		titleLabel.text = "Levels Unlocked.";
+	}
+
+	public void OnClickUnlockAllHats()
+	{
+		List<CustomizationManager.CustomizationCategory> categories = CustomizationManager.Instance.GetAllCustomizationItems();
+		
+		for (int index = 0; index < categories.Count; index++)
+		{
+			if(categories[index].type == CustomizationManager.CustomizationType.hat)
+			{
+				for (int index2 = 0; index2 < categories[index].items.Count; index2++)
+				{
+					if(!categories[index].items[index2].unlocked)
+					{		
+						CustomizationManager.Instance.UnlockItem(categories[index].items[index2].itemId, CustomizationManager.CustomizationType.hat, false);
+					}
+				}
+			}
+		}
+		titleLabel.text = "All Hats Unlocked.";
+	}
+
+	public void OnClickShowRatePopup()
+	{
+		UIManager.Instance.PopIn("RateMyGame", false);
+	}
+
+	public void OnClickShowDebugMessage()
+	{
+		HeyzapAds.ShowMediationTestSuite();
+	}
+
+	public void OnClickAddSolutions()
+	{
+		Unibiller.CreditBalance("solutions", 10);
+		titleLabel.text = "10 Solutions Added.";
+	}
+
+	public void OnClickDeleteProgress()
+	{
+		decimal currentAmount = Unibiller.GetCurrencyBalance ("solutions");
+		Unibiller.DebitBalance ("solutions", currentAmount);
+		Unibiller.clearTransactions ();
+		GameManager.Instance.premiumPurchased = false;
+
+		ES2.DeleteDefaultFolder();
+		Messenger.Broadcast<UIState>("UI Event", UIState.ClearProgress);
+		titleLabel.text = "Progress cleared.";
+	}
+	
+	#endregion
+}

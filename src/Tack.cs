@@ -1,0 +1,7 @@
+/*
+ * Empty base component; TackMoving derives from it.
+ */
+using UnityEngine;
+
+public class Tack : MonoBehaviour {
+}

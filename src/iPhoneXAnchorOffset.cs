@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class iPhoneXAnchorOffset : MonoBehaviour {
+
+	public Vector2 anchorOffset;
+
+	void Awake() {
+	}
+}
