@@ -252,7 +252,7 @@ public class AdManager : MonoBehaviour {
         return null;
     }
 
-    public static void SetGameObjectActive(GameObject parent, string name,int index, bool active)
+    public static void SetGameObjectActive(GameObject parent, string name,int index = 0, bool active = false)
     {
         GameObject g = FindGameObject(parent, name, index);
         if (g != null)

@@ -16,7 +16,7 @@ public class FlyTrigger : MonoBehaviour {
 			fly.TongueEnteredTrigger();
 		}
 		else if (col.CompareTag("Cord") || col.CompareTag("Handle")) {
-			if (cordManager.GetState(col.transform) != CordManager.CordState.STATIC) {
+			if (cordManager.GetState(col.transform) != CordManager.CordState.waiting) {
 				fly.TongueEnteredTrigger();
 			}
 		}

@@ -1,6 +1,5 @@
 using DarkTonic.MasterAudio;
 using UnityEngine;
-using UnityEngine.UI;
 
 public class MusicManager : MonoBehaviour {
 

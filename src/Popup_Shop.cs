@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class Popup_Shop : MonoBehaviour 
 {
-	public enum ShopState { solutions, lightbulbs, hats, unlocks };
+	public enum ShopState { solutions, lightbulbs, hats, unlocks, Uninitiated };
 	public UIGrid categoryGrid;
 	public UILabel categoryTitle;
 	public List<Category> categories;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using P31;
 
 public class Shop_SolutionSteps : MonoBehaviour
 {

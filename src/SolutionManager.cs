@@ -115,7 +115,7 @@ public class SolutionManager : MonoBehaviour {
     return false;
   }
 
-  public void DrawLevelSolution(int drawSteps, bool medal)
+  public void DrawLevelSolution(int drawSteps = 0, bool medal = false)
   {
     LoadSolution(GameManager.Instance.GetCurrentWorldIndex(), GameManager.Instance.GetCurrentLevelIndex(), medal);
 
@@ -201,7 +201,7 @@ public class SolutionManager : MonoBehaviour {
     pauseForMedal = false;
   }
 
-  public void CustomInput(SolutionStepType type, int? objectId)
+  public void CustomInput(SolutionStepType type, int? objectId = null)
   {
     if (showingSolution)
     {

@@ -209,7 +209,7 @@ public class UIManager : MonoBehaviour
 	/// <summary>
 	/// Push a popup in that is already in the scene (i.e. not a prefab that needs instantiation)
 	/// </summary>
-	public void PopIn(string popupID, bool queue)
+	public void PopIn(string popupID, bool queue = false)
 	{
 		if (popupID == activePopup.popupID) //Attempting to load popup that is already active
 			return;
@@ -336,7 +336,7 @@ public class UIManager : MonoBehaviour
 
 	#region Transitions
 
-	public void Transition(TransitionManager.TransitionType transition, GameplayManager manager) {
+	public void Transition(TransitionManager.TransitionType transition, GameplayManager manager = null) {
 		transitionManager.Transition (transition, manager);
 	}
 	#endregion

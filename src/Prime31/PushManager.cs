@@ -3,7 +3,6 @@ namespace Prime31
 	using UnityEngine;
 	using System;
 	using System.Collections.Generic;
-	using SimpleJSON;
 
 	public class PushManager : MonoBehaviourGUI
 	{
