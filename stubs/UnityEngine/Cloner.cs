@@ -74,6 +74,28 @@ namespace UnityEngine
 			return f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
 		}
 
+		// Unity's serializer leaves no serialized list, array, string or [Serializable] class field null
+		internal static void FillDefaults(object target, int depth = 0)
+		{
+			if (depth > 7 || target.GetType().Assembly == stubs) return;
+			for (Type t = target.GetType(); t != null && t.Assembly != stubs; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!Serialized(f) || f.GetValue(target) != null) continue;
+					Type ft = f.FieldType;
+					object value = null;
+					if (ft == typeof(string)) value = "";
+					else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+					else if (ft.IsClass && !ft.IsAbstract && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft) && !typeof(Delegate).IsAssignableFrom(ft) && ft.GetConstructor(Type.EmptyTypes) != null)
+					{
+						value = Activator.CreateInstance(ft);
+						FillDefaults(value, depth + 1);
+					}
+					if (value != null) f.SetValue(target, value);
+				}
+		}
+
 		// what Unity's serializer keeps: other references come back as the new component's own
 		static bool Copyable(object value)
 		{

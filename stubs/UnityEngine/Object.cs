@@ -133,6 +133,7 @@ namespace UnityEngine
 			EngineLoop.constructing++;
 			try { c = (Component)Activator.CreateInstance(type, true); }
 			finally { EngineLoop.constructing--; }
+			Cloner.FillDefaults(c);
 			c.Attach(this);
 			EngineLoop.Added(c);
 			return c;

@@ -1,0 +1,60 @@
+// The start: does Unity's part for the game's scripts. It loads the first scene, runs frames, and takes
+// typed lines as the player's input; it prints what happens (scenes, menus, popups, state changes).
+using System;
+using System.Linq;
+using UnityEngine;
+
+public static class Program
+{
+	public static void Main()
+	{
+		Application.logMessageReceived += (message, stack, type) =>
+		{
+			Console.WriteLine("[" + type + "] " + message + (type == LogType.Exception ? "\n" + stack : ""));
+		};
+		Scenes.Launch();
+		var watch = new Watcher();
+		Console.WriteLine("Commands: <frames> | wait <seconds> | tap <x> <y> | drag <x1> <y1> <x2> <y2> | click <object> | key <KeyCode> | quit");
+		Run(watch, 240);
+		string line;
+		while (!Application.isQuitting && (line = Console.ReadLine()) != null)
+		{
+			string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			if (w.Length == 0) continue;
+			try
+			{
+				if (w[0] == "quit") break;
+				if (int.TryParse(w[0], out int frames)) Run(watch, frames);
+				else if (w[0] == "wait") Run(watch, (int)(float.Parse(w[1]) * 60));
+				else if (w[0] == "key")
+				{
+					Input.PressKey(Enum.Parse<KeyCode>(w[1], true));
+					Run(watch, 1);
+					Input.ReleaseKey(Enum.Parse<KeyCode>(w[1], true));
+					Run(watch, 30);
+				}
+				else if (w[0] == "click") { Player.Click(string.Join(" ", w.Skip(1))); Run(watch, 30); }
+				else if (w[0] == "tap") { Player.Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); Run(watch, 30); }
+				else if (w[0] == "drag")
+				{
+					Player.Drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])), 30);
+					Run(watch, 30);
+				}
+				else Console.WriteLine("unknown command: " + w[0]);
+			}
+			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+			{
+				Console.WriteLine("bad input: " + e.Message);
+			}
+		}
+	}
+
+	static void Run(Watcher watch, int frames)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			EngineLoop.Step();
+			foreach (string change in watch.Changes()) Console.WriteLine(change);
+		}
+	}
+}

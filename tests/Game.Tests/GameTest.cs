@@ -1,0 +1,45 @@
+// Shared by the tests: a fresh player loop and an empty save folder for each test, the host's scene
+// builders registered, and the game started as the player starts it.
+using System;
+using System.IO;
+using DarkTonic.MasterAudio;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	protected readonly string saveFolder = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+
+	protected GameTest()
+	{
+		Directory.CreateDirectory(saveFolder);
+		Application.persistentDataPath = saveFolder;
+		Restart();
+	}
+
+	/// <summary>Forgets every object and static state of the engine, as quitting the app does; the saves stay.</summary>
+	protected static void Restart()
+	{
+		EngineLoop.Reset();
+		Scenes.Register();
+	}
+
+	/// <summary>Launches the game and runs it until the main menu is shown.</summary>
+	protected static void StartGame()
+	{
+		SceneManager.LoadScene("Startup");
+		EngineLoop.Run(6f);
+		Assert.Equal("MainMenu", GameObject.Find("_BackgroundManager").GetComponent<BackgroundManager>().activePositionName);
+	}
+
+	protected static void NoErrors() => Assert.Empty(EngineLoop.Errors);
+
+	public void Dispose()
+	{
+		EngineLoop.Reset();
+		Directory.Delete(saveFolder, true);
+	}
+}
