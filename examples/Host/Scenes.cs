@@ -39,6 +39,7 @@ public static partial class Scenes
 	static partial void AddShopPopups(Transform ui);
 	static partial void AddServicePopups(Transform ui);
 	static partial void AddMenuScreens(Transform menuBackground, BackgroundManager backgroundManager);
+	static partial void AddOptionsScreen(Transform menuBackground, BackgroundManager backgroundManager);
 
 	// The first scene: the splash and credits sequence.
 	static void BuildStartup()
@@ -150,6 +151,26 @@ public static partial class Scenes
 		return go.AddComponent<T>();
 	}
 
+	/// <summary>A popup the UI manager pops in and out: a Popup with one animation of the given length.</summary>
+	public static T AddPopup<T>(string popupID, Transform ui, float length = 0.3f) where T : Component
+	{
+		GameObject go = Obj(popupID, ui);
+		go.AddComponent<Popup>().popupID = popupID;
+		go.AddComponent<Animation>();
+		PopupAnimation pop = go.AddComponent<PopupAnimation>();
+		pop.popInAnimation = new AnimationClip { name = popupID + "_In", length = length };
+		pop.popOutAnimation = new AnimationClip { name = popupID + "_Out", length = length };
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>An NGUI button on the object that calls the target's method when clicked.</summary>
+	public static UIButton Button(GameObject go, MonoBehaviour target, string method)
+	{
+		UIButton button = go.AddComponent<UIButton>();
+		button.onClick.Add(new EventDelegate(target, method));
+		return button;
+	}
+
 	// "Menu": the 3D menu background with its camera positions and the main menu.
 	static void BuildMenu()
 	{
@@ -175,5 +196,6 @@ public static partial class Scenes
 		main.googlePlusSignOut = Obj("SignOut", main.transform);
 
 		AddMenuScreens(root, background);
+		AddOptionsScreen(root, background);
 	}
 }
