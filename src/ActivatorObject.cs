@@ -242,18 +242,17 @@ public class ActivatorObject : MonoBehaviour
 	}
 
 	/// <summary>
-	/// ButtonOut runs once per target, so n targets each get n release messages; while gameOver is
-	/// still true and sendMessageOnGameOver is false, those calls return early. With no targets
-	/// nothing is sent.
+	/// ButtonOut runs once, so each target gets one release message; while gameOver is still true
+	/// and sendMessageOnGameOver is false, it returns early.
 	/// </summary>
 	void Restart()
 	{
+		if (!skipResetMessage)
+		{
+			ButtonOut();
+		}
 		for (int i = 0; i < targets.Count; i++)
 		{
-			if (!skipResetMessage)
-			{
-				ButtonOut();
-			}
 			Target t = targets[i];
 			if (t.cableTarget != null)
 			{

@@ -332,6 +332,7 @@ public class Balloon : MonoBehaviour
         if (!balloonPopped)
         {
             balloonAnimator.updateMode = AnimatorUpdateMode.Normal;
+            removeableCollider.DisableCollider(false);
 
             for (int i = 0; i < colliders.Length; i++)
             {
@@ -342,7 +343,6 @@ public class Balloon : MonoBehaviour
             balloonAnimator.SetLayerWeight(3, 0);
 
             stringStartRigidbody.isKinematic = false;
-            removeableCollider.DisableCollider(false);
 
 
             balloonPopped = true;

@@ -18,7 +18,8 @@ public class CopyAnimation : MonoBehaviour
 	{
 		// GameObject.Find only searches active objects, so the named object must be active when
 		// Start runs.
-		Transform o = GameObject.Find(objectToCopy).transform;
+		GameObject found = GameObject.Find(objectToCopy);
+		Transform o = found ? found.transform : null;
 		if(copyScale)
 		{
 			if(o)

@@ -161,6 +161,7 @@ public class CordManager : MonoBehaviour
             cord.cordLength = 0;
             cord.maxCordLength = cord.handleTransform.GetComponent<Handle>().cordLength;
             cord.cordState = CordState.waiting;
+            cord.deathType = DeathType.none;
             cord.line = cord.handleTransform.parent.parent.GetComponentInChildren<CurveLineRenderer>();
             cord.tongueStart = cord.line.transform.Find("TongueStart").transform;
             cord.endSprite = cord.line.transform.Find("EndCap").transform;
@@ -442,8 +443,7 @@ public class CordManager : MonoBehaviour
             {
                 if (cState != CordState.died || cState != CordState.pullBack)
                 {
-                    cord.deathType = DeathType.spiked;
-                    Die(cord.handleTransform, cord.deathType);
+                    Die(cord.handleTransform, DeathType.spiked);
                 }
                 Vector3 point = hit.movingRaycast.position;
                 Vector3 toA, toB;

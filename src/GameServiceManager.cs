@@ -157,9 +157,9 @@ public class GameServiceManager : MonoBehaviour {
             }
             Achievement achievement = achievements[i];
             if (achievement.requiresStars) { //Star goal
-                ReportProgress(achievements[i], starsCollected / achievement.starsNeeded);
+                ReportProgress(achievements[i], (float)starsCollected / achievement.starsNeeded);
             } else if (achievement.requiresMedals) { //Medal goal
-                ReportProgress(achievements[i], medalsCollected / achievement.medalsNeeded);
+                ReportProgress(achievements[i], (float)medalsCollected / achievement.medalsNeeded);
             }
         }
     }

@@ -178,7 +178,7 @@ public class Menu3D_WorldSelect : MonoBehaviour
         if(this == null)
             return;
 
-        if(purchaseState == UIState.UnlockedAllWorlds || purchaseState == UIState.UnlockedWorld)
+        if(purchaseState == UIState.UnlockedAllWorlds || purchaseState == UIState.RefreshWorldSelect)
         {
             for (int i = 0; i < worlds.Count - 1; i++)
             {

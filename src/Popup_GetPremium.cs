@@ -163,7 +163,7 @@ public class Popup_GetPremium : MonoBehaviour
 		if(unlockTimestamp > timeNow)
 		{
 			System.TimeSpan timeLeft = unlockTimestamp - timeNow;
-			lockFill.fillAmount = Mathf.InverseLerp(totalTime, 0, (float)timeLeft.TotalHours);
+			lockFill.fillAmount = Mathf.InverseLerp(totalTime, 0, (float)timeLeft.TotalMinutes);
 
 			int hours = (int)timeLeft.TotalHours;
 			int minutes = timeLeft.Minutes;

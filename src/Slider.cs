@@ -15,7 +15,6 @@ public class Slider : MonoBehaviour
 	void Start ()
 	{
 		Messenger.AddListener<GameplayState> ("Gameplay Event", OnGameEvent);
-		SetSlider ();
 		target.position = Vector3.Lerp (sliderLeft.position, sliderRight.position, startAlpha);
 		target.position += new Vector3 (0, 0, -1);
 
@@ -23,6 +22,7 @@ public class Slider : MonoBehaviour
 		if (lockedState) {
 			sliderLocked = lockedState.GetComponent<SliderLocked> ();
 		}
+		SetSlider ();
 	}
 
 	public void UpdateSlider (Vector3? snapPoint)

@@ -420,6 +420,7 @@ public class SolutionManager : MonoBehaviour {
           GameObject line = poolManager.ActivateFromPool(PoolManager.ItemType.SolutionObject, "Tongue", null, Vector3.zero);
           line.SetActive(true);
           stepRef.solutionVisualObjects.Add(line.GetComponent<SolutionObject>());
+          stepRef.solutionVisualObjects[0].objectID = stepRef.objectID;
           stepRef.solutionVisualObjects[0].line.ClearVertices();
           stepRef.solutionVisualObjects[0].line.SetVertices(stepRef.points);
           stepRef.solutionVisualObjects[0].line.Rebuild(true);
@@ -513,7 +514,7 @@ public class SolutionManager : MonoBehaviour {
         {
           LevelInfo.UniqueObject wheelStep = GetStepObject(activeLevelSolution.solutionSteps[currentSolutionStep].objectID);
           GameObject marker = null;
-          if (stepRef.direction.z < wheelStep.wheel.GetCurrentAlpha())
+          if (stepRef.scale < wheelStep.wheel.GetCurrentAlpha())
           {
             marker = poolManager.ActivateFromPool(PoolManager.ItemType.SolutionObject, "WheelLeft", null, Vector3.zero);
           }

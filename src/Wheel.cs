@@ -168,7 +168,7 @@ public class Wheel : MonoBehaviour {
                 // Let gameplay manager know that the wheel was used
                 if (!usedOnce) {
                     usedOnce = true;
-                    this.gameplayManager.UsedBalloon();
+                    this.gameplayManager.UsedWheel();
                 }
             }
         }

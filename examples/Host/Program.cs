@@ -14,7 +14,7 @@ public static class Program
 		};
 		Scenes.Launch();
 		var watch = new Watcher();
-		Console.WriteLine("Commands: <frames> | wait <seconds> | tap <x> <y> | drag <x1> <y1> <x2> <y2> | click <object> | key <KeyCode> | quit");
+		Console.WriteLine("Commands: <frames> | wait <seconds> | tap <x> <y> | drag <x1> <y1> <x2> <y2> [frames] | click <object> | key <KeyCode> | quit");
 		Run(watch, 240);
 		string line;
 		while (!Application.isQuitting && (line = Console.ReadLine()) != null)
@@ -37,7 +37,7 @@ public static class Program
 				else if (w[0] == "tap") { Player.Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); Run(watch, 30); }
 				else if (w[0] == "drag")
 				{
-					Player.Drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])), 30);
+					Player.Drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])), w.Length > 5 ? int.Parse(w[5]) : 30);
 					Run(watch, 30);
 				}
 				else Console.WriteLine("unknown command: " + w[0]);

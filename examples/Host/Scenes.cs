@@ -38,6 +38,7 @@ public static partial class Scenes
 	static partial void AddMenuPopups(Transform ui);
 	static partial void AddShopPopups(Transform ui);
 	static partial void AddServicePopups(Transform ui);
+	static partial void AddSolutionPopups(Transform ui);
 	static partial void AddMenuScreens(Transform menuBackground, BackgroundManager backgroundManager);
 	static partial void AddOptionsScreen(Transform menuBackground, BackgroundManager backgroundManager);
 
@@ -138,6 +139,7 @@ public static partial class Scenes
 		AddMenuPopups(ui);
 		AddShopPopups(ui);
 		AddServicePopups(ui);
+		AddSolutionPopups(ui);
 	}
 
 	/// <summary>A menu the UI manager pushes in and out: a Menu with one move animation of the given length.</summary>

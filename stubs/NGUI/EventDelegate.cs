@@ -20,6 +20,11 @@ public class EventDelegate
 	public string methodName;
 	Parameter[] methodParameters;
 
+	// copied by Instantiate with a button, as Unity's serializer does
+	public EventDelegate()
+	{
+	}
+
 	public EventDelegate(MonoBehaviour target, string methodName)
 	{
 		this.target = target;

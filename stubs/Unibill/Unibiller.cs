@@ -1,5 +1,5 @@
 // Stand-in for Unibill, the billing library: there is no store here, so it answers "unpaid". Every
-// purchase count is 0 and a purchase that a caller reports as done answers failed. It keeps the
+// purchase count is 0 (unless a test marks an id bought) and a purchase that a caller reports as done answers failed. It keeps the
 // virtual currency balances in memory and reads the inventory (purchasable ids and currency
 // mappings) from the TextAsset "unibillInventory" (Resources/unibillInventory.json):
 // { "purchasableItems": [ids], "currencies": { currencyId: { purchasableId: amount } } }.
@@ -47,7 +47,10 @@ public static class Unibiller
 		onBillerReady?.Invoke(UnibillState.SUCCESS);
 	}
 
-	public static int GetPurchaseCount(string purchasableId) => 0;
+	/// <summary>Not Unibill API: ids a test marks as bought; nothing in the game or host fills it.</summary>
+	public static readonly HashSet<string> boughtInTest = new HashSet<string>();
+
+	public static int GetPurchaseCount(string purchasableId) => boughtInTest.Contains(purchasableId) ? 1 : 0;
 
 	public static decimal GetCurrencyBalance(string currencyIdentifier)
 	{
@@ -78,6 +81,7 @@ public static class Unibiller
 	static void Reset()
 	{
 		balances.Clear();
+		boughtInTest.Clear();
 		biller = null;
 		onBillerReady = null; onTransactionsRestored = null; onPurchaseFailed = null;
 		onPurchaseCompleteEvent = null; onPurchaseDeferred = null;
