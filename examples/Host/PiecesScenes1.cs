@@ -2,7 +2,7 @@
 // scripts read them (the objects their fields name and the children they Find), for a level's fill callback
 // (see PlayScenes.cs: Scenes.CustomLevels[levelId] = level => { Scenes.StandardLevel(level); Scenes.AddBalloon(level, ...); }).
 // Touch colliders of the pieces sit on PieceLayer; what the tongue wraps around (a balloon, a spider) on WrapLayer.
-// A wheel turns by Unity's OnMouseDown/OnMouseDrag/OnMouseUp, which the host's MouseEvents sends. The pools that
+// A wheel turns by Unity's OnMouseDown/OnMouseDrag/OnMouseUp, which the engine stand-in sends. The pools that
 // CordManager and Spider take objects from (a wrap point "MovingHit", the effect "Ouch") are added to the
 // PoolManager by AddPiecePools. A spike saw or zapper here is only its tagged collider.
 using System.Collections.Generic;
@@ -247,7 +247,6 @@ public static partial class Scenes
 	/// <summary>A wheel at the point whose ropes hang the given bodies; turning it clockwise winds them up.</summary>
 	public static Wheel AddWheel(Level level, Vector2 at, float maxLength, float startLength, params Rigidbody2D[] targets)
 	{
-		if (!level.root.GetComponent<MouseEvents>()) level.root.gameObject.AddComponent<MouseEvents>();
 		Wheel wheel = Add<Wheel>("Wheel", level.root);
 		wheel.transform.position = at;
 		wheel.gameObject.layer = PieceLayer;
@@ -345,29 +344,5 @@ public static partial class Scenes
 		// the scene holds the handle where the editor put it: on the spline at startAlpha
 		slider.handle.position = slider.spline.GetPositionOnSpline(startAlpha);
 		return slider;
-	}
-}
-
-/// <summary>Unity's part for OnMouseDown/OnMouseDrag/OnMouseUp: a press on a collider under the mouse sends it
-/// OnMouseDown, each frame while held OnMouseDrag, and the release OnMouseUp, before the scripts' Update.</summary>
-public class MouseEvents : MonoBehaviour
-{
-	GameObject pressed;
-
-	void Update()
-	{
-		if (!Camera.main) return;
-		if (Input.GetMouseButtonDown(0))
-		{
-			Collider2D under = Physics2D.OverlapPoint(Camera.main.ScreenToWorldPoint(Input.mousePosition));
-			pressed = under ? under.gameObject : null;
-			if (pressed) pressed.SendMessage("OnMouseDown", SendMessageOptions.DontRequireReceiver);
-		}
-		else if (pressed && Input.GetMouseButton(0)) pressed.SendMessage("OnMouseDrag", SendMessageOptions.DontRequireReceiver);
-		if (pressed && Input.GetMouseButtonUp(0))
-		{
-			pressed.SendMessage("OnMouseUp", SendMessageOptions.DontRequireReceiver);
-			pressed = null;
-		}
 	}
 }

@@ -184,8 +184,9 @@ namespace UnityEngine
 		public void CrossFade(string name) => Play(name);
 		public void CrossFade(string name, float fadeLength) => Play(name);
 		public void Blend(string name, float target = 1, float fadeLength = 0.3f) => Play(name);
-		public void Stop() { foreach (AnimationState s in states) s.enabled = false; }
-		public void Stop(string name) { AnimationState s = this[name]; if (s != null) s.enabled = false; }
+		// like Unity, stopping rewinds
+		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; } }
+		public void Stop(string name) { AnimationState s = this[name]; if (s != null) { s.enabled = false; s.time = 0; } }
 		public void Rewind() { foreach (AnimationState s in states) s.time = 0; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
 		public bool IsPlaying(string name) => this[name]?.enabled ?? false;

@@ -26,6 +26,7 @@ namespace UnityEngine
 		internal static int constructing;
 		internal static bool creatingAsset;
 		static float fixedAccumulator;
+		static GameObject mousePressed;
 
 		/// <summary>Every error and exception logged since the last Reset.</summary>
 		public static readonly List<string> Errors = new List<string>();
@@ -75,7 +76,7 @@ namespace UnityEngine
 			objects.Clear(); awakePending.Clear(); awakened.Clear(); started.Clear(); enabledCalled.Clear();
 			coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); scenes.Clear(); assets.Clear();
 			sceneLoads.Clear(); nextFrame.Clear(); Errors.Clear(); LoadedScenes.Clear();
-			building = 0; creatingAsset = false; fixedAccumulator = 0; frameCount = 0;
+			building = 0; creatingAsset = false; fixedAccumulator = 0; frameCount = 0; mousePressed = null;
 			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); SceneManagement.SceneManager.Reset();
 			Physics2D.Reset(); Resources.Reset(); AndroidJavaObject.calls.Clear(); Analytics.Analytics.sent.Clear();
 			resetHandlers?.Invoke();
@@ -213,6 +214,7 @@ namespace UnityEngine
 			if (steps > 8) fixedAccumulator = 0;
 			Time.SetDelta(frameDelta);
 			RunStarts();
+			MouseEvents();
 			ForEach("Update");
 			foreach (Animation a in Object.FindObjectsOfType<Animation>()) a.Advance(Time.deltaTime);
 			RunInvokes();
@@ -227,6 +229,25 @@ namespace UnityEngine
 		public static void Run(float seconds, float frame = 1f / 60f)
 		{
 			for (float t = 0; t < seconds - 1e-6f; t += frame) Step(frame);
+		}
+
+		// OnMouseDown/Drag/Up go to the collider under the mouse as the main camera sees it
+		static void MouseEvents()
+		{
+			Camera camera = Camera.main;
+			if (camera == null) return;
+			if (Input.GetMouseButtonDown(0))
+			{
+				Collider2D under = Physics2D.OverlapPoint(camera.ScreenToWorldPoint(Input.mousePosition));
+				mousePressed = under ? under.gameObject : null;
+				if (mousePressed) Messages.Send(mousePressed, "OnMouseDown", null);
+			}
+			else if (mousePressed && Input.GetMouseButton(0)) Messages.Send(mousePressed, "OnMouseDrag", null);
+			if (mousePressed && Input.GetMouseButtonUp(0))
+			{
+				Messages.Send(mousePressed, "OnMouseUp", null);
+				mousePressed = null;
+			}
 		}
 
 		static void RunStarts()

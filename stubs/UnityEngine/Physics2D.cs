@@ -237,7 +237,8 @@ namespace UnityEngine
 	}
 	public class EdgeCollider2D : Collider2D
 	{
-		public Vector2[] points { get; set; } = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
+		Vector2[] shape = { new Vector2(-0.5f, 0), new Vector2(0.5f, 0) };
+		public Vector2[] points { get => shape; set => shape = (Vector2[])value.Clone(); } // Unity copies the array
 		public float edgeRadius { get; set; }
 		public int pointCount => points.Length;
 		public int edgeCount => Math.Max(0, points.Length - 1);

@@ -237,4 +237,222 @@ public class PiecesTests1 : GameTest
 		Assert.Equal(new Vector2(1f, 3f), (Vector2)handle.position);
 		NoErrors();
 	}
+
+	static void Near(Vector2 expected, Vector3 actual, float within = 0.05f) =>
+		Assert.True(Vector2.Distance(expected, actual) <= within, actual + " is not at " + expected);
+
+	// one finger on each point
+	static void Fingers(TouchPhase phase, params Vector2[] at)
+	{
+		Input.touches = at.Select((p, i) => new Touch { fingerId = i, position = Camera.main.WorldToScreenPoint(p), phase = phase }).ToArray();
+		EngineLoop.Step();
+	}
+
+	[Fact]
+	public void DraggedSpiderWalksInsideItsWebPullingTheCentreAndThePinnedObjectAndIsResetOnRestart()
+	{
+		Spider spider = null;
+		ConnectToWeb pin = null;
+		GameplayManager gameplay = Play(level =>
+		{
+			spider = Scenes.AddSpiderWeb(level, new Vector2(0, 3), 1.5f, new Vector2(0.5f, 0));
+			pin = Scenes.PinToWeb(spider, "Pin", new Vector2(-0.5f, 3.5f));
+		}, new GameManager.Medal { hasMedal = true, useSpiders = true, spiders = 0 });
+		Transform centre = spider.transform.parent.GetComponent<SpiderWeb>().center;
+		Assert.True(gameplay.MedalCollectionCheck());
+
+		Hold(spider.transform.position, new Vector2(1.2f, 3.6f));
+		Assert.True(centre.position.x > 0.02f && centre.position.y > 3.02f, "centre at " + centre.position);
+		Assert.True(pin.transform.position.x > -0.49f && pin.transform.position.y > 3.51f, "pin at " + pin.transform.position);
+		EngineLoop.Run(0.5f);
+		Near(new Vector2(1.2f, 3.6f), spider.transform.position);
+		Release(new Vector2(1.2f, 3.6f));
+		Assert.False(gameplay.MedalCollectionCheck());
+		// dragged out of the web, it stops at the web's edge
+		Hold(spider.transform.position, new Vector2(5f, 3.6f));
+		EngineLoop.Run(1f);
+		Release(new Vector2(5f, 3.6f));
+		Assert.InRange(spider.transform.position.x, 1.3f, 1.5f);
+		EngineLoop.Run(3f);
+		Near(new Vector2(0, 3), centre.position);
+		Near(new Vector2(-0.5f, 3.5f), pin.transform.position);
+
+		QuickRestart();
+		Near(new Vector2(0.5f, 3f), spider.transform.position, 0.01f);
+		Assert.True(gameplay.MedalCollectionCheck());
+		NoErrors();
+	}
+
+	[Fact]
+	public void ZapperAndSpikeSawKillTheSpiderDraggedIntoThemUntilRestart()
+	{
+		Spider spider = null;
+		Play(level =>
+		{
+			spider = Scenes.AddSpiderWeb(level, new Vector2(0, 3), 1.5f, new Vector2(0.5f, 0));
+			Scenes.AddSawBlade(level, new Vector2(-1f, 2f));
+			Scenes.AddZapperBeam(level, new Vector2(0.5f, 4.2f), new Vector2(1f, 0.2f));
+		});
+		Material material = spider.spiderMeshRenderer.material;
+		Hold(spider.transform.position, new Vector2(0.5f, 4.5f));
+		EngineLoop.Run(0.5f);
+		Release(new Vector2(0.5f, 4.5f));
+		Assert.True(spider.spiderAnimator.GetBool("Zapped"));
+		Assert.Equal(1f, material.GetFloat("_BurnDegree"));
+		Assert.False(spider.GetComponent<CircleCollider2D>().enabled);
+		// dead, it walks no more
+		Vector2 at = spider.transform.position;
+		Hold(at, new Vector2(-1f, 2f));
+		Release(new Vector2(-1f, 2f));
+		Near(at, spider.transform.position);
+
+		QuickRestart();
+		Assert.False(spider.spiderAnimator.GetBool("Zapped"));
+		Assert.Equal(0f, material.GetFloat("_BurnDegree"));
+		Assert.True(spider.GetComponent<CircleCollider2D>().enabled);
+		Hold(spider.transform.position, new Vector2(-1f, 2f));
+		EngineLoop.Run(0.5f);
+		Release(new Vector2(-1f, 2f));
+		Assert.True(spider.spiderAnimator.GetBool("Spiked"));
+		Assert.Single(PoolManager.Instance.transform.Find("PieceEffects").GetComponentsInChildren<ParticleSystem>());
+		Assert.Equal(2, MasterAudio.playedSounds.Count(s => s == "sfx_spider_ouch"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void TwoTonguesAroundTheSpiderSqueezeItAndOneHoldsTheSqueeze()
+	{
+		Spider spider = null;
+		Play(level =>
+		{
+			spider = Scenes.AddSpiderWeb(level, new Vector2(0, 3), 1.5f, new Vector2(0, 0.3f));
+			Scenes.AddCharacter(level, new Vector2(5f, -1.5f), 12f);
+		});
+		CordManager.Cords[] tongues = GameObject.Find("_CordManager").GetComponent<CordManager>().GetTongues().ToArray();
+		Vector2 a = tongues[0].handleTransform.position, b = tongues[1].handleTransform.position;
+		Vector2 toA = new Vector2(1.5f, 4.7f), toB = new Vector2(-1.5f, 4.7f);
+		Fingers(TouchPhase.Began, a, b);
+		for (int i = 1; i <= 100; i++) Fingers(TouchPhase.Moved, Vector2.Lerp(a, toA, i / 40f), Vector2.Lerp(b, toB, i / 40f));
+		Assert.All(tongues, t => Assert.Contains(t.hits, h => h.movingCollider != null));
+		Assert.Equal(1f, spider.spiderAnimator.GetFloat("Squeeze"));
+		Assert.Equal(0.25f, spider.spiderAnimator.GetLayerWeight(3));
+		// one tongue let go: the other holds the squeeze; both gone, it eases off
+		for (int i = 0; i < 90; i++) Fingers(TouchPhase.Stationary, toA);
+		Assert.Equal(CordManager.CordState.waiting, tongues[1].cordState);
+		Assert.Equal(1f, spider.spiderAnimator.GetFloat("Squeeze"));
+		Release(toA);
+		EngineLoop.Run(2f);
+		Assert.Equal(0f, spider.spiderAnimator.GetFloat("Squeeze"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void GumCatchesTheTongueOnlyWhenItPullsBackAndLetsGoWhenDraggedAroundForTheSolutionToGoOn()
+	{
+		Gum gum = null;
+		Vector2 first = new Vector2(-2.5f, -1.5f), second = new Vector2(-2.5f, 0f);
+		GameplayManager gameplay = Play(level => { gum = Scenes.AddGum(level, first); Scenes.AddGum(level, second); },
+			new GameManager.Medal { hasMedal = true, useGums = true, gums = 0 });
+		// the level's solution (as bought): stick to the first gum, let go, stick to the second
+		SolutionManager.SolutionStep Stick(Vector2 at, float time) =>
+			Scenes.Step(SolutionManager.SolutionStepType.Gum, 0, Scenes.StandardMouth, time, 0f, at, Vector3.zero, at - Scenes.StandardMouth);
+		Scenes.RegisterSolution(0, 2, false, Stick(first, 1f), Scenes.Step(SolutionManager.SolutionStepType.GumLetGo, 0, Vector3.zero, 2f), Stick(second, 3f));
+		SolutionManager.Instance.DrawLevelSolution();
+		CordManager.Cords tongue = Tongue();
+		// pulled out through the gum, the tongue is not caught
+		Hold(tongue.handleTransform.position, new Vector2(0f, -1.5f), 40);
+		EngineLoop.Run(0.5f);
+		Assert.False(gum.handleFollowPoint.gameObject.activeSelf);
+		Assert.True(gameplay.MedalCollectionCheck());
+		// let go, it is caught on its way back
+		Release(new Vector2(0f, -1.5f));
+		EngineLoop.Run(2f);
+		Assert.Equal(CordManager.CordState.stuck, tongue.cordState);
+		Near(first, tongue.handleTransform.position, 0.7f);
+		Assert.Equal(Vector3.one, gum.root.parent.localScale);
+		Assert.Contains("sfx_gum_attach", MasterAudio.playedSounds);
+		Assert.False(gameplay.MedalCollectionCheck());
+		Animator next = PoolManager.Instance.GetComponentsInChildren<SolutionObject>().Single(m => m.name.StartsWith("Gum") && (Vector2)m.transform.position == second).GetComponent<Animator>();
+		Assert.True(next.GetBool("Active"));
+
+		// taken and dragged around the gum, the tongue comes loose
+		Hold(tongue.handleTransform.position, new Vector2(-2.5f, -2.4f), 20);
+		EngineLoop.Run(0.5f);
+		Assert.Contains("sfx_gum_detach", MasterAudio.playedSounds);
+		Release(new Vector2(-2.5f, -2.4f));
+		EngineLoop.Run(2f);
+		Assert.Equal(CordManager.CordState.waiting, tongue.cordState);
+		Assert.False(gum.handleFollowPoint.gameObject.activeSelf);
+		// caught by the second gum, the solution's last step is done
+		Hold(tongue.handleTransform.position, new Vector2(0f, 1.5f), 40);
+		EngineLoop.Run(0.5f);
+		Release(new Vector2(0f, 1.5f));
+		EngineLoop.Run(2f);
+		Near(second, tongue.handleTransform.position, 0.7f);
+		Assert.False(next.GetBool("Active"));
+
+		QuickRestart();
+		Assert.Equal(Vector3.zero, gum.root.parent.localScale);
+		Assert.True(gameplay.MedalCollectionCheck());
+		NoErrors();
+	}
+
+	[Fact]
+	public void CurvedSliderHandleFollowsTheDragAlongItsSplineBetweenCapsSquareToItsEnds()
+	{
+		CurvedSlider slider = null;
+		Play(level => slider = Scenes.AddCurvedSlider(level, 0.25f, new Vector2(-2, 3), new Vector2(0, 4), new Vector2(2, 3)));
+		Spline spline = slider.spline;
+		Slot slot = slider.GetComponentInChildren<Slot>();
+		Near(Quaternion.Euler(0, 0, 90) * spline.GetTangentToSpline(0), slider.startCap.up, 0.01f);
+		Near(Quaternion.Euler(0, 0, 90) * spline.GetTangentToSpline(1), slider.endCap.up, 0.01f);
+		Near(Quaternion.Euler(0, 0, -90) * spline.GetTangentToSpline(0), slot.startCap.up, 0.01f);
+		Near(Quaternion.Euler(0, 0, -90) * spline.GetTangentToSpline(1), slot.endCap.up, 0.01f);
+		Vector2 start = spline.GetPositionOnSpline(0.25f);
+
+		// a press beside the handle moves nothing
+		Hold(new Vector2(-3f, 4f), new Vector2(2f, 4f));
+		Release(new Vector2(2f, 4f));
+		Near(start, slider.handle.position, 0.001f);
+		Hold(slider.handle.position, new Vector2(2f, 4f));
+		EngineLoop.Run(0.5f);
+		Release(new Vector2(2f, 4f));
+		Near(spline.GetPositionOnSpline(spline.GetClosestPointParam(new Vector3(2f, 4f))), slider.handle.position, 0.01f);
+		Assert.True(slider.handle.position.x > 1f);
+
+		QuickRestart();
+		Near(start, slider.handle.position, 0.001f);
+		NoErrors();
+	}
+
+	[Fact]
+	public void BalloonLeansFromTheHandleBouncesWhenHitAndIsSqueezedByATongueAgainstItsNeighbour()
+	{
+		Balloon balloon = null, neighbour = null;
+		Play(level =>
+		{
+			balloon = Scenes.AddBalloon(level, new Vector2(0, 0.5f));
+			neighbour = Scenes.AddBalloon(level, new Vector2(0.75f, 0.5f));
+		});
+		Animator animator = balloon.balloonAnimator;
+		Vector2 body = balloon.moveRigidbody.position;
+		Hold(Tongue().handleTransform.position, body, 40);
+		EngineLoop.Run(1.5f);
+		Assert.NotEqual(Vector2.zero, new Vector2(animator.GetFloat("ReflectionX"), animator.GetFloat("ReflectionY")));
+		Assert.NotEqual(Vector2.zero, new Vector2(animator.GetFloat("HitX"), animator.GetFloat("HitY")));
+		// the neighbour alone only holds the squeeze; with the tongue wrapped around both press on it
+		Assert.Equal(0f, animator.GetFloat("SqueezeRight"));
+		Hold(body, new Vector2(2f, 4f), 20);
+		EngineLoop.Run(1f);
+		Assert.Equal(0f, animator.GetFloat("ReflectionY"));
+		Assert.Equal(1f, animator.GetFloat("SqueezeRight"));
+		Assert.Equal(1f, neighbour.balloonAnimator.GetFloat("SqueezeLeft"));
+		Assert.Equal(0f, animator.GetFloat("SqueezeLeft"));
+		Release(new Vector2(2f, 4f));
+
+		QuickRestart();
+		Assert.Equal(0f, animator.GetFloat("SqueezeRight"));
+		Assert.Equal(Vector2.zero, new Vector2(animator.GetFloat("HitX"), animator.GetFloat("HitY")));
+		NoErrors();
+	}
 }

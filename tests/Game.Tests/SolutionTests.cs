@@ -310,6 +310,7 @@ public class SolutionTests : GameTest
 		Assert.Equal(2, Gameplay.starsCollected);
 		Assert.False(Shown("CharacterMedal"));
 		Click("EndScreen_LevelSelect", 3f);
+		Click("CloseUnlocked"); // the world's first level done unlocks a hat
 		// two stars and no balloon: the medal, shown and kept
 		Open(Level, WithBalloon);
 		DragTongue(Scenes.StandardPopcorn);
