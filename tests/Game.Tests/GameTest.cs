@@ -37,6 +37,21 @@ public abstract class GameTest : IDisposable
 
 	protected static void NoErrors() => Assert.Empty(EngineLoop.Errors);
 
+	/// <summary>The player clicks the named object (it must take the click), then the game runs on.</summary>
+	protected static void Click(string name, float wait = 1f)
+	{
+		Assert.True(Player.Click(name), "clicked " + name);
+		EngineLoop.Run(wait);
+	}
+
+	protected static void Key(KeyCode key, float wait = 1f)
+	{
+		Input.PressKey(key);
+		EngineLoop.Step();
+		Input.ReleaseKey(key);
+		EngineLoop.Run(wait);
+	}
+
 	public void Dispose()
 	{
 		EngineLoop.Reset();

@@ -22,13 +22,13 @@ public class MenuTests : GameTest
 		&& ((System.Collections.IEnumerable)typeof(UIManager).GetField("popups", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UIManager.Instance))
 			.Cast<UIManager.popupObject>().Any(p => p.popupID == id);
 
-	static void Click(string name, float wait = 0.5f)
+	new static void Click(string name, float wait = 0.5f)
 	{
 		Assert.True(Player.Click(name), "clicked " + name);
 		EngineLoop.Run(wait);
 	}
 
-	static void Key(KeyCode key, float wait = 0.5f)
+	new static void Key(KeyCode key, float wait = 0.5f)
 	{
 		Input.PressKey(key);
 		EngineLoop.Step();

@@ -18,19 +18,6 @@ public class OptionsTests : GameTest
 		Assert.Equal("Options", Background.activePositionName);
 	}
 
-	static void Click(string name, float seconds = 1f)
-	{
-		Assert.True(Player.Click(name));
-		EngineLoop.Run(seconds);
-	}
-
-	static void Key(KeyCode key)
-	{
-		Input.PressKey(key);
-		EngineLoop.Step();
-		Input.ReleaseKey(key);
-		EngineLoop.Run(1f);
-	}
 
 	[Fact]
 	public void SoundAndMusicTogglesAreSavedAndRestored()

@@ -11,11 +11,6 @@ public class ServiceTests : GameTest
 	static string Popup => GameObject.Find("UI").GetComponentsInChildren<Popup>().FirstOrDefault()?.popupID;
 	static GameManager Game => GameManager.Instance;
 
-	static void Click(string name, float seconds = 1f)
-	{
-		Assert.True(Player.Click(name));
-		EngineLoop.Run(seconds);
-	}
 
 	static void PopIn(string popupID)
 	{
@@ -124,10 +119,7 @@ public class ServiceTests : GameTest
 	{
 		StartGame();
 		PopIn("CheckConnection");
-		Input.PressKey(KeyCode.Escape);
-		EngineLoop.Step();
-		Input.ReleaseKey(KeyCode.Escape);
-		EngineLoop.Run(1f);
+		Key(KeyCode.Escape);
 		Assert.Null(Popup);
 		Assert.False(Application.isQuitting);
 

@@ -27,12 +27,6 @@ public class SolutionTests : GameTest
 		Assert.True(Shown("Ingame_Pause"));
 	}
 
-	static void Click(string name, float run = 1f)
-	{
-		Assert.True(Player.Click(name), name);
-		EngineLoop.Run(run);
-	}
-
 	static void DragTongue(Vector2 to, int cord = 0)
 	{
 		Vector2 from = Tongue(cord).handleTransform.position;
