@@ -78,7 +78,7 @@ namespace UnityEngine
 			sceneLoads.Clear(); nextFrame.Clear(); Errors.Clear(); LoadedScenes.Clear();
 			building = 0; creatingAsset = false; fixedAccumulator = 0; frameCount = 0; mousePressed = null;
 			Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); SceneManagement.SceneManager.Reset();
-			Physics2D.Reset(); Resources.Reset(); AndroidJavaObject.calls.Clear(); Analytics.Analytics.sent.Clear();
+			Physics2D.Reset(); Resources.Reset(); AndroidJavaObject.calls.Clear();
 			resetHandlers?.Invoke();
 		}
 		/// <summary>Stand-ins of other libraries hook their own static state here.</summary>

@@ -170,9 +170,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		static System.Random rng = new System.Random(1);
-		/// <summary>Not Unity API: seeds the generator, as Random.InitState does.</summary>
-		public static void InitState(int seed) => rng = new System.Random(seed);
+		static readonly System.Random rng = new System.Random(1);
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 		public static float value => (float)rng.NextDouble();
@@ -203,12 +201,7 @@ namespace UnityEngine.Analytics
 	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled }
 	public static class Analytics
 	{
-		/// <summary>Not Unity API: the events sent, for the host and the tests to read.</summary>
-		public static readonly List<string> sent = new List<string>();
-		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
-		{
-			sent.Add(customEventName);
-			return AnalyticsResult.Ok;
-		}
+		// no analytics service here: the event goes nowhere
+		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData) => AnalyticsResult.Ok;
 	}
 }

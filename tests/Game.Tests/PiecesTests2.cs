@@ -80,6 +80,38 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
+	public void ButtonPressCompletesItsSolutionStepAndLocksASliderAndPokesTheCharacterWhileHeld()
+	{
+		Slider slider = null; ActivatorObject button = null;
+		Scenes.Level level = Open(l =>
+		{
+			slider = Scenes.AddSlider(l, new Vector2(-1, 3), new Vector2(3, 3), 0.5f, true);
+			Transform character = l.root.Find("Character");
+			CharacterInteraction poke = Scenes.AddInteraction(character, character.Find("Animator").GetComponent<Animator>(), new Vector2(-7, 2), CharacterInteraction.NeededToActivate.Tap, "Poke Right Eye", "Idle", l.handles[0].transform);
+			button = Scenes.AddButton(l, new Vector2(-2, -1.4f), 7, false, Scenes.Target(slider.target, inverse: true), Scenes.Target(poke));
+			Scenes.RegisterSolution(0, 2, false, Scenes.Step(SolutionManager.SolutionStepType.ButtonPress, 7, button.transform.position, 0.5f), Scenes.StandardTongueStep(0, 2f));
+		});
+		SolutionManager.Instance.DrawLevelSolution();
+		EngineLoop.Run(0.5f);
+		Animator Marker(string name) => PoolManager.Instance.GetComponentsInChildren<SolutionObject>().FirstOrDefault(m => m.name.StartsWith(name))?.GetComponent<Animator>();
+		Assert.True(Marker("ButtonPress").GetBool("Active"));
+		SliderLocked locked = slider.GetComponentInChildren<SliderLocked>();
+		Assert.False(locked.locked);
+
+		Pull(level, new Vector2(1, -1.5f), 2f, letGo: false);
+		Assert.True(locked.locked);
+		Assert.True(Body.GetBool("Poke Right Eye"));
+		Assert.False(Marker("ButtonPress")?.GetBool("Active") ?? false);
+		Assert.True(Marker("Tongue").GetBool("Active"));
+
+		LetGo(new Vector2(1, -1.5f));
+		Assert.False(locked.locked);
+		Assert.False(Body.GetBool("Poke Right Eye"));
+		Assert.True(SolutionManager.Instance.showingSolution);
+		NoErrors();
+	}
+
+	[Fact]
 	public void ZapperWarnsTurnsOnAndZapsATongueThatTouchesIt()
 	{
 		ZapperOverride zapper = null;
