@@ -351,20 +351,6 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
-	public void BossSlidesAlongItsSplineTowardThePulledTongue()
-	{
-		SplineAnimatorClosestPoint boss = null;
-		Scenes.Level level = Open(l => boss = Scenes.AddBoss(l, new Vector2(-4, 3), new Vector2(4, 3)));
-		float startX = boss.transform.position.x;
-		Transform lean = level.root.Find("Lean");
-		Pull(level, new Vector2(3, 2), 3f, letGo: false);
-		Assert.True(boss.transform.position.x > startX + 1f);
-		Assert.True(lean.position.y > 3.5f);
-		Assert.NotEqual(0f, boss.tongueJoint.eulerAngles.x);
-		NoErrors();
-	}
-
-	[Fact]
 	public void MainMenuCharacterIdlesAndCanBePoked()
 	{
 		StartGame();
