@@ -22,20 +22,6 @@ public class MenuTests : GameTest
 		&& ((System.Collections.IEnumerable)typeof(UIManager).GetField("popups", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UIManager.Instance))
 			.Cast<UIManager.popupObject>().Any(p => p.popupID == id);
 
-	new static void Click(string name, float wait = 0.5f)
-	{
-		Assert.True(Player.Click(name), "clicked " + name);
-		EngineLoop.Run(wait);
-	}
-
-	new static void Key(KeyCode key, float wait = 0.5f)
-	{
-		Input.PressKey(key);
-		EngineLoop.Step();
-		Input.ReleaseKey(key);
-		EngineLoop.Run(wait);
-	}
-
 	static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
 	// progress as the game saves it: a level's stars, medal and lock
