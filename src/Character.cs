@@ -290,6 +290,7 @@ public class Character : MonoBehaviour
 		}
 		else if (eventID == "ENABLETONGUE")
 		{
+			cordManager.SetState(CordManager.CordState.waiting, handleCollider.transform);
 			tongueAnimator.SetBool("Start", true);
 			tongueCollider.enabled = false;
 			handleCollider.enabled = false;

@@ -180,7 +180,7 @@ public class PiecesTests2 : GameTest
 	{
 		SpikeSaw saw = null;
 		Scenes.Level level = Open(l => saw = Scenes.AddSpikeSaw(l, new Vector2(-1.5f, -1.5f)));
-		Pull(level, new Vector2(1, -1.5f), 1f, letGo: false);
+		Pull(level, new Vector2(1, -1.5f), 0.7f, letGo: false);
 		Assert.Equal(CordManager.DeathType.spiked, Cords.GetHandleDeathState(level.handles[0].transform));
 		Assert.True(Body.GetBool("Spiked"));
 		GameObject ouch = GameObject.Find("Ouch(Clone)");

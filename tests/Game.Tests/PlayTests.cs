@@ -16,10 +16,14 @@ public class PlayTests : GameTest
 		Assert.True(Shown("Ingame_Pause"));
 	}
 
-	// puts the finger on the handle where it is now, drags it over the frames and holds it there; false: keeps holding
+	// where the handle hangs on its spring below the mouth, for the player to take
+	static readonly Vector2 Rest = Scenes.StandardMouth + new Vector2(0, -0.65f);
+
+	// puts the finger on the handle where it rests, drags it over the frames and holds it there; false: keeps holding
 	static void DragTongue(Vector2 to, int frames = 120, bool release = true)
 	{
-		Vector2 from = Tongue().handleTransform.position;
+		Vector2 from = Rest;
+		Assert.InRange(Vector2.Distance(Tongue().handleTransform.position, from), 0f, 0.1f);
 		Player.Touch(from, TouchPhase.Began);
 		EngineLoop.Step();
 		for (int i = 1; i <= frames + 30; i++)
@@ -81,6 +85,7 @@ public class PlayTests : GameTest
 		Assert.Equal(CordManager.CordState.waiting, Tongue().cordState);
 		Assert.False(GameManager.Instance.gameplayManager.startedPlaying);
 
+		EngineLoop.Run(10f);
 		DragTongue(Scenes.StandardPopcorn);
 		EngineLoop.Run(1f);
 		GameplayManager gameplay = GameManager.Instance.gameplayManager;
@@ -126,7 +131,6 @@ public class PlayTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(Shown("Ingame_Pause"));
 
-		Vector2 start = Tongue().handleStartPosition;
 		DragTongue(new Vector2(-1f, -0.389f), 60, false);
 		Assert.Equal(1, GameManager.Instance.gameplayManager.starsActivated);
 		// a second restart while the first is on its way starts the transition over: one restart
@@ -137,11 +141,11 @@ public class PlayTests : GameTest
 		EngineLoop.Run(2f);
 		Assert.Equal(1, GameManager.Instance.currentLevelRestarts);
 		Assert.Equal(0, GameManager.Instance.gameplayManager.starsActivated);
-		Assert.Equal(CordManager.CordState.disabled, Tongue().cordState);
-		Assert.True(Vector2.Distance(start, Tongue().handleTransform.position) < 1f);
+		Assert.Equal(CordManager.CordState.waiting, Tongue().cordState);
 		Assert.True(Shown("Ingame_Pause"));
 
-		// after a restart the tongue works again, and the pause menu's level select leaves the level
+		// after a restart the tongue rests at the mouth again and works, and the pause menu's level select leaves the level
+		EngineLoop.Run(10f);
 		DragTongue(Scenes.StandardPopcorn);
 		EngineLoop.Run(4f);
 		Assert.Equal(GameplayState.gameOver, GameManager.Instance.gameplayManager.GetState());
