@@ -1,5 +1,6 @@
 // The start: does Unity's part for the game's scripts. It loads the first scene, runs frames, and takes
-// typed lines as the player's input; it prints what happens (scenes, menus, popups, state changes).
+// typed lines as the player's input; it prints what happens (scenes, menus, popups, state changes), and
+// on `show <object>` what that object shows.
 using System;
 using System.Linq;
 using UnityEngine;
@@ -14,7 +15,7 @@ public static class Program
 		};
 		Scenes.Launch();
 		var watch = new Watcher();
-		Console.WriteLine("Commands: <frames> | wait <seconds> | tap <x> <y> | drag <x1> <y1> <x2> <y2> [frames] | click <object> | key <KeyCode> | quit");
+		Console.WriteLine("Commands: <frames> | wait <seconds> | tap <x> <y> | drag <x1> <y1> <x2> <y2> [frames] | click <object> | key <KeyCode> | show <object> | pause | resume | quit");
 		Run(watch, 240);
 		string line;
 		while (!Application.isQuitting && (line = Console.ReadLine()) != null)
@@ -33,6 +34,9 @@ public static class Program
 					Input.ReleaseKey(Enum.Parse<KeyCode>(w[1], true));
 					Run(watch, 30);
 				}
+				else if (w[0] == "show") foreach (string shown in Watcher.Show(string.Join(" ", w.Skip(1)))) Console.WriteLine(shown);
+				else if (w[0] == "pause") Scenes.Focus(false);
+				else if (w[0] == "resume") { Scenes.Focus(true); Run(watch, 30); }
 				else if (w[0] == "click") { Player.Click(string.Join(" ", w.Skip(1))); Run(watch, 30); }
 				else if (w[0] == "tap") { Player.Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); Run(watch, 30); }
 				else if (w[0] == "drag")

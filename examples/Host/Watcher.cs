@@ -1,6 +1,8 @@
 // What the host prints: scenes loaded, the menu and popup the UI manager shows, where the menu camera
-// stands, the gameplay state, and what the game opened (URLs, analytics events).
+// stands, the gameplay state, the sound and music settings, the language and its font, and what the game
+// opened (URLs, analytics events); and, for `show`, what an object and its children show on screen.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -19,6 +21,10 @@ public class Watcher
 			foreach (string change in Check("popup", Field(ui, "activePopup", "popupID"))) yield return change;
 			foreach (string change in Check("UI", ui.camerasEnabled ? "unblocked" : "blocked")) yield return change;
 		}
+		GameManager game = GameManager.Instance;
+		if (game) foreach (string change in Check("settings", "sound " + (game.gameAudio ? "on" : "off") + ", music " + (game.gameMusic ? "on" : "off"))) yield return change;
+		GameObject fonts = GameObject.Find("FontSwitcher");
+		if (fonts) foreach (string change in Check("language", Language.CurrentLanguage() + ", font " + fonts.GetComponent<FontSwitcher>().referenceFontAtlas.replacement?.name)) yield return change;
 		GameObject background = GameObject.Find("_BackgroundManager");
 		if (background) foreach (string change in Check("menu camera at", background.GetComponent<BackgroundManager>().activePositionName)) yield return change;
 		GameObject gameplay = GameObject.Find("_GameplayManager");
@@ -38,4 +44,46 @@ public class Watcher
 		object value = o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
 		return value?.GetType().GetField(member).GetValue(value) as string;
 	}
+
+	/// <summary>The named active object and its active children, one a line: path, position (rotation z and
+	/// scale where not default) and what each part shows.</summary>
+	public static IEnumerable<string> Show(string name)
+	{
+		GameObject target = GameObject.Find(name);
+		if (target == null) return new[] { "show: no active object " + name };
+		return Lines(target.transform, name);
+	}
+
+	static IEnumerable<string> Lines(Transform t, string path)
+	{
+		string line = path + " " + At(t.position);
+		float angle = t.eulerAngles.z;
+		if (Mathf.Abs(Mathf.DeltaAngle(angle, 0)) > 0.01f) line += " rotation z " + angle.ToString("0.#");
+		if (t.lossyScale != Vector3.one) line += " scale " + At(t.lossyScale);
+		foreach (Component part in t.GetComponents<Component>())
+		{
+			string shows = Shows(part);
+			if (shows != null) line += "; " + shows + (part is Behaviour b && !b.enabled || part is Renderer r && !r.enabled ? " (off)" : "");
+		}
+		yield return line;
+		foreach (Transform child in t)
+			if (child.gameObject.activeSelf)
+				foreach (string childLine in Lines(child, path + "/" + child.name)) yield return childLine;
+	}
+
+	static string Shows(Component part)
+	{
+		switch (part)
+		{
+			case UILabel label: return "label \"" + label.text + "\"";
+			case UISprite sprite: return ("sprite " + sprite.spriteName).TrimEnd() + (sprite.type == UISprite.Type.Filled && sprite.fillAmount < 1f ? " fill " + sprite.fillAmount.ToString("0.##") : "");
+			case UITexture texture: return "texture " + texture.mainTexture?.name;
+			case SpriteRenderer renderer when renderer.sprite != null: return "sprite " + renderer.sprite.name;
+			case Renderer renderer: return "renderer";
+			case Animator animator: return "animator " + (animator.CurrentState() ?? "no state") + (animator.BoolsOn().Any() ? " [" + string.Join(", ", animator.BoolsOn()) + "]" : "");
+			default: return null;
+		}
+	}
+
+	static string At(Vector3 v) => "(" + v.x.ToString("0.##") + ", " + v.y.ToString("0.##") + (v.z != 0 ? ", " + v.z.ToString("0.##") : "") + ")";
 }

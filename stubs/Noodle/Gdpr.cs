@@ -1,6 +1,6 @@
 // Stand-in for Noodle's privacy-consent library: no popup is drawn. The consent popup answers its
 // callback at once with the player's reply that the host sets (default: tracking declined) and keeps
-// it as the standing consent.
+// it as the standing consent, and logs the answer.
 using System;
 using UnityEngine;
 
@@ -35,6 +35,7 @@ namespace Noodle.Gdpr.UI
 		{
 			timesShown++;
 			Gdpr.IsTrackingAllowed = answer;
+			Debug.Log("privacy consent: tracking " + (answer ? "allowed" : "declined"));
 			onClosed?.Invoke(answer);
 		}
 	}

@@ -1,5 +1,5 @@
 // Stand-in for Noodle's news client and Android permission helper: no news server and no device.
-// Sessions, shown creatives and more-games requests are counted; there is never a push campaign to show.
+// Sessions, shown creatives and more-games requests are counted and logged; there is never a push campaign to show.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -27,14 +27,23 @@ public static class NoodleNewsClient
 		sessionsStarted++;
 		NoodleNewsClient.store = store;
 		NoodleNewsClient.trackingAllowed = trackingAllowed;
+		Debug.Log("news session started (store " + store + ", tracking " + (trackingAllowed ? "allowed" : "declined") + ")");
 	}
 
 	/// <summary>False: no push campaign reaches this machine.</summary>
 	public static bool ShowPushCampaign() => false;
 
-	public static void ShowCreative() => creativesShown++;
+	public static void ShowCreative()
+	{
+		creativesShown++;
+		Debug.Log("news creative shown");
+	}
 
-	public static void ShowMoreGames() => moreGamesShown++;
+	public static void ShowMoreGames()
+	{
+		moreGamesShown++;
+		Debug.Log("more games shown");
+	}
 }
 
 public static class NoodlePermissionGranter

@@ -1,5 +1,5 @@
 // Stand-in for Prime31's Etcetera Android plugin and its MonoBehaviourGUI base class: no device.
-// It keeps the scheduled local notifications and counts the requests for the store review page.
+// It keeps (and logs) the scheduled local notifications and counts the requests for the store review page.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -21,9 +21,17 @@ namespace Prime31
 
 		public static void openReviewPageInPlayStore(bool openInBrowser) => reviewPageRequests++;
 
-		public static void scheduleNotification(AndroidNotificationConfiguration config) => scheduled.Add(config);
+		public static void scheduleNotification(AndroidNotificationConfiguration config)
+		{
+			scheduled.Add(config);
+			Debug.Log("notification scheduled in " + config.secondsFromNow + " s: " + config.title + " / " + config.subtitle);
+		}
 
-		public static void cancelAllNotifications() => scheduled.Clear();
+		public static void cancelAllNotifications()
+		{
+			scheduled.Clear();
+			Debug.Log("notifications cancelled");
+		}
 	}
 
 	public class AndroidNotificationConfiguration

@@ -1,6 +1,6 @@
 // Stand-in for Prime31's Google Play Game Services plugin: no account server. Sign-in is kept in
 // memory (authenticate and the silent attempt sign the local player in; signOut ends it), and while
-// signed in, unlocked achievements, achievement steps and best scores are kept in memory.
+// signed in, unlocked achievements, achievement steps and best scores are kept in memory. Each change is logged.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -30,12 +30,18 @@ namespace Prime31
 
 		public static bool isSignedIn() => signedIn;
 
-		public static void authenticate() => signedIn = true;
+		public static void authenticate() => SignIn(true);
 
 		/// <summary>The game asks for this only after the player signed in before, so it succeeds.</summary>
-		public static void attemptSilentAuthentication() => signedIn = true;
+		public static void attemptSilentAuthentication() => SignIn(true);
 
-		public static void signOut() => signedIn = false;
+		public static void signOut() => SignIn(false);
+
+		static void SignIn(bool signIn)
+		{
+			if (signedIn != signIn) Debug.Log("Play Games: " + (signIn ? "signed in" : "signed out"));
+			signedIn = signIn;
+		}
 
 		public static void showAchievements()
 		{
@@ -49,18 +55,23 @@ namespace Prime31
 
 		public static void unlockAchievement(string achievementId, bool showsCompletionNotification)
 		{
-			if (signedIn) unlocked.Add(achievementId);
+			if (signedIn && unlocked.Add(achievementId)) Debug.Log("Play Games: achievement unlocked " + achievementId);
 		}
 
 		public static void incrementAchievement(string achievementId, int numSteps)
 		{
-			if (signedIn) steps[achievementId] = (steps.TryGetValue(achievementId, out int s) ? s : 0) + numSteps;
+			if (!signedIn) return;
+			steps[achievementId] = (steps.TryGetValue(achievementId, out int s) ? s : 0) + numSteps;
+			Debug.Log("Play Games: achievement " + achievementId + " at " + steps[achievementId] + " steps");
 		}
 
 		public static void submitScore(string leaderboardId, long score, string scoreTag)
 		{
 			if (signedIn && (!bestScores.TryGetValue(leaderboardId, out long best) || score > best))
+			{
 				bestScores[leaderboardId] = score;
+				Debug.Log("Play Games: best score " + score + " on " + leaderboardId);
+			}
 		}
 
 		static void Reset()

@@ -1,5 +1,5 @@
 // Stand-in for Unity's AndroidJavaClass/AndroidJavaObject and the game's Android activity behind them
-// (ads and payment are not rebuilt). The activity records each call; "loadRewardVideoAd" answers
+// (ads and payment are not rebuilt). The activity records and logs each call; "loadRewardVideoAd" answers
 // OnShowAdSuccess(adId) on the callback object on the next frame, as the activity would once the video
 // is watched; "getSucPayIds" answers no paid ids; "exitGame" quits.
 using System;
@@ -14,16 +14,22 @@ namespace UnityEngine
 		/// <summary>Not Unity API: every call made on the activity, as "method(args)".</summary>
 		public static readonly List<string> calls = new List<string>();
 
-		public void Call(string method, params object[] args)
+		static void Record(string method, object[] args)
 		{
 			calls.Add(method + "(" + string.Join(",", args) + ")");
+			Debug.Log("Android activity: " + calls[calls.Count - 1]);
+		}
+
+		public void Call(string method, params object[] args)
+		{
+			Record(method, args);
 			if (method == "loadRewardVideoAd")
 				EngineLoop.NextFrame(() => GameObject.Find(callbackObject)?.SendMessage("OnShowAdSuccess", args[0].ToString()));
 			else if (method == "exitGame") Application.Quit();
 		}
 		public T Call<T>(string method, params object[] args)
 		{
-			calls.Add(method + "(" + string.Join(",", args) + ")");
+			Record(method, args);
 			return default;
 		}
 		public void Dispose() { }

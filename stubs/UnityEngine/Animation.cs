@@ -127,6 +127,8 @@ namespace UnityEngine
 		}
 		/// <summary>Not Unity API: the state the animator is in on a layer, as Play or the host set it.</summary>
 		public string CurrentState(int layer = 0) => states.TryGetValue(layer, out var s) ? s.name : null;
+		/// <summary>Not Unity API: the bool parameters that are on (triggers left out), for the host to show.</summary>
+		public IEnumerable<string> BoolsOn() => parameters.Where(p => p.Value is true && !triggersSet.Contains(p.Key)).Select(p => p.Key);
 	}
 
 	public class AnimationState

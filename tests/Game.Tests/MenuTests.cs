@@ -107,7 +107,7 @@ public class MenuTests : GameTest
 		Assert.Equal(2, GameObject.FindObjectsOfType<WorldInfo>().Length);
 		Assert.Equal("3/21", Find<UILabel>("WorldStars").text);
 		Assert.Equal("0/1", Find<UILabel>("WorldMedals").text);
-		Assert.Equal("1. WORLD_01", Find<UILabel>("WorldName").text);
+		Assert.Equal("1. World 1", Find<UILabel>("WorldName").text);
 		WorldInfo first = GameObject.Find("world1").GetComponent<WorldInfo>();
 		WorldInfo second = GameObject.Find("world2").GetComponent<WorldInfo>();
 		Assert.True(first.playButton.activeInHierarchy);
@@ -135,7 +135,7 @@ public class MenuTests : GameTest
 		Click("Button_NextWorld", 1f);
 		Assert.True(GameObject.Find("dot2").GetComponent<Animator>().GetBool("active"));
 		Click("Button_PreviousWorld", 3f);
-		Assert.Equal("1. WORLD_01", Find<UILabel>("WorldName").text);
+		Assert.Equal("1. World 1", Find<UILabel>("WorldName").text);
 		Assert.True(first.transform.Find("Root").gameObject.activeSelf);
 		NoErrors();
 	}
@@ -186,7 +186,7 @@ public class MenuTests : GameTest
 		game.LevelCompleted(3, 100, false);
 		EngineLoop.Run(0.5f);
 		Assert.Equal("WorldUnlocked", ActivePopup());
-		Assert.Equal("WORLD_02", Find<UILabel>("UnlockedWorldName").text);
+		Assert.Equal("World 2", Find<UILabel>("UnlockedWorldName").text);
 
 		Click("Button_GoThere", 5f);
 		Assert.Null(ActivePopup());

@@ -101,7 +101,7 @@ public class OptionsTests : GameTest
 		Assert.True(popup.languageButtons[1].activeSprite.enabled);
 		Assert.Equal("解锁所有世界", Language.Get("BUTTON_UNLOCKALL"));
 		UILabel worldName = GameObject.Find("MenuBackground/WorldSelectScreen/WorldName").GetComponent<UILabel>();
-		Assert.Equal("1.WORLD_01", worldName.text);
+		Assert.Equal("1.World 1", worldName.text);
 		// the current language's button is disabled: clicking it again changes nothing
 		Click("UI/ChangeLanguage/Button_ZH");
 		Assert.Equal("Font_ZH", fonts.referenceFontAtlas.replacement.name);
@@ -115,7 +115,7 @@ public class OptionsTests : GameTest
 		Click(Options + "Button_Language");
 		Click("UI/ChangeLanguage/Button_EN");
 		Assert.Equal("Font_Latin", fonts.referenceFontAtlas.replacement.name);
-		Assert.Equal("1. WORLD_01", worldName.text);
+		Assert.Equal("1. World 1", worldName.text);
 		NoErrors();
 	}
 

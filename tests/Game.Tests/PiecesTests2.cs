@@ -246,14 +246,14 @@ public class PiecesTests2 : GameTest
 		Scenes.Level level = Open(l => tutorial = Scenes.AddTutorial(l, new Vector2(-1, -1.5f), l.root.Find("Character/Animator").GetComponent<Animator>(), "Idle"));
 		UIPanel panel = tutorial.GetComponent<UIPanel>();
 		Assert.True(panel.alpha > 0.99f);
-		Assert.Equal("TUTORIAL_RELEASE", tutorial.labelToChange.text);
+		Assert.Equal("Let go!", tutorial.labelToChange.text);
 		Pull(level, new Vector2(1, -1.5f), 2f, letGo: false);
 		Assert.True(panel.alpha < 0.01f);
 		LetGo(new Vector2(1, -1.5f));
 		Assert.True(panel.alpha > 0.99f);
 		Assert.True(Player.Click("Ingame_Restart"));
 		EngineLoop.Run(0.6f);
-		Assert.Equal("TUTORIAL_PULL", tutorial.labelToChange.text);
+		Assert.Equal("Pull the tongue", tutorial.labelToChange.text);
 		NoErrors();
 	}
 

@@ -169,7 +169,7 @@ public class ServiceTests : GameTest
 		EngineLoop.Run(1f);
 		Assert.True(banner.GetBool("Activate"));
 		Assert.Equal("Achievement unlocked", GameObject.Find("UI/AchievementBanner/Title").GetComponent<UILabel>().text);
-		Assert.Equal("ACHIEVEMENT_CREDITS_TITLE", GameObject.Find("UI/AchievementBanner/Description").GetComponent<UILabel>().text);
+		Assert.Equal("Read the credits", GameObject.Find("UI/AchievementBanner/Description").GetComponent<UILabel>().text);
 		Assert.True(GameObject.Find("UI/AchievementBanner/AchievementIcons").activeSelf);
 		Assert.Contains("sfx_achievement_completed", MasterAudio.playedSounds);
 		Assert.True(ES2.Exists("achievementsCompleted?tag=ACHIEVEMENT_CREDITS"));
@@ -206,7 +206,7 @@ public class ServiceTests : GameTest
 		Assert.Equal("Bonus level", GameObject.Find("UI/AchievementBanner/Title").GetComponent<UILabel>().text);
 		Assert.True(GameObject.Find("UI/AchievementBanner/BonusLevelIcons").activeSelf);
 		EngineLoop.Run(2.5f);
-		Assert.Equal("ACHIEVEMENT_MEDAL_TITLE", GameObject.Find("UI/AchievementBanner/Description").GetComponent<UILabel>().text);
+		Assert.Equal("Collect a medal", GameObject.Find("UI/AchievementBanner/Description").GetComponent<UILabel>().text);
 		Assert.True(GameObject.Find("UI/AchievementBanner").GetComponent<Animator>().GetBool("Activate"));
 
 		// signing out is remembered within a second
@@ -234,13 +234,13 @@ public class ServiceTests : GameTest
 		Assert.InRange(seconds[1], 590, 600);
 		Assert.InRange(seconds[3], 3 * 86400 - 1, 3 * 86400);
 		Assert.InRange(seconds[4], 19 * 86400, 20 * 86400);
-		Assert.Equal("PUSH_LEVELUNLOCKED", EtceteraAndroid.scheduledNotifications[0].title);
+		Assert.Equal("A new level is unlocked!", EtceteraAndroid.scheduledNotifications[0].title);
 
 		// premium players get no level messages; the old ones are cancelled
 		Game.premiumPurchased = true;
 		Complete("World1_Level_01", 3, 1000, false);
 		Assert.Equal(2, EtceteraAndroid.scheduledNotifications.Count);
-		Assert.Equal("PUSH_COMEBACK", EtceteraAndroid.scheduledNotifications[0].title);
+		Assert.Equal("The popcorn is waiting for you!", EtceteraAndroid.scheduledNotifications[0].title);
 		NoErrors();
 	}
 

@@ -52,14 +52,14 @@ public class ShopTests : GameTest
 		Assert.NotNull(Find("UI/Shop"));
 		Assert.Null(Find("UI/Shop/Tabs/Tab_Solutions"));
 		Assert.NotNull(Find("UI/Shop/Tabs/Tab_Lightbulbs"));
-		Assert.Equal("POPUP_SHOP_UNLOCKS", Text("UI/Shop/Title"));
+		Assert.Equal("Unlocks", Text("UI/Shop/Title"));
 		Assert.Equal("Activated", Panel("Unlocks"));
 		Assert.Equal("Deactivated", Panel("Hats"));
 		Assert.False(Find("UI/Shop/Tabs/Tab_Unlocks").GetComponent<UIButton>().isEnabled);
 
 		Player.Click("UI/Shop/Tabs/Tab_Hats");
 		EngineLoop.Run(0.5f);
-		Assert.Equal("POPUP_SHOP_HATS", Text("UI/Shop/Title"));
+		Assert.Equal("Hats", Text("UI/Shop/Title"));
 		Assert.Equal("Activated", Panel("Hats"));
 		Assert.Equal("Deactivated", Panel("Unlocks"));
 		Assert.True(Find("UI/Shop/Tabs/Tab_Unlocks").GetComponent<UIButton>().isEnabled);
@@ -107,7 +107,7 @@ public class ShopTests : GameTest
 		// the first locked hat is selected and shown on the preview character
 		Assert.True(Find("UI/Shop/Hats/HatGrid/Icon_hat_top(Clone)/Selected").GetComponent<Animator>().GetBool("active"));
 		Assert.True(Find("UI/Shop/Hats/HatGrid/Icon_hat_top(Clone)/Lock").GetComponent<UISprite>().enabled);
-		Assert.Equal("Complete WORLD_01 to unlock", Text("UI/Shop/Hats/Info"));
+		Assert.Equal("Complete World 1 to unlock", Text("UI/Shop/Hats/Info"));
 		Assert.Equal(NotOpen, Text("UI/Shop/Hats/BuyHat/Price"));
 		Assert.Null(Find("UI/Shop/Hats/EquipHat"));
 		Hat preview = Assert.Single(HatsOn("UI/Shop/Hats/PreviewCharacter"));
@@ -117,7 +117,7 @@ public class ShopTests : GameTest
 		Assert.Equal(Find("UI/Shop/Hats/PreviewCharacter/Head").transform.position, preview.rootJoint.position);
 
 		Player.Click("UI/Shop/Hats/HatGrid/Icon_hat_easter(Clone)");
-		Assert.Equal("Play during EASTER to unlock", Text("UI/Shop/Hats/Info"));
+		Assert.Equal("Play during Easter to unlock", Text("UI/Shop/Hats/Info"));
 		Assert.False(Find("UI/Shop/Hats/HatGrid/Icon_hat_top(Clone)/Selected").GetComponent<Animator>().GetBool("active"));
 		EngineLoop.Run(1f);
 		Assert.Equal("hat_easter(Clone)", Assert.Single(HatsOn("UI/Shop/Hats/PreviewCharacter")).name);
@@ -223,10 +223,10 @@ public class ShopTests : GameTest
 		GameManager.Instance.premiumPurchased = true;
 		Player.Click("MenuBackground/MainMenu/Shop");
 		EngineLoop.Run(1f);
-		Assert.Equal("POPUP_SHOP_HATS", Text("UI/Shop/Title"));
+		Assert.Equal("Hats", Text("UI/Shop/Title"));
 		Player.Click("UI/Shop/Tabs/Tab_Unlocks");
 		Assert.Equal("Unlock all worlds", Text("UI/Shop/Unlocks/UnlockAll/Label"));
-		Assert.Equal("WORLD_02", Text("UI/Shop/Unlocks/UnlockWorlds/Grid/UnlockWorld(Clone)/Name"));
+		Assert.Equal("World 2", Text("UI/Shop/Unlocks/UnlockWorlds/Grid/UnlockWorld(Clone)/Name"));
 		Assert.Equal(NotOpen, Text("UI/Shop/Unlocks/UnlockWorlds/Grid/UnlockWorld(Clone)/BuyWorld/Cost"));
 		Assert.Null(Find("UI/Shop/Unlocks/UnlockWorlds/Grid/UnlockWorld(Clone)/Unlocked"));
 		AssertNotOpen("UI/Shop/Unlocks/UnlockWorlds/Grid/UnlockWorld(Clone)/BuyWorld");
@@ -269,7 +269,7 @@ public class ShopTests : GameTest
 		AdManager.Instance.OnPaySuccess("8");
 		EngineLoop.Run(0.5f);
 		Assert.True(Unlocked("hat_easter"));
-		Assert.Equal("HAT_EASTER is yours.", Text("UI/Purchases/Purchase_Successful/Description"));
+		Assert.Equal("Easter hat is yours.", Text("UI/Purchases/Purchase_Successful/Description"));
 		NoErrors();
 	}
 
@@ -289,7 +289,7 @@ public class ShopTests : GameTest
 		EngineLoop.Run(1f);
 		Assert.True(Unlocked("hat_top"));
 		Assert.False(Unlocked("hat_chefs"));
-		Assert.Equal("HAT_TOP", Text("UI/CustomizationUnlocked/ItemName"));
+		Assert.Equal("Top hat", Text("UI/CustomizationUnlocked/ItemName"));
 		Assert.Equal("hat_top(Clone)", Assert.Single(HatsOn("UI/CustomizationUnlocked/UnlockedCharacter")).name);
 		Player.Click("UI/CustomizationUnlocked/EquipNow");
 		EngineLoop.Run(1f);
@@ -321,7 +321,7 @@ public class ShopTests : GameTest
 		seasons.seasons[0].seasonDurations.Add(new SeasonManager.SeasonDuration { start = Day(today.AddDays(-1)), end = Day(today.AddDays(1)) });
 		seasons.seasons[1].seasonDurations.Add(new SeasonManager.SeasonDuration { start = Day(today.AddDays(10)), end = Day(today.AddDays(20)) });
 		Assert.Equal("halloween", Assert.Single(seasons.GetUpcomingSeasons()).seasonId);
-		Assert.Equal("EASTER", seasons.GetLocalizedSeasonName("easter"));
+		Assert.Equal("Easter", seasons.GetLocalizedSeasonName("easter"));
 		Assert.Equal("", seasons.GetLocalizedSeasonName("summer"));
 
 		// the manager looks again every 1800 s
@@ -332,7 +332,7 @@ public class ShopTests : GameTest
 		EngineLoop.Run(1f);
 		Assert.True(Unlocked("hat_easter"));
 		Assert.False(Unlocked("hat_wizards"));
-		Assert.Equal("HAT_EASTER", Text("UI/CustomizationUnlocked/ItemName"));
+		Assert.Equal("Easter hat", Text("UI/CustomizationUnlocked/ItemName"));
 		Player.Click("UI/CustomizationUnlocked/CloseUnlocked");
 		EngineLoop.Run(1f);
 		Assert.Empty(HatsOn("HatCharacter"));
