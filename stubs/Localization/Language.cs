@@ -1,11 +1,13 @@
 // Stand-in for the Localization package's Language class and LanguageCode: looks keys up in the
 // current language's table, read from the TextAsset Resources/Languages/<CODE> (.txt), and after a
-// switch sends "ChangedLanguage" (with the new LanguageCode) to every root GameObject.
+// switch sends "ChangedLanguage" (with the new LanguageCode) to every root GameObject. It remembers the
+// player's choice on the device, in the file language.txt under Application.persistentDataPath.
 // Table format: one "KEY=value" a line (split at the first '='); blank lines and lines starting with
 // '#' are skipped; "\n" in a value stands for a line break. A key missing from the current table is
 // looked up in the EN table, and comes back as the key itself when EN lacks it too.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 public enum LanguageCode { EN, ZH }
@@ -20,9 +22,12 @@ public static class Language
 		EngineLoop.resetHandlers += () => { current = null; tables.Clear(); };
 	}
 
-	/// <summary>The language in use; until a switch, Chinese when the system language is, else English.</summary>
+	static string ChoiceFile => Path.Combine(Application.persistentDataPath, "language.txt");
+
+	/// <summary>The language in use: the player's choice; until one is made, Chinese when the system language is, else English.</summary>
 	public static LanguageCode CurrentLanguage()
 	{
+		if (current == null && File.Exists(ChoiceFile) && Enum.TryParse(File.ReadAllText(ChoiceFile).Trim(), out LanguageCode chosen)) current = chosen;
 		if (current == null)
 		{
 			SystemLanguage system = Application.systemLanguage;
@@ -48,6 +53,8 @@ public static class Language
 			return;
 		}
 		current = language;
+		Directory.CreateDirectory(Application.persistentDataPath);
+		File.WriteAllText(ChoiceFile, language.ToString());
 		foreach (Transform t in UnityEngine.Object.FindObjectsOfType<Transform>())
 			if (t.parent == null) t.gameObject.BroadcastMessage("ChangedLanguage", language, SendMessageOptions.DontRequireReceiver);
 	}

@@ -1,19 +1,21 @@
 // Stand-in for Unibill, the billing library: there is no store here, so it answers "unpaid". Every
 // purchase count is 0 (unless a test marks an id bought) and a purchase that a caller reports as done answers failed. It keeps the
-// virtual currency balances in memory and reads the inventory (purchasable ids and currency
+// virtual currency balances on the device, one "currency=amount" a line in the file unibill-currencies.txt
+// under Application.persistentDataPath, and reads the inventory (purchasable ids and currency
 // mappings) from the TextAsset "unibillInventory" (Resources/unibillInventory.json):
 // { "purchasableItems": [ids], "currencies": { currencyId: { purchasableId: amount } } }.
 // Initialise raises onBillerReady at once.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 using System.Text.Json;
 using UnityEngine;
 using Unibill;
 
 public static class Unibiller
 {
-	static readonly Dictionary<string, decimal> balances = new Dictionary<string, decimal>();
-
 	static Unibiller()
 	{
 		EngineLoop.resetHandlers += Reset;
@@ -52,14 +54,31 @@ public static class Unibiller
 
 	public static int GetPurchaseCount(string purchasableId) => boughtInTest.Contains(purchasableId) ? 1 : 0;
 
+	static string BalanceFile => Path.Combine(Application.persistentDataPath, "unibill-currencies.txt");
+
+	static Dictionary<string, decimal> Balances()
+	{
+		if (!File.Exists(BalanceFile)) return new Dictionary<string, decimal>();
+		return File.ReadAllLines(BalanceFile).Select(line => line.Split('='))
+			.ToDictionary(pair => pair[0], pair => decimal.Parse(pair[1], CultureInfo.InvariantCulture));
+	}
+
+	static void SetBalance(string currencyIdentifier, decimal balance)
+	{
+		Dictionary<string, decimal> balances = Balances();
+		balances[currencyIdentifier] = balance;
+		Directory.CreateDirectory(Application.persistentDataPath);
+		File.WriteAllLines(BalanceFile, balances.Select(pair => pair.Key + "=" + pair.Value.ToString(CultureInfo.InvariantCulture)));
+	}
+
 	public static decimal GetCurrencyBalance(string currencyIdentifier)
 	{
-		return balances.TryGetValue(currencyIdentifier, out decimal balance) ? balance : 0m;
+		return Balances().TryGetValue(currencyIdentifier, out decimal balance) ? balance : 0m;
 	}
 
 	public static void CreditBalance(string currencyIdentifier, decimal amount)
 	{
-		balances[currencyIdentifier] = GetCurrencyBalance(currencyIdentifier) + amount;
+		SetBalance(currencyIdentifier, GetCurrencyBalance(currencyIdentifier) + amount);
 	}
 
 	/// <summary>False, and nothing taken, when the balance is short.</summary>
@@ -67,7 +86,7 @@ public static class Unibiller
 	{
 		decimal balance = GetCurrencyBalance(currencyIdentifier);
 		if (balance < amount) return false;
-		balances[currencyIdentifier] = balance - amount;
+		SetBalance(currencyIdentifier, balance - amount);
 		return true;
 	}
 
@@ -80,7 +99,6 @@ public static class Unibiller
 
 	static void Reset()
 	{
-		balances.Clear();
 		boughtInTest.Clear();
 		biller = null;
 		onBillerReady = null; onTransactionsRestored = null; onPurchaseFailed = null;

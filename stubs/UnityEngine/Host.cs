@@ -130,12 +130,8 @@ namespace UnityEngine
 
 		internal static void Log(string message, string stack, LogType type) => logMessageReceived?.Invoke(message, stack, type);
 
-		static string DefaultDataPath()
-		{
-			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data-" + Environment.ProcessId);
-			System.IO.Directory.CreateDirectory(dir);
-			return dir;
-		}
+		// the same folder on every start, as on a phone (made by the first save); tests set their own
+		static string DefaultDataPath() => System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-data");
 		internal static void Reset()
 		{
 			isPlaying = true; isQuitting = false; platform = RuntimePlatform.Android; openedUrls.Clear();

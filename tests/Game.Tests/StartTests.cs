@@ -23,6 +23,27 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void BulbsAndTheChosenLanguageSurviveARestart()
+	{
+		StartGame();
+		GameManager.Instance.shopState = Popup_Shop.ShopState.lightbulbs;
+		UIManager.Instance.PopIn("Shop");
+		EngineLoop.Run(1f);
+		Click("UI/Shop/Lightbulbs/WithAd/WatchVideo");
+		Click("UI/Shop/CloseShop");
+		UIManager.Instance.PopIn("ChangeLanguage");
+		EngineLoop.Run(1f);
+		Click("UI/ChangeLanguage/Button_ZH");
+
+		Restart();
+		StartGame();
+		Assert.Equal(1m, Unibiller.GetCurrencyBalance("solutions"));
+		Assert.Equal(LanguageCode.ZH, Language.CurrentLanguage());
+		Assert.Equal("Font_ZH", GameObject.Find("FontSwitcher").GetComponent<FontSwitcher>().referenceFontAtlas.replacement.name);
+		NoErrors();
+	}
+
+	[Fact]
 	public void StartupWaitsForTheSplash()
 	{
 		UnityEngine.Rendering.SplashScreen.isFinished = false;
