@@ -1,7 +1,7 @@
 // Level pieces II, built in code as a level's prefabs would hold them (see PlayScenes.cs for the level builder):
 // activator buttons and what they switch (spike saws, zappers, translators, tweens, animated objects, stars),
 // zappers, spikes, flies and tacks, tutorials, popcorn steam, tongue wrap and the boss spline. Each builder adds
-// one piece under a level's root; a test lays them out with Scenes.CustomLevels.
+// one piece under a level's root; the host's levels (LevelScenes.cs) and the tests' Scenes.CustomLevels use them.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -243,8 +243,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>The level character's extras: blending near the tongue's maximum length (CharacterBlend on its mesh)
-	/// and its hat (CharacterCustomization on the head), whose prefab is a Resources asset by the item's resource id.</summary>
-	public static CharacterCustomization AddCharacterExtras(Level level, string hatResource)
+	/// and its hat (CharacterCustomization on the head), which wears the equipped hat of the shop.</summary>
+	public static CharacterCustomization AddCharacterExtras(Level level)
 	{
 		Transform character = level.root.Find("Character");
 		CharacterBlend blend = character.Find("Animator/Mesh").gameObject.AddComponent<CharacterBlend>();
@@ -254,14 +254,6 @@ public static partial class Scenes
 		CharacterCustomization customization = Add<CharacterCustomization>("Customization", character);
 		customization.headJoint = Obj("Head", character.Find("Animator")).transform;
 		customization.headJoint.localPosition = new Vector3(0, 1f, 0);
-		EngineLoop.RegisterAsset(hatResource, EngineLoop.CreatePrefab("Hat", go =>
-		{
-			Hat hat = go.AddComponent<Hat>();
-			hat.hatAnimator = go.AddComponent<Animator>();
-			hat.hatRenderer = Add<MeshRenderer>("Mesh", go.transform);
-			hat.rootJoint = Obj("Root", go.transform).transform;
-			hat.followJoints = new List<Hat.FollowJoint> { new Hat.FollowJoint { joint = Obj("Tip", hat.rootJoint).transform, speed = 5f } };
-		}));
 		return customization;
 	}
 

@@ -3,14 +3,15 @@
 //   end screen's character, and PlayLog (prints the layout and the tongue's states for typed input).
 // - the world backgrounds "World_01_HD"/"World_01_SD"/... (LevelBackground, kept through LoadNextLevel),
 //   the intro "Intro_HD"/"Intro_SD" (IntroSequence: plays IntroLength seconds, then "Done"), and one scene
-//   per level id of Scenes.Worlds() (World1_Level_01..03, World1_BonusLevel_01, World2_Level_01..03).
+//   per level id of Scenes.Worlds() (World1_Level_01..03, World1_BonusLevel_01, World2_Level_01..03), laid
+//   out by Scenes.HostLevels (LevelScenes.cs).
 // - the menus Ingame, Pause and EndScreen on the UI root, with the clip events their animations send.
 // Level pieces (for the helpers who add balloons, spiders, gums, wheels, sliders, buttons, zappers, spikes,
 // flies, solutions...): a level is built by Scenes.BuildLevel(fill): it makes the root "_Info" with its
 // LevelInfo and calls fill(level); Scenes.StandardLevel(level) lays out the default level (one character
 // with its mouth at StandardMouth, cordLength StandardCordLength, the popcorn at StandardPopcorn, stars at
 // StandardStars: the first two on the straight line from the mouth to the popcorn, the third off it).
-// A test registers its own content under a level id before loading it:
+// A test registers its own content in place of the host's under a level id before loading it:
 //   Scenes.CustomLevels["World1_Level_02"] = level => { Scenes.StandardLevel(level); /* add pieces under level.root */ };
 // (EngineLoop.Reset clears CustomLevels). Pieces go under level.root, which is the scene's root; the helpers
 // AddCharacter, AddPopcorn and AddStar add more of each. Objects the tongue wraps around sit on WrapLayer
@@ -54,8 +55,8 @@ public static partial class Scenes
 			EngineLoop.RegisterScene("World_01" + quality, () => BuildWorldBackground("World_01"));
 			EngineLoop.RegisterScene("World_02" + quality, () => BuildWorldBackground("World_02"));
 		}
-		foreach (string id in new[] { "World1_Level_01", "World1_Level_02", "World1_Level_03", "World1_BonusLevel_01", "World2_Level_01", "World2_Level_02", "World2_Level_03" })
-			EngineLoop.RegisterScene(id, () => BuildLevel(CustomLevels.TryGetValue(id, out Action<Level> fill) ? fill : StandardLevel));
+		foreach (string id in HostLevels.Keys)
+			EngineLoop.RegisterScene(id, () => BuildLevel(CustomLevels.TryGetValue(id, out Action<Level> fill) ? fill : HostLevels[id]));
 	}
 
 	/// <summary>Loads a level as the level select's button does: the level's world and id, then GameManager.LoadLevel.</summary>

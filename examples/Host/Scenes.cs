@@ -58,7 +58,8 @@ public static partial class Scenes
 		Add<MessengerHelper>("MessengerHelper");
 	}
 
-	/// <summary>The game's two small worlds: three levels each, the first world with a medal level and a bonus level.</summary>
+	/// <summary>The game's two small worlds (levels laid out in LevelScenes.cs) and, last, the entry that the world
+	/// select shows as its social page: it never unlocks by stars, and its one level keeps the code's level lookups whole.</summary>
 	public static List<GameManager.World> Worlds() => new List<GameManager.World>
 	{
 		new GameManager.World
@@ -67,9 +68,9 @@ public static partial class Scenes
 			levels = new List<GameManager.Level>
 			{
 				new GameManager.Level { levelName = "First", medal = new GameManager.Medal() },
-				new GameManager.Level { levelName = "Second", medal = new GameManager.Medal { hasMedal = true, starsAsGoal = true, starGoal = 3 } },
-				new GameManager.Level { levelName = "Third", medal = new GameManager.Medal() },
-				new GameManager.Level { levelName = "Bonus", isBonusLevel = true, medalsNeededToUnlock = 1, medal = new GameManager.Medal() },
+				new GameManager.Level { levelName = "Second", medal = new GameManager.Medal { hasMedal = true, starsAsGoal = true, starGoal = 2 } },
+				new GameManager.Level { levelName = "Third", medal = new GameManager.Medal { hasMedal = true, starsAsGoal = true, starGoal = 3, useBalloons = true, balloons = 0 } },
+				new GameManager.Level { levelName = "Bonus", isBonusLevel = true, medalsNeededToUnlock = 1, medal = new GameManager.Medal { hasMedal = true, useSliders = true, sliders = 0 } },
 			},
 		},
 		new GameManager.World
@@ -77,10 +78,15 @@ public static partial class Scenes
 			worldName = "World 2", starsToUnlock = 6, worldSprite = "WorldSprites/World2",
 			levels = new List<GameManager.Level>
 			{
-				new GameManager.Level { levelName = "First", medal = new GameManager.Medal() },
-				new GameManager.Level { levelName = "Second", medal = new GameManager.Medal() },
-				new GameManager.Level { levelName = "Third", medal = new GameManager.Medal() },
+				new GameManager.Level { levelName = "First", medal = new GameManager.Medal { hasMedal = true, starsAsGoal = true, starGoal = 3 } },
+				new GameManager.Level { levelName = "Second", medal = new GameManager.Medal { hasMedal = true, starsAsGoal = true, starGoal = 3, useWheels = true, wheels = 1 } },
+				new GameManager.Level { levelName = "Third", medal = new GameManager.Medal { hasMedal = true, useSpiders = true, spiders = 1 } },
 			},
+		},
+		new GameManager.World
+		{
+			worldName = "Social", starsToUnlock = 1000, worldSprite = "WorldSprites/Social",
+			levels = new List<GameManager.Level> { new GameManager.Level { levelName = "Social", medal = new GameManager.Medal() } },
 		},
 	};
 
@@ -173,7 +179,7 @@ public static partial class Scenes
 		return button;
 	}
 
-	// "Menu": the 3D menu background with its camera positions and the main menu.
+	// "Menu": the 3D menu background with its camera positions, the main menu and its character.
 	static void BuildMenu()
 	{
 		Transform root = Obj("MenuBackground").transform;
@@ -199,5 +205,6 @@ public static partial class Scenes
 
 		AddMenuScreens(root, background);
 		AddOptionsScreen(root, background);
+		AddMainScreenCharacter(new Vector2(21f, -1f));
 	}
 }

@@ -90,21 +90,22 @@ public static partial class Scenes
 		itemName = id.ToUpper(), itemId = id, itemResource = "Hats/" + id, itemIconResource = "Hats/Icons/" + id, unlockId = unlockId, seasonItem = season,
 	};
 
-	/// <summary>The seasons and their dates (the years the data was entered for); each has a menu and an end screen skin.</summary>
+	/// <summary>The seasons, dated from the day the host runs: easter is on now, halloween comes in three weeks;
+	/// each has a menu and an end screen skin.</summary>
 	public static List<SeasonManager.Season> Seasons()
 	{
-		var seasons = new List<SeasonManager.Season>();
-		foreach (var (id, month, from, toMonth, to) in new[] { ("easter", 4, 1, 4, 21), ("halloween", 10, 20, 11, 2) })
+		SeasonManager.Date Day(int days)
 		{
-			var season = new SeasonManager.Season { seasonId = id, mainMenuResource = id + "_Menu", endscreenResource = id + "_Endscreen", seasonDurations = new List<SeasonManager.SeasonDuration>() };
-			for (int year = 2017; year <= 2019; year++)
-				season.seasonDurations.Add(new SeasonManager.SeasonDuration
-				{
-					start = new SeasonManager.Date { year = year, month = month, day = from },
-					end = new SeasonManager.Date { year = year, month = toMonth, day = to },
-				});
-			seasons.Add(season);
+			DateTime d = DateTime.Today.AddDays(days);
+			return new SeasonManager.Date { year = d.Year, month = d.Month, day = d.Day };
 		}
+		var seasons = new List<SeasonManager.Season>();
+		foreach (var (id, from, to) in new[] { ("easter", -3, 10), ("halloween", 21, 35) })
+			seasons.Add(new SeasonManager.Season
+			{
+				seasonId = id, mainMenuResource = id + "_Menu", endscreenResource = id + "_Endscreen",
+				seasonDurations = new List<SeasonManager.SeasonDuration> { new SeasonManager.SeasonDuration { start = Day(from), end = Day(to) } },
+			});
 		return seasons;
 	}
 
@@ -204,6 +205,8 @@ public static partial class Scenes
 		return panel;
 	}
 
+	// the step buttons sit in the layout for the level's number of steps (the one the tab shows): the medal and full
+	// solve in each, one step with two steps or more, half way with three or more
 	static void AddSolutionSteps(Shop_SolutionSteps steps, Popup_Shop shop)
 	{
 		steps.shopPopup = shop;
@@ -211,16 +214,18 @@ public static partial class Scenes
 		steps.oneStep = Obj("OneStepLayout", steps.transform);
 		steps.twoSteps = Obj("TwoStepsLayout", steps.transform);
 		steps.threeSteps = Obj("ThreeStepsLayout", steps.transform);
-		foreach (var (id, method, price) in new[] { ("Medal", "ClickedMedalSolution", 3), ("OneStep", "ClickedOneStepSolution", 1), ("HalfWay", "ClickedHalfWaySolution", 2), ("FullSolve", "ClickedFullSolution", 3) })
+		var layouts = new[] { steps.oneStep, steps.twoSteps, steps.threeSteps };
+		foreach (var (id, method, price, fromSteps) in new[] { ("Medal", "ClickedMedalSolution", 3, 1), ("OneStep", "ClickedOneStepSolution", 1, 2), ("HalfWay", "ClickedHalfWaySolution", 2, 3), ("FullSolve", "ClickedFullSolution", 3, 1) })
 		{
-			UIButton buy = ButtonObj("Buy" + id, steps.transform, steps, method);
-			steps.solutionSteps.Add(new Shop_SolutionSteps.SolutionStep
+			var step = new Shop_SolutionSteps.SolutionStep { id = id, price = price, buyButtons = new List<GameObject>(), showButtons = new List<GameObject>(), priceLabels = new List<UILabel>() };
+			for (int n = fromSteps; n <= 3; n++)
 			{
-				id = id, price = price,
-				buyButtons = new List<GameObject> { buy.gameObject },
-				showButtons = new List<GameObject> { ButtonObj("Show" + id, steps.transform, steps, method).gameObject },
-				priceLabels = new List<UILabel> { Label("Price", buy.transform) },
-			});
+				UIButton buy = ButtonObj("Buy" + id, layouts[n - 1].transform, steps, method);
+				step.buyButtons.Add(buy.gameObject);
+				step.showButtons.Add(ButtonObj("Show" + id, layouts[n - 1].transform, steps, method).gameObject);
+				step.priceLabels.Add(Label("Price", buy.transform));
+			}
+			steps.solutionSteps.Add(step);
 		}
 	}
 

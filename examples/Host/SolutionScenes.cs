@@ -2,8 +2,7 @@
 // ES2Writer in the layout SolutionManager.LoadSolution reads (step count; per step type, objectID, position,
 // timeStamp, then scale for a balloon or wheel, direction for a button, direction and points for a tongue or
 // gum) and registers its bytes as the TextAsset "solution_level{w}-{l}" (or "medalsolution_level{w}-{l}") that
-// ES2's Resources location loads. The host records the standard level's solution (one tongue step from the mouth
-// to the popcorn) for the bonus level 1-4 and for 2-1. The hint markers are SolutionObject prefabs in a
+// ES2's Resources location loads. The host's levels' solutions are in LevelScenes.cs. The hint markers are SolutionObject prefabs in a
 // PoolManager pool, under the names SolutionManager asks for; their Animator's "Active" shows a marker, "Arrows"
 // 1/0 points a balloon marker's arrows up/down (HintLog prints both). The popups FreeSolution,
 // BuySolutionsPrompt and MedalGoal are added to "UI".
@@ -81,8 +80,7 @@ public static partial class Scenes
 	static partial void AddSolutionPopups(Transform ui)
 	{
 		AddSolutionPool(ui.Find("_PoolManager").GetComponent<PoolManager>());
-		RegisterSolution(0, 3, false, StandardTongueStep());
-		RegisterSolution(1, 0, false, StandardTongueStep());
+		LevelSolutions();
 
 		Popup_FreeSolution free = AddPopup<Popup_FreeSolution>("FreeSolution", ui);
 		free.title = Add<UILabel>("Title", free.transform);

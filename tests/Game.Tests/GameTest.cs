@@ -27,12 +27,14 @@ public abstract class GameTest : IDisposable
 		Scenes.Register();
 	}
 
-	/// <summary>Launches the game and runs it until the main menu is shown.</summary>
+	/// <summary>Launches the game and runs it until the main menu is shown; the player closes the popup of the
+	/// season's hat that the host's season (on now) unlocks at the first start.</summary>
 	protected static void StartGame()
 	{
 		SceneManager.LoadScene("Startup");
 		EngineLoop.Run(6f);
 		Assert.Equal("MainMenu", GameObject.Find("_BackgroundManager").GetComponent<BackgroundManager>().activePositionName);
+		if (GameObject.Find("CloseUnlocked")) Click("CloseUnlocked");
 	}
 
 	protected static void NoErrors() => Assert.Empty(EngineLoop.Errors);

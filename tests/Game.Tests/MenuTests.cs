@@ -104,9 +104,9 @@ public class MenuTests : GameTest
 		SaveLevel(0, 0, 3);
 		StartGame();
 		ToWorldSelect();
-		Assert.Equal(2, GameObject.FindObjectsOfType<WorldInfo>().Length);
-		Assert.Equal("3/21", Find<UILabel>("WorldStars").text);
-		Assert.Equal("0/1", Find<UILabel>("WorldMedals").text);
+		Assert.Equal(3, GameObject.FindObjectsOfType<WorldInfo>().Length);
+		Assert.Equal("3/24", Find<UILabel>("WorldStars").text);
+		Assert.Equal("0/6", Find<UILabel>("WorldMedals").text);
 		Assert.Equal("1. WORLD_01", Find<UILabel>("WorldName").text);
 		WorldInfo first = GameObject.Find("world1").GetComponent<WorldInfo>();
 		WorldInfo second = GameObject.Find("world2").GetComponent<WorldInfo>();
@@ -122,18 +122,22 @@ public class MenuTests : GameTest
 		Click("Button_NextWorld", 3f);
 		Assert.True(second.transform.Find("Root").gameObject.activeSelf);
 		Assert.False(first.transform.Find("Root").gameObject.activeSelf);
-		// the last page is the social page as written: it shows no title
-		Assert.Equal("", Find<UILabel>("WorldName").text);
+		Assert.Equal("Collect medals to unlock", Find<UILabel>("WorldName").text);
 		Assert.False(second.playButton.activeSelf);
 		Assert.Equal(0.3f, second.icon.alpha, 3);
 		Assert.Equal("3/6", second.starsNeeded.text);
 		Assert.Equal(0.5f, second.countUpFill.fillSprite.fillAmount, 3);
 		Assert.True(GameObject.Find("dot2").GetComponent<Animator>().GetBool("active"));
+		// the last page is the social page as written: it shows no title
+		Click("Button_NextWorld", 3f);
+		Assert.Equal("", Find<UILabel>("WorldName").text);
+		Assert.True(GameObject.Find("dot3").GetComponent<Animator>().GetBool("active"));
 		Assert.False(Find<Animator>("Button_NextWorld").GetBool("Enabled"));
 
 		// past the last world nothing moves; back goes to the first
 		Click("Button_NextWorld", 1f);
-		Assert.True(GameObject.Find("dot2").GetComponent<Animator>().GetBool("active"));
+		Assert.True(GameObject.Find("dot3").GetComponent<Animator>().GetBool("active"));
+		Click("Button_PreviousWorld", 3f);
 		Click("Button_PreviousWorld", 3f);
 		Assert.Equal("1. WORLD_01", Find<UILabel>("WorldName").text);
 		Assert.True(first.transform.Find("Root").gameObject.activeSelf);
@@ -205,7 +209,7 @@ public class MenuTests : GameTest
 		ToLevelSelect();
 		Assert.Equal("World_01", GameManager.Instance.currentWorldID);
 		Assert.Equal("5/12", Find<UILabel>("LevelStars").text);
-		Assert.Equal("1/1", Find<UILabel>("LevelMedals").text);
+		Assert.Equal("1/3", Find<UILabel>("LevelMedals").text);
 		Button_LevelLoad first = Find<Button_LevelLoad>("Level1");
 		Assert.Equal("1", first.levelNumberLabel.text);
 		Assert.Equal(new[] { "Icon_CollectedStar", "Icon_CollectedStar", "Icon_NotCollectedStar" }, first.stars.Select(s => s.spriteName));

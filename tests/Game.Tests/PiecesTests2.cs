@@ -12,13 +12,19 @@ public class PiecesTests2 : GameTest
 	static Animator Body => GameObject.Find("_Info").transform.Find("Character/Animator").GetComponent<Animator>();
 
 	/// <summary>Starts the game and opens a standard level with the pieces added, as the level select does.</summary>
-	static Scenes.Level Open(Action<Scenes.Level> pieces, GameManager.Medal medal = null)
+	static Scenes.Level Open(Action<Scenes.Level> pieces, GameManager.Medal medal = null) =>
+		OpenAt("World1_Level_03", level => { Scenes.StandardLevel(level); pieces(level); }, medal);
+
+	/// <summary>Starts the game and opens the host's level as the level select does.</summary>
+	static Scenes.Level Host(string levelId) => OpenAt(levelId, Scenes.HostLevels[levelId]);
+
+	static Scenes.Level OpenAt(string levelId, Action<Scenes.Level> fill, GameManager.Medal medal = null)
 	{
 		Scenes.Level built = null;
-		Scenes.CustomLevels["World1_Level_03"] = level => { Scenes.StandardLevel(level); pieces(level); built = level; };
+		Scenes.CustomLevels[levelId] = level => { fill(level); built = level; };
 		StartGame();
-		if (medal != null) GameManager.Instance.worlds[0].levels[2].medal = medal;
-		Scenes.OpenLevel("World1_Level_03");
+		if (medal != null) GameManager.Instance.GetLevel(levelId).medal = medal;
+		Scenes.OpenLevel(levelId);
 		EngineLoop.Run(4f);
 		return built;
 	}
@@ -313,16 +319,9 @@ public class PiecesTests2 : GameTest
 	[Fact]
 	public void CharacterReactsToTapsAndPullsBlendsNearFullLengthAndWearsItsHat()
 	{
-		CharacterInteraction poke = null, tail = null; CharacterCustomization wearer = null;
-		Scenes.Level level = Open(l =>
-		{
-			Transform character = l.root.Find("Character");
-			Animator body = character.Find("Animator").GetComponent<Animator>();
-			poke = Scenes.AddInteraction(character, body, new Vector2(-6.5f, -1.5f), CharacterInteraction.NeededToActivate.Tap, "Poke Right Eye", "Idle", l.handles[0].transform);
-			tail = Scenes.AddInteraction(character, body, new Vector2(-7f, -4f), CharacterInteraction.NeededToActivate.Pull, "Pull Tail", "Idle", l.handles[0].transform);
-			wearer = Scenes.AddCharacterExtras(l, "Hats/Cap");
-		});
-		Messenger.Broadcast("Customization Changed", CustomizationManager.CustomizationType.hat, "Hats/Cap");
+		Scenes.Level level = Host("World1_Level_02");
+		CharacterCustomization wearer = level.root.GetComponentInChildren<CharacterCustomization>();
+		Messenger.Broadcast("Customization Changed", CustomizationManager.CustomizationType.hat, "Hats/hat_top");
 		EngineLoop.Step();
 		Hat hat = wearer.GetComponentInChildren<Hat>();
 		Assert.True(hat.hatAnimator.GetBool("Active"));
@@ -354,16 +353,13 @@ public class PiecesTests2 : GameTest
 	public void MainMenuCharacterIdlesAndCanBePoked()
 	{
 		StartGame();
-		Camera camera = Camera.main;
-		MainScreenCharacter character = null;
-		EngineLoop.Build(() => character = Scenes.AddMainScreenCharacter((Vector2)camera.transform.position + new Vector2(1, -1)));
-		EngineLoop.Step();
+		MainScreenCharacter character = GameObject.Find("MainScreenCharacter/Idles").GetComponent<MainScreenCharacter>();
 		Animator animator = character.transform.parent.Find("Animator").GetComponent<Animator>();
 		Assert.Equal("Idles", animator.CurrentState());
 		character.SendEvent("IDLEENDED");
 		EngineLoop.Run(1f);
 		Assert.True(animator.GetFloat("IdleIndex") > 0f);
-		Player.Tap((Vector2)camera.transform.position + new Vector2(1, -1));
+		Player.Tap(character.transform.parent.position);
 		Assert.True(animator.GetBool("Poke Right Eye"));
 		character.SendEvent("RESETINTERACTIONS");
 		Assert.False(animator.GetBool("Poke Right Eye"));

@@ -45,14 +45,14 @@ public class ProgressTests : GameTest
 	{
 		StartGame();
 		List<GameManager.World> worlds = Game.worlds;
-		Assert.Equal(new[] { "World_01", "World_02" }, worlds.Select(w => w.worldID));
+		Assert.Equal(new[] { "World_01", "World_02", "World_03" }, worlds.Select(w => w.worldID));
 		Assert.Equal(new[] { "World1_Level_01", "World1_Level_02", "World1_Level_03", "World1_BonusLevel_01" }, worlds[0].levels.Select(l => l.levelID));
 		Assert.Equal(new[] { "1", "2", "3", "1" }, worlds[0].levels.Select(l => l.levelNumber));
 		Assert.Equal("World2_Level_03", worlds[1].levels[2].levelID);
 		Assert.Equal(1, worlds[0].bonusLevelCount);
-		Assert.Equal(21, Game.GetTotalStars());
-		Assert.Equal(1, Game.GetTotalMedals());
-		Assert.Equal(1, worlds[0].totalMedals);
+		Assert.Equal(24, Game.GetTotalStars());
+		Assert.Equal(6, Game.GetTotalMedals());
+		Assert.Equal(3, worlds[0].totalMedals);
 		Assert.Equal(new[] { true, false, false, false }, worlds[0].levels.Select(l => l.unlocked));
 		Assert.False(worlds[1].unlocked);
 		Assert.False(Level(1, 0).unlocked);
@@ -190,7 +190,7 @@ public class ProgressTests : GameTest
 		Complete("World_01", "World1_Level_01", 3, 100);
 
 		Restart();
-		Scenes.RegisterUpdatedWorlds(worlds => worlds.Add(new GameManager.World
+		Scenes.RegisterUpdatedWorlds(worlds => worlds.Insert(worlds.Count - 1, new GameManager.World
 		{
 			worldName = "World 3", starsToUnlock = 3, levels = new List<GameManager.Level>
 			{
@@ -200,7 +200,7 @@ public class ProgressTests : GameTest
 		}));
 		StartGame();
 		Assert.Equal("World_03", Game.worlds[2].worldID);
-		Assert.Equal(27, Game.GetTotalStars());
+		Assert.Equal(30, Game.GetTotalStars());
 		Assert.False(Game.worlds[1].unlocked);
 		Assert.True(Game.worlds[2].unlocked);
 		Assert.True(Level(2, 0).unlocked);

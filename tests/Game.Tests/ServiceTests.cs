@@ -223,17 +223,15 @@ public class ServiceTests : GameTest
 	{
 		StartGame();
 		Game.UnlockAllWorldsAndLevels();
-		var season = Scenes.Seasons()[0];
-		DateTime start = DateTime.UtcNow.Date.AddDays(20);
-		season.seasonDurations[0].start = new SeasonManager.Date { year = start.Year, month = start.Month, day = start.Day };
-		SeasonManager.Instance.seasons.Add(season);
+		// the host's halloween starts in three weeks
 		Complete("World1_Level_01", 3, 1000, false);
 		var seconds = EtceteraAndroid.scheduledNotifications.Select(n => n.secondsFromNow).ToList();
-		Assert.Equal(5, seconds.Count);
+		// 2-1, 2-2, 2-3 and the social entry's level (unlocked with the rest), the static message, the season
+		Assert.Equal(6, seconds.Count);
 		Assert.InRange(seconds[0], 3590, 3600);
 		Assert.InRange(seconds[1], 590, 600);
-		Assert.InRange(seconds[3], 3 * 86400 - 1, 3 * 86400);
-		Assert.InRange(seconds[4], 19 * 86400, 20 * 86400);
+		Assert.InRange(seconds[4], 3 * 86400 - 1, 3 * 86400);
+		Assert.InRange(seconds[5], 20 * 86400, 21 * 86400);
 		Assert.Equal("PUSH_LEVELUNLOCKED", EtceteraAndroid.scheduledNotifications[0].title);
 
 		// premium players get no level messages; the old ones are cancelled

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 public class ShopTests : GameTest
@@ -116,14 +117,14 @@ public class ShopTests : GameTest
 		Assert.Equal("Idle", preview.hatAnimator.CurrentState());
 		Assert.Equal(Find("UI/Shop/Hats/PreviewCharacter/Head").transform.position, preview.rootJoint.position);
 
-		Player.Click("UI/Shop/Hats/HatGrid/Icon_hat_easter(Clone)");
-		Assert.Equal("Play during EASTER to unlock", Text("UI/Shop/Hats/Info"));
+		Player.Click("UI/Shop/Hats/HatGrid/Icon_hat_wizards(Clone)");
+		Assert.Equal("Play during HALLOWEEN to unlock", Text("UI/Shop/Hats/Info"));
 		Assert.False(Find("UI/Shop/Hats/HatGrid/Icon_hat_top(Clone)/Selected").GetComponent<Animator>().GetBool("active"));
 		EngineLoop.Run(1f);
-		Assert.Equal("hat_easter(Clone)", Assert.Single(HatsOn("UI/Shop/Hats/PreviewCharacter")).name);
+		Assert.Equal("hat_wizards(Clone)", Assert.Single(HatsOn("UI/Shop/Hats/PreviewCharacter")).name);
 
 		AssertNotOpen("UI/Shop/Hats/BuyHat");
-		Assert.False(Unlocked("hat_easter"));
+		Assert.False(Unlocked("hat_wizards"));
 
 		// the preview scales out while another category is shown and in again on return
 		preview = HatsOn("UI/Shop/Hats/PreviewCharacter")[0];
@@ -238,7 +239,8 @@ public class ShopTests : GameTest
 		OpenShop(Popup_Shop.ShopState.unlocks);
 		Assert.NotNull(Find("UI/Shop/Unlocks/UnlockWorlds/Grid/UnlockWorld(Clone)/Unlocked"));
 		Assert.Null(Find("UI/Shop/Unlocks/UnlockWorlds/Grid/UnlockWorld(Clone)/BuyWorld"));
-		Assert.Single(UnityEngine.Object.FindObjectsOfType<Shop_Unlocks_World>());
+		// one button per world after the first; the code lists the world select's social entry too
+		Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Shop_Unlocks_World>().Length);
 		NoErrors();
 	}
 
@@ -280,12 +282,18 @@ public class ShopTests : GameTest
 		GameManager game = GameManager.Instance;
 		game.currentWorldID = "World_01";
 		game.currentLevelID = "World1_Level_02";
-		game.LevelCompleted(3, 500, false);
+		game.LevelCompleted(1, 500, false);
+		game.currentLevelID = "World1_Level_03";
+		game.LevelCompleted(1, 500, true);
+		game.currentLevelID = "World1_BonusLevel_01";
+		game.LevelCompleted(1, 500, true);
 		EngineLoop.Run(1f);
 		Assert.False(Unlocked("hat_top"));
 		Assert.Null(Find("UI/CustomizationUnlocked"));
 
-		game.LevelCompleted(3, 500, true);
+		// the world's last medal
+		game.currentLevelID = "World1_Level_02";
+		game.LevelCompleted(1, 500, true);
 		EngineLoop.Run(1f);
 		Assert.True(Unlocked("hat_top"));
 		Assert.False(Unlocked("hat_chefs"));
@@ -306,50 +314,52 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
-	public void AnActiveSeasonUnlocksItsHatAndReskinsTheMenu()
+	public void TheSeasonOnAtStartUnlocksItsHatAndReskinsTheMenuAndTheNextOneFollows()
 	{
-		StartGame();
+		SceneManager.LoadScene("Startup");
+		EngineLoop.Run(6f);
+		// the host's easter is on, halloween comes in three weeks
 		SeasonManager seasons = SeasonManager.Instance;
-		Assert.False(seasons.IsAnySeasonActive());
-		Assert.Empty(seasons.GetUpcomingSeasons());
-		Assert.NotNull(Find("MenuBackground/SeasonLogo/DefaultLogo"));
-		Assert.False(Unlocked("hat_easter"));
-
-		// the calendar reaches easter and, ten days on, halloween is coming
-		DateTime today = DateTime.Today;
-		SeasonManager.Date Day(DateTime d) => new SeasonManager.Date { year = d.Year, month = d.Month, day = d.Day };
-		seasons.seasons[0].seasonDurations.Add(new SeasonManager.SeasonDuration { start = Day(today.AddDays(-1)), end = Day(today.AddDays(1)) });
-		seasons.seasons[1].seasonDurations.Add(new SeasonManager.SeasonDuration { start = Day(today.AddDays(10)), end = Day(today.AddDays(20)) });
+		Assert.Equal("easter", seasons.GetActiveSeason().seasonId);
 		Assert.Equal("halloween", Assert.Single(seasons.GetUpcomingSeasons()).seasonId);
 		Assert.Equal("EASTER", seasons.GetLocalizedSeasonName("easter"));
 		Assert.Equal("", seasons.GetLocalizedSeasonName("summer"));
-
-		// the manager looks again every 1800 s
-		EngineLoop.Step(1700f);
-		EngineLoop.Run(0.5f);
-		Assert.False(Unlocked("hat_easter"));
-		EngineLoop.Step(200f);
-		EngineLoop.Run(1f);
 		Assert.True(Unlocked("hat_easter"));
 		Assert.False(Unlocked("hat_wizards"));
 		Assert.Equal("HAT_EASTER", Text("UI/CustomizationUnlocked/ItemName"));
+		Assert.Null(Find("MenuBackground/SeasonLogo/DefaultLogo"));
+		Assert.NotNull(Find("MenuBackground/SeasonLogo/easter_Menu(Clone)"));
 		Player.Click("UI/CustomizationUnlocked/CloseUnlocked");
 		EngineLoop.Run(1f);
 		Assert.Empty(HatsOn("HatCharacter"));
 
+		// the calendar reaches halloween: the manager looks again every 1800 s
+		DateTime today = DateTime.Today;
+		seasons.seasons[0].seasonDurations.Clear();
+		seasons.seasons[1].seasonDurations[0].start = new SeasonManager.Date { year = today.Year, month = today.Month, day = today.Day };
+		EngineLoop.Step(1700f);
+		EngineLoop.Run(0.5f);
+		Assert.False(Unlocked("hat_wizards"));
+		EngineLoop.Step(200f);
+		EngineLoop.Run(1f);
+		Assert.True(Unlocked("hat_wizards"));
+		Assert.Equal("HAT_WIZARDS", Text("UI/CustomizationUnlocked/ItemName"));
+		// shown again, the logo drops easter's skin, and the next time takes halloween's
 		GameObject logo = Find("MenuBackground/SeasonLogo");
 		logo.SetActive(false);
 		logo.SetActive(true);
-		Assert.Null(Find("MenuBackground/SeasonLogo/DefaultLogo"));
-		Assert.NotNull(Find("MenuBackground/SeasonLogo/easter_Menu(Clone)"));
+		Assert.NotNull(Find("MenuBackground/SeasonLogo/DefaultLogo"));
+		logo.SetActive(false);
+		logo.SetActive(true);
+		Assert.NotNull(Find("MenuBackground/SeasonLogo/halloween_Menu(Clone)"));
 
-		// the season ends: the default logo comes back
-		seasons.seasons[0].seasonDurations.RemoveAt(seasons.seasons[0].seasonDurations.Count - 1);
+		// no season: the default logo comes back
+		seasons.seasons[1].seasonDurations.Clear();
 		logo.SetActive(false);
 		logo.SetActive(true);
 		EngineLoop.Step();
 		Assert.NotNull(Find("MenuBackground/SeasonLogo/DefaultLogo"));
-		Assert.Null(Find("MenuBackground/SeasonLogo/easter_Menu(Clone)"));
+		Assert.Null(Find("MenuBackground/SeasonLogo/halloween_Menu(Clone)"));
 		NoErrors();
 	}
 }

@@ -123,36 +123,41 @@ public class SolutionTests : GameTest
 		EngineLoop.Run(3.5f);
 		Assert.True(Shown("UI/Ingame/HintBubble/Bubble"));
 
-		// half way costs two bulbs: with none the shop moves to the lightbulbs and nothing is bought
+		// the full solve costs three bulbs: with none the shop moves to the lightbulbs and nothing is bought
 		Click("Ingame_Solution");
 		Assert.True(Shown("ShowOneStep") && !Shown("BuyOneStep"));
-		Click("BuyHalfWay");
+		Click("BuyFullSolve");
 		Assert.Equal("Activated", GameObject.Find("UI/Shop/Lightbulbs").GetComponent<Animator>().CurrentState());
 		Assert.Equal("Deactivated", GameObject.Find("UI/Shop/Solutions").GetComponent<Animator>().CurrentState());
-		Assert.False(GameManager.Instance.IsCurrentSolutionPurchased(2));
+		Assert.False(GameManager.Instance.IsCurrentSolutionPurchased(3));
 		Assert.Equal(0m, Bulbs);
 		NoErrors();
 	}
 
 	[Fact]
-	public void ALevelWithoutASolutionFileOrAmongTheFirstThreeOffersNone()
+	public void TheFirstThreeLevelsShowNoSolutionButtonAndALevelWithoutStepsHidesTheStepButtons()
 	{
 		StartGame();
-		Open("World2_Level_03");
+		Open("World1_Level_02");
+		Assert.False(Shown("Ingame_Solution"));
 		Assert.False(SolutionManager.Instance.IsSolutionAvailable(false));
-		Assert.False(SolutionButton.GetBool("Enabled"));
 		Assert.Equal(0, SolutionManager.Instance.GetCurrentLevelsNumberOfSteps());
 		Assert.True(Scenes.MarkerNames.Length > 0 && Markers().Count == 0);
+		// the solutions tab, as the game opens it, hides every step layout and so every step button
+		GameManager.Instance.shopState = Popup_Shop.ShopState.solutions;
+		UIManager.Instance.PopIn("Shop");
+		EngineLoop.Run(1f);
+		Assert.Equal("Activated", GameObject.Find("UI/Shop/Solutions").GetComponent<Animator>().CurrentState());
+		Assert.False(Shown("OneStepLayout") || Shown("TwoStepsLayout") || Shown("ThreeStepsLayout") || Shown("BuyMedal") || Shown("BuyFullSolve"));
+		Click("UI/Shop/CloseShop");
 		Click("Ingame_Pause");
 		Click("Pause_LevelSelect", 3f);
 
-		// the host records one for 2-1, but 1-2 never shows the button
+		// 2-1's two recorded steps: the two-step layout's buttons
 		Open("World2_Level_01");
 		Assert.True(SolutionButton.GetBool("Enabled"));
-		Click("Ingame_Pause");
-		Click("Pause_LevelSelect", 3f);
-		Open("World1_Level_02");
-		Assert.False(Shown("Ingame_Solution"));
+		Click("Ingame_Solution");
+		Assert.True(Shown("TwoStepsLayout") && Shown("BuyOneStep") && Shown("BuyMedal") && !Shown("BuyHalfWay"));
 		NoErrors();
 	}
 
@@ -304,7 +309,6 @@ public class SolutionTests : GameTest
 		Assert.Equal(2, Gameplay.starsCollected);
 		Assert.False(Shown("CharacterMedal"));
 		Click("EndScreen_LevelSelect", 3f);
-		Click("CloseUnlocked"); // the world's first level done unlocks a hat
 		// two stars and no balloon: the medal, shown and kept
 		Open(Level, WithBalloon);
 		DragTongue(Scenes.StandardPopcorn);
