@@ -8,8 +8,9 @@
 // - 1-4 (bonus): the boss on its spline, a curved slider.
 // - 2-1: a button on the tongue's way switching a spike saw, a translator, a tween, an animated object and a
 //   star; a spike saw and a zapper beside the way.
-// - 2-2: a wheel whose rope hangs a star below the way (half a turn lifts it onto the way), a locked slider, a gum.
-// - 2-3: a zapper across the way that a spider switches off from the button under its web; a spike.
+// - 2-2: a wheel whose rope hangs a star below the way (three quarter turns lift it onto the way), a locked slider, a gum.
+// - 2-3: a zapper across the way that a spider switches off from the button under its web; a wheel whose rope
+//   hangs a star below the way, as in 2-2; a spike. Three moves: the spider, the wheel, the tongue.
 // Every level that offers a solution (and 1-1, whose tutorial draws it) has a recorded one, and every medal level
 // a medal solution (see LevelSolutions).
 using System;
@@ -65,16 +66,14 @@ public static partial class Scenes
 		["World2_Level_02"] = level =>
 		{
 			HostLevel(level, StandardStars[0], StandardStars[1]);
-			Star hanging = AddStar(level, WheelStarStart);
-			Rigidbody2D weight = hanging.gameObject.AddComponent<Rigidbody2D>();
-			weight.drag = 2f;
-			AddUniqueObject(level, AddWheel(level, WheelAt, 4f, 0.9167f, weight).transform, 101);
+			AddWheelStar(level, WheelAt, WheelStarStart, 101);
 			AddSlider(level, new Vector2(-7f, 3.5f), new Vector2(-3f, 3.5f), 0.5f, true);
 			AddGum(level, new Vector2(-3.5f, 1.5f));
 		},
 		["World2_Level_03"] = level =>
 		{
-			HostLevel(level, StandardStars[0], StandardStars[1], new Vector2(2.7f, 0.64f));
+			HostLevel(level, StandardStars[0], StandardStars[1]);
+			AddWheelStar(level, SecondWheelAt, SecondWheelAt - (WheelAt - WheelStarStart), 103);
 			ZapperOverride zapper = AddZapper(level, new Vector2(1f, 1.2f), new Vector2(1f, -0.8f));
 			Spider spider = AddSpiderWeb(level, new Vector2(2.5f, 3.2f), 1.2f, new Vector2(0, 0.6f));
 			AddUniqueObject(level, spider.transform, 102);
@@ -84,8 +83,18 @@ public static partial class Scenes
 	};
 
 	static readonly Vector2 WheelAt = new Vector2(2.5f, 3.2f), WheelStarStart = new Vector2(2.5f, -0.5f), SpiderButtonAt = new Vector2(2.5f, 2.2f);
-	/// <summary>The wheel's place (0 to 1) where its rope holds the star on the tongue's way.</summary>
-	public const float WheelStarAlpha = 0.383f;
+	static readonly Vector2 SecondWheelAt = new Vector2(-1.5f, 2.09f);
+	/// <summary>The wheel's place (0 to 1) where its rope holds the star on the tongue's way, as the wheel reports it
+	/// once it has snapped there (three quarter turns), so that the step's check finds it equal.</summary>
+	public const float WheelStarAlpha = 0.375f;
+
+	/// <summary>A wheel (a unique object by the id) whose rope hangs a star at the point.</summary>
+	static void AddWheelStar(Level level, Vector2 wheelAt, Vector2 starAt, int id)
+	{
+		Rigidbody2D weight = AddStar(level, starAt).gameObject.AddComponent<Rigidbody2D>();
+		weight.drag = 2f;
+		AddUniqueObject(level, AddWheel(level, wheelAt, 4f, 0.9167f, weight).transform, id);
+	}
 
 	/// <summary>The standard character (with its interactions, blend and hat) and popcorn, and stars at the points.</summary>
 	public static void HostLevel(Level level, params Vector2[] stars)
@@ -113,8 +122,9 @@ public static partial class Scenes
 		SolutionManager.SolutionStep[] wheel = { Step(Type.Wheel, 101, WheelAt, 1f, WheelStarAlpha), Tongue(3f) };
 		RegisterSolution(1, 1, false, wheel);
 		RegisterSolution(1, 1, true, wheel);
-		SolutionManager.SolutionStep[] spider = { Step(Type.Spider, 102, SpiderButtonAt, 1f), Tongue(3f) };
-		RegisterSolution(1, 2, false, spider);
-		RegisterSolution(1, 2, true, spider);
+		// the spider rests on its button a little above the button's centre, where the web holds it
+		SolutionManager.SolutionStep spider = Step(Type.Spider, 102, SpiderButtonAt + new Vector2(0, 0.25f), 1f);
+		RegisterSolution(1, 2, false, spider, Step(Type.Wheel, 103, SecondWheelAt, 2f, WheelStarAlpha), Tongue(4f));
+		RegisterSolution(1, 2, true, spider, Tongue(3f));
 	}
 }
