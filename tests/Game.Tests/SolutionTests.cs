@@ -156,7 +156,7 @@ public class SolutionTests : GameTest
 		EngineLoop.Run(1f);
 		Assert.Equal(Scenes.WheelStarAlpha, wheel.GetCurrentAlpha());
 		Assert.True(SolutionManager.Instance.reachedSolutionLimit);
-		Assert.Empty(Markers().Where(m => m.Value));
+		Assert.DoesNotContain(Markers(), m => m.Value);
 		Assert.DoesNotContain("Tongue", Markers().Keys);
 		NoErrors();
 	}
