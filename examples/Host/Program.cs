@@ -1,21 +1,27 @@
 // The start: does Unity's part for the game's scripts. It loads the first scene, runs frames, and takes
 // typed lines as the player's input; it prints what happens (scenes, menus, popups, state changes), and
-// on `show <object>` what that object shows.
+// on `show <object>` what that object shows. An argument such as 2560x1440 is the phone's screen size.
 using System;
 using System.Linq;
 using UnityEngine;
 
 public static class Program
 {
-	public static void Main()
+	public static void Main(string[] args)
 	{
+		string[] size = args.Length > 0 ? args[0].Split('x') : null;
+		if (size != null && size.Length == 2 && int.TryParse(size[0], out int width) && int.TryParse(size[1], out int height))
+		{
+			Screen.width = width;
+			Screen.height = height;
+		}
 		Application.logMessageReceived += (message, stack, type) =>
 		{
 			Console.WriteLine("[" + type + "] " + message + (type == LogType.Exception ? "\n" + stack : ""));
 		};
 		Scenes.Launch();
 		var watch = new Watcher();
-		Console.WriteLine("Commands: <frames> | wait <seconds> | tap <x> <y> | drag <x1> <y1> <x2> <y2> [frames] | click <object> | key <KeyCode> | show <object> | pause | resume | quit");
+		Console.WriteLine("Commands: <frames> | wait <seconds> | tap <x> <y> | drag <x1> <y1> <x2> <y2> [frames] | hold <x1> <y1> <x2> <y2> [frames] | release | click <object> | key <KeyCode> | show <object> | pause | resume | quit");
 		Run(watch, 240);
 		string line;
 		while (!Application.isQuitting && (line = Console.ReadLine()) != null)
@@ -44,6 +50,12 @@ public static class Program
 					Player.Drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])), w.Length > 5 ? int.Parse(w[5]) : 30);
 					Run(watch, 30);
 				}
+				else if (w[0] == "hold")
+				{
+					Player.Hold(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])), w.Length > 5 ? int.Parse(w[5]) : 30);
+					Run(watch, 1);
+				}
+				else if (w[0] == "release") { Player.Release(); Run(watch, 30); }
 				else Console.WriteLine("unknown command: " + w[0]);
 			}
 			catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)

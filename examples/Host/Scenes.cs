@@ -197,6 +197,7 @@ public static partial class Scenes
 		background.chineseLogoAnimator = Add<Animator>("Logo_ZH", root);
 
 		Menu3D_MainMenu main = Add<Menu3D_MainMenu>("MainMenu", root);
+		main.transform.position = background.positionRoot.Find("MainMenu").position;
 		main.rateAnimator = Add<Animator>("Rate", main.transform);
 		main.removeAdsButton = Obj("RemoveAds", main.transform);
 		main.shopButton = Obj("Shop", main.transform);

@@ -1,6 +1,7 @@
-// What the host prints: scenes loaded, the menu and popup the UI manager shows, where the menu camera
-// stands, the gameplay state, the sound and music settings, the language and its font, and what the game
-// opened (URLs, analytics events); and, for `show`, what an object and its children show on screen.
+// What the host prints: scenes loaded, the menu and popup the UI manager shows, the load screen coming in
+// and going out, where the menu camera stands, the gameplay state, the sound and music settings, the language
+// and its font, the quality and atlases chosen and the main-menu atlas' texture (loaded or freed); and, for
+// `show`, what an object and its children show on screen.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -20,6 +21,15 @@ public class Watcher
 			foreach (string change in Check("menu", Field(ui, "activeMenu", "menuID"))) yield return change;
 			foreach (string change in Check("popup", Field(ui, "activePopup", "popupID"))) yield return change;
 			foreach (string change in Check("UI", ui.camerasEnabled ? "unblocked" : "blocked")) yield return change;
+		}
+		GameObject loadScreen = GameObject.Find("UI/LoadScreen");
+		if (loadScreen) foreach (string change in Check("load screen", loadScreen.GetComponent<Animator>().GetBool("active") ? "in" : "out")) yield return change;
+		QualityManager quality = QualityManager.Instance;
+		if (quality)
+		{
+			foreach (string change in Check("quality", quality.currentResolution + " (" + quality.quality + "), atlases " + string.Join(", ", quality.atlases.Select(a => a.referenceAtlas.replacement?.name)))) yield return change;
+			UIAtlas mainMenu = quality.atlases.FirstOrDefault(a => a.name == "MainMenu")?.referenceAtlas;
+			if (mainMenu) foreach (string change in Check("main-menu atlas texture", mainMenu.spriteMaterial.mainTexture ? "loaded " + mainMenu.spriteMaterial.mainTexture.name : "freed")) yield return change;
 		}
 		GameManager game = GameManager.Instance;
 		if (game) foreach (string change in Check("settings", "sound " + (game.gameAudio ? "on" : "off") + ", music " + (game.gameMusic ? "on" : "off"))) yield return change;
@@ -78,12 +88,28 @@ public class Watcher
 			case UILabel label: return "label \"" + label.text + "\"";
 			case UISprite sprite: return ("sprite " + sprite.spriteName).TrimEnd() + (sprite.type == UISprite.Type.Filled && sprite.fillAmount < 1f ? " fill " + sprite.fillAmount.ToString("0.##") : "");
 			case UITexture texture: return "texture " + texture.mainTexture?.name;
-			case SpriteRenderer renderer when renderer.sprite != null: return "sprite " + renderer.sprite.name;
-			case Renderer renderer: return "renderer";
-			case Animator animator: return "animator " + (animator.CurrentState() ?? "no state") + (animator.BoolsOn().Any() ? " [" + string.Join(", ", animator.BoolsOn()) + "]" : "");
+			case SpriteRenderer renderer when renderer.sprite != null: return "sprite " + renderer.sprite.name + Materials(renderer);
+			case Renderer renderer: return "renderer" + Materials(renderer);
+			case Animator animator: return "animator " + (animator.CurrentState() ?? "no state") + (animator.BoolsOn().Any() ? " [" + string.Join(", ", animator.BoolsOn()) + "]" : "")
+				+ (animator.Floats().Any() ? " (" + string.Join(", ", animator.Floats().Select(f => f.Key + " " + Value(f.Value))) + ")" : "")
+				+ (animator.LayerWeights().Any() ? " (" + string.Join(", ", animator.LayerWeights().Select(w => "layer " + w.Key + " weight " + Value(w.Value))) + ")" : "");
+			case UIPanel panel: return "panel alpha " + Value(panel.alpha);
+			case Animation animation when animation.isPlaying: return "animation " + string.Join(", ", animation.Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name + " speed " + Value(a.speed)));
 			default: return null;
 		}
 	}
+
+	// the values the code set on the renderer's materials, a material each
+	static string Materials(Renderer renderer) => string.Concat(renderer.sharedMaterials.Where(m => m != null && m.Values().Any())
+		.Select(m => " (" + string.Join(", ", m.Values().Select(v => v.Key + " " + Value(v.Value))) + ")"));
+
+	static string Value(object value) => value switch
+	{
+		float f => ((float)System.Math.Round(f, 2) + 0f).ToString("0.##"),
+		Vector2 v => "(" + v.x.ToString("0.##") + ", " + v.y.ToString("0.##") + ")",
+		Object o => o ? o.name : "none",
+		_ => value.ToString(),
+	};
 
 	static string At(Vector3 v) => "(" + v.x.ToString("0.##") + ", " + v.y.ToString("0.##") + (v.z != 0 ? ", " + v.z.ToString("0.##") : "") + ")";
 }

@@ -129,6 +129,9 @@ namespace UnityEngine
 		public string CurrentState(int layer = 0) => states.TryGetValue(layer, out var s) ? s.name : null;
 		/// <summary>Not Unity API: the bool parameters that are on (triggers left out), for the host to show.</summary>
 		public IEnumerable<string> BoolsOn() => parameters.Where(p => p.Value is true && !triggersSet.Contains(p.Key)).Select(p => p.Key);
+		/// <summary>Not Unity API: the float parameters and the layer weights that were set, for the host to show.</summary>
+		public IEnumerable<KeyValuePair<string, float>> Floats() => parameters.Where(p => p.Value is float).Select(p => new KeyValuePair<string, float>(p.Key, (float)p.Value));
+		public IEnumerable<KeyValuePair<int, float>> LayerWeights() => layerWeights.OrderBy(w => w.Key);
 	}
 
 	public class AnimationState

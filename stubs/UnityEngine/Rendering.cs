@@ -45,6 +45,8 @@ namespace UnityEngine
 		public void SetTextureOffset(string name, Vector2 value) => properties[name + "_Offset"] = value;
 		public Vector2 GetTextureOffset(string name) => Get(name + "_Offset", Vector2.zero);
 		public bool HasProperty(string name) => properties.ContainsKey(name);
+		/// <summary>Not Unity API: the values that were set, for the host to show.</summary>
+		public IEnumerable<KeyValuePair<string, object>> Values() => properties;
 		internal override Object CloneAsset() => new Material(this);
 	}
 

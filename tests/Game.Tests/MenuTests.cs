@@ -152,7 +152,7 @@ public class MenuTests : GameTest
 		foreach (string site in new[] { "Facebook", "Twitter", "Instagram", "Youtube" }) Click("Button_" + site, 0.1f);
 		Assert.Equal(4, Application.openedUrls.Distinct().Count());
 		Click("Button_NextWorld", 3f);
-		Click("Button_UnlockWorld");
+		Click("Button_UnlockWorld", 2f);
 		Click("Button_UnlockAllWorlds");
 		Assert.False(GameManager.Instance.worlds[1].unlocked);
 		Assert.False(GameManager.Instance.premiumPurchased);

@@ -161,6 +161,7 @@ public class ServiceTests : GameTest
 	public void CreditsLogoCompletesAnAchievementOnceWithItsBanner()
 	{
 		StartGame();
+		Click("MenuBackground/MainMenu/Button_Options", 4f);
 		Player.Click("MenuBackground/OptionsMenu/Button_Credits");
 		EngineLoop.Run(1f);
 		Animator banner = GameObject.Find("UI/AchievementBanner").GetComponent<Animator>();
