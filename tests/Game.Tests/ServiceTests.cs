@@ -208,6 +208,11 @@ public class ServiceTests : GameTest
 		EngineLoop.Run(2.5f);
 		Assert.Equal("Collect a medal", GameObject.Find("UI/AchievementBanner/Description").GetComponent<UILabel>().text);
 		Assert.True(GameObject.Find("UI/AchievementBanner").GetComponent<Animator>().GetBool("Activate"));
+		// 1-3's star makes six: that banner follows when the medal's has left
+		Complete("World1_Level_03", 1, 500, false);
+		EngineLoop.Run(3f);
+		Assert.Equal("Collect 6 stars", GameObject.Find("UI/AchievementBanner/Description").GetComponent<UILabel>().text);
+		Assert.True(GameObject.Find("UI/AchievementBanner").GetComponent<Animator>().GetBool("Activate"));
 
 		// signing out is remembered within a second
 		GameServiceManager.Instance.ToggleSignInStatus();
