@@ -130,6 +130,7 @@ public static partial class Scenes
 			new GameServiceManager.Achievement { ID = "ACHIEVEMENT_CREDITS", playServicesId = "gps_credits" },
 			new GameServiceManager.Achievement { ID = "ACHIEVEMENT_STARS", playServicesId = "gps_stars", requiresStars = true, starsNeeded = 6 },
 			new GameServiceManager.Achievement { ID = "ACHIEVEMENT_MEDAL", playServicesId = "gps_medal", requiresMedals = true, medalsNeeded = 1 },
+			new GameServiceManager.Achievement { ID = "ACHIEVEMENT_SOLUTION", playServicesId = "gps_solution" },
 		});
 		foreach (GameManager.World world in ui.Find("GameManager").GetComponent<GameManager>().worlds)
 			services.playServicesLeaderboards.Add(new GameServiceManager.Leaderboard { ID = "gps_" + world.worldName.Replace(" ", "").ToLower() });

@@ -109,6 +109,7 @@ public class SolutionTests : GameTest
 		Click("Ingame_Solution");
 		Click("BuyOneStep");
 		Assert.Equal(0m, Bulbs);
+		Assert.Equal("Buy a solution step", GameObject.Find("UI/AchievementBanner/Description").GetComponent<UILabel>().text);
 		Assert.True(Markers()["BalloonMedium"]);
 		Player.Tap(balloon.moveRigidbody.position);
 		EngineLoop.Run(0.5f);
