@@ -1,5 +1,5 @@
 // Stand-in for Noodle's news client and Android permission helper: no news server and no device.
-// Sessions, shown creatives and more-games requests are counted and logged; there is never a push campaign to show.
+// Sessions, shown creatives, more-games requests and granted permissions are counted and logged; there is never a push campaign to show.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -60,5 +60,9 @@ public static class NoodlePermissionGranter
 	/// <summary>Not vendor API: the permissions asked for and granted.</summary>
 	public static IReadOnlyCollection<NoodleAndroidPermission> grantedPermissions => granted;
 
-	public static void GrantPermission(NoodleAndroidPermission permission) => granted.Add(permission);
+	public static void GrantPermission(NoodleAndroidPermission permission)
+	{
+		granted.Add(permission);
+		Debug.Log("permission granted: " + permission);
+	}
 }

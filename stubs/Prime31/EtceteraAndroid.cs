@@ -1,5 +1,5 @@
 // Stand-in for Prime31's Etcetera Android plugin and its MonoBehaviourGUI base class: no device.
-// It keeps (and logs) the scheduled local notifications and counts the requests for the store review page.
+// It keeps (and logs) the scheduled local notifications and counts (and logs) the requests for the store review page.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -19,7 +19,11 @@ namespace Prime31
 		/// <summary>Not vendor API: how often the review page was asked for.</summary>
 		public static int reviewPageRequests { get; private set; }
 
-		public static void openReviewPageInPlayStore(bool openInBrowser) => reviewPageRequests++;
+		public static void openReviewPageInPlayStore(bool openInBrowser)
+		{
+			reviewPageRequests++;
+			Debug.Log("store review page opened");
+		}
 
 		public static void scheduleNotification(AndroidNotificationConfiguration config)
 		{
