@@ -122,7 +122,7 @@ public class MenuTests : GameTest
 		Click("Button_NextWorld", 3f);
 		Assert.True(second.transform.Find("Root").gameObject.activeSelf);
 		Assert.False(first.transform.Find("Root").gameObject.activeSelf);
-		Assert.Equal("Collect medals to unlock", Find<UILabel>("WorldName").text);
+		Assert.Equal("Collect 3 stars to unlock", Find<UILabel>("WorldName").text);
 		Assert.False(second.playButton.activeSelf);
 		Assert.Equal(0.3f, second.icon.alpha, 3);
 		Assert.Equal("3/6", second.starsNeeded.text);
