@@ -53,9 +53,6 @@ public class Wheel : MonoBehaviour {
         if (gmObj)
             this.gameplayManager = gmObj.GetComponent<GameplayManager>();
 
-        // Init values
-        this.lastForward = this.wheelRotation.right;
-
         // Instatiate ropes
         for (int i = 0; i < this.ropeTargets.Count; i++) {
             RoundedCurveRenderer rope = Instantiate(this.ropeTemplate);
@@ -81,6 +78,9 @@ public class Wheel : MonoBehaviour {
         clampedLength = Mathf.InverseLerp(0.4f, this.maxLength, clampedLength);
         this.totalRotation = Mathf.Lerp(this.clampRotation.x, this.clampRotation.y, clampedLength);
         this.wheelRotation.eulerAngles = new Vector3(0, 0, this.totalRotation);
+
+        // Init values
+        this.lastForward = this.wheelRotation.right;
 
         // Destroy origional rope renderer
         Destroy(this.ropeTemplate.gameObject);

@@ -8,7 +8,7 @@
 // - 1-4 (bonus): the boss on its spline, a curved slider.
 // - 2-1: a button on the tongue's way switching a spike saw, a translator, a tween, an animated object and a
 //   star; a spike saw and a zapper beside the way.
-// - 2-2: a wheel whose rope hangs a star below the way (three quarter turns lift it onto the way), a locked slider, a gum.
+// - 2-2: a wheel whose rope hangs a star below the way (half a turn clockwise lifts it onto the way), a locked slider, a gum.
 // - 2-3: a zapper across the way that a spider switches off from the button under its web; a wheel whose rope
 //   hangs a star below the way, as in 2-2; a spike. Three moves: the spider, the wheel, the tongue.
 // Every level that offers a solution (and 1-1, whose tutorial draws it) has a recorded one, and every medal level
@@ -85,7 +85,7 @@ public static partial class Scenes
 	static readonly Vector2 WheelAt = new Vector2(2.5f, 3.2f), WheelStarStart = new Vector2(2.5f, -0.5f), SpiderButtonAt = new Vector2(2.5f, 2.2f);
 	static readonly Vector2 SecondWheelAt = new Vector2(-1.5f, 2.09f);
 	/// <summary>The wheel's place (0 to 1) where its rope holds the star on the tongue's way, as the wheel reports it
-	/// once it has snapped there (three quarter turns), so that the step's check finds it equal.</summary>
+	/// once it has snapped there (half a turn clockwise), so that the step's check finds it equal.</summary>
 	public const float WheelStarAlpha = 0.375f;
 
 	/// <summary>A wheel (a unique object by the id) whose rope hangs a star at the point.</summary>

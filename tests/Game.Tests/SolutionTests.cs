@@ -148,10 +148,10 @@ public class SolutionTests : GameTest
 		Player.Drag(GameObject.Find("Spider").transform.position, new Vector2(2.5f, 2.2f), 60);
 		EngineLoop.Run(1f);
 		Assert.Equal(new[] { "WheelRight" }, Markers().Where(m => m.Value).Select(m => m.Key));
-		// three quarter turns clockwise: the wheel snaps to the recorded place, and half way ends before the tongue
+		// half a turn clockwise, the wheel's first turn counted whole: the wheel snaps to the recorded place, and half way ends before the tongue
 		Wheel wheel = GameObject.Find("Wheel").GetComponent<Wheel>();
 		Vector2 c = wheel.transform.position;
-		foreach (var (from, to) in new[] { (Vector2.right, Vector2.down), (Vector2.down, Vector2.left), (Vector2.left, Vector2.up) })
+		foreach (var (from, to) in new[] { (Vector2.right, Vector2.down), (Vector2.down, Vector2.left) })
 			Player.Drag(c + from * 0.6f, c + to * 0.6f, 30);
 		EngineLoop.Run(1f);
 		Assert.Equal(Scenes.WheelStarAlpha, wheel.GetCurrentAlpha());
