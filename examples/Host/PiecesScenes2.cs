@@ -149,10 +149,11 @@ public static partial class Scenes
 		return point;
 	}
 
-	/// <summary>A spike piece with its four tips and four shadows.</summary>
+	/// <summary>A spike piece: a spike saw's killing spikes (see AddSpikeSaw), its four tips and four shadows.</summary>
 	public static Spike AddSpike(Level level, Vector2 at)
 	{
-		Spike spike = At(Add<Spike>("Spike", level.root), at);
+		Spike spike = AddSpikeSaw(level, at).gameObject.AddComponent<Spike>();
+		spike.name = "Spike";
 		spike.spikeLeft = Obj("Left", spike.transform);
 		spike.spikeRight = Obj("Right", spike.transform);
 		spike.spikeUp = Obj("Up", spike.transform);

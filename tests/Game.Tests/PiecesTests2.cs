@@ -182,16 +182,16 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
-	public void SpikesKillATongueAndTheSawShowsItsHit()
+	public void SpikesKillATongueAndShowTheirHit()
 	{
-		SpikeSaw saw = null;
-		Scenes.Level level = Open(l => saw = Scenes.AddSpikeSaw(l, new Vector2(-1.5f, -1.5f)));
+		Spike spike = null;
+		Scenes.Level level = Open(l => spike = Scenes.AddSpike(l, new Vector2(-1.5f, -1.5f)));
 		Pull(level, new Vector2(1, -1.5f), 0.7f, letGo: false);
 		Assert.Equal(CordManager.DeathType.spiked, Cords.GetHandleDeathState(level.handles[0].transform));
 		Assert.True(Body.GetBool("Spiked"));
 		GameObject ouch = GameObject.Find("Ouch(Clone)");
 		Assert.True(ouch.activeSelf);
-		Assert.Equal(saw.transform.position, ouch.transform.position);
+		Assert.Equal(spike.transform.position, ouch.transform.position);
 		NoErrors();
 	}
 
