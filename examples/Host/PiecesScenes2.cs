@@ -116,12 +116,13 @@ public static partial class Scenes
 	}
 
 	/// <summary>A zapper between two points: it warns, then its line turns on and kills a tongue that touches it;
-	/// the zapper's animation (which ZapperOverride switches with the line) keeps it on.</summary>
+	/// the zapper's clip (its Animation, which ZapperOverride switches with the line) keeps the line on while it plays.</summary>
 	public static ZapperOverride AddZapper(Level level, Vector2 from, Vector2 to)
 	{
 		ZapperOverride zapper = Add<ZapperOverride>("Zapper", level.root);
 		Animation animation = zapper.gameObject.AddComponent<Animation>();
 		animation.AddClip(new AnimationClip { name = "Zapper", wrapMode = WrapMode.Loop }, "Zapper");
+		animation.Play("Zapper");
 		GameObject line = Obj("Line", zapper.transform);
 		line.tag = "Zapper";
 		line.AddComponent<LineRenderer>().positionCount = 2;
@@ -130,6 +131,7 @@ public static partial class Scenes
 		ZapperLine zapperLine = line.AddComponent<ZapperLine>();
 		zapperLine.point1 = ZapperPoint(zapper.transform, from);
 		zapperLine.point2 = ZapperPoint(zapper.transform, to);
+		LegacyEvents.For(animation).While("Zapper", () => zapperLine.enabled = true);
 		// the character's zapped clip ends the zap after a second; the tongue's pull-in clip then resets it
 		CharacterAnimatorEvents relay = level.root.Find("Character/Animator").GetComponent<CharacterAnimatorEvents>();
 		ClipEvents.For(relay.GetComponent<Animator>()).On("Zapped", true, 1f, () => relay.SendEvent("ENDZAPP"));

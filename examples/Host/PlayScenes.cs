@@ -420,17 +420,21 @@ public class StateEvents : MonoBehaviour
 	}
 }
 
-/// <summary>The host's part of a legacy Animation's clips: an event at a time into a clip while it plays.</summary>
+/// <summary>The host's part of a legacy Animation's clips: an event at a time into a clip while it plays, and
+/// what a clip's curve holds every frame while it plays on the enabled Animation.</summary>
 public class LegacyEvents : MonoBehaviour
 {
 	public Animation target;
 	readonly List<(string clip, float time, Action fire)> events = new List<(string, float, Action)>();
+	readonly List<(string clip, Action hold)> curves = new List<(string, Action)>();
 	readonly HashSet<int> fired = new HashSet<int>();
 
 	public LegacyEvents At(string clip, float time, Action fire) { events.Add((clip, time, fire)); return this; }
+	public LegacyEvents While(string clip, Action hold) { curves.Add((clip, hold)); return this; }
 
 	void LateUpdate()
 	{
+		foreach (var (clip, hold) in curves) if (target.enabled && target.IsPlaying(clip)) hold();
 		for (int i = 0; i < events.Count; i++)
 		{
 			AnimationState state = target[events[i].clip];

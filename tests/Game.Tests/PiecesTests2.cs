@@ -118,7 +118,7 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
-	public void ZapperWarnsTurnsOnAndZapsATongueThatTouchesIt()
+	public void ZapperWarnsTurnsOnZapsATongueThatTouchesItAndComesBackAfterARestart()
 	{
 		ZapperOverride zapper = null;
 		Scenes.Level level = Open(l => zapper = Scenes.AddZapper(l, new Vector2(0, -0.5f), new Vector2(0, -2.5f)));
@@ -135,6 +135,10 @@ public class PiecesTests2 : GameTest
 		Assert.False(TransitionManager.Instance.zappedFade.activeSelf);
 		Assert.False(Body.GetBool("Zapped"));
 		Assert.Equal(CordManager.CordState.waiting, Cords.GetState(level.handles[0].transform));
+		// a restart turns the line off; the zapper's clip turns it back on after its warning
+		Assert.True(Player.Click("Ingame_Restart"));
+		EngineLoop.Run(3f);
+		Assert.True(line.GetComponent<LineRenderer>().enabled);
 		NoErrors();
 	}
 
