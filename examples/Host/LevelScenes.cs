@@ -8,7 +8,8 @@
 // - 1-4 (bonus): the boss on its spline, a curved slider.
 // - 2-1: a button on the tongue's way switching a spike saw, a translator, a tween, an animated object and a
 //   star; a spike saw and a zapper beside the way.
-// - 2-2: a wheel whose rope hangs a star below the way (half a turn clockwise lifts it onto the way), a locked slider, a gum.
+// - 2-2: a wheel whose rope hangs a star below the way (half a turn clockwise lifts it onto the way), a slider
+//   that a button locks while the tongue presses it, a gum that can hold the tongue on the button.
 // - 2-3: a zapper across the way that a spider switches off from the button under its web; a wheel whose rope
 //   hangs a star below the way, as in 2-2; a spike. Three moves: the spider, the wheel, the tongue.
 // Every level that offers a solution (and 1-1, whose tutorial draws it) has a recorded one, and every medal level
@@ -67,7 +68,8 @@ public static partial class Scenes
 		{
 			HostLevel(level, StandardStars[0], StandardStars[1]);
 			AddWheelStar(level, WheelAt, WheelStarStart, 101);
-			AddSlider(level, new Vector2(-7f, 3.5f), new Vector2(-3f, 3.5f), 0.5f, true);
+			Transform handle = AddSlider(level, new Vector2(-7f, 3.5f), new Vector2(-3f, 3.5f), 0.5f, true).target;
+			AddButton(level, new Vector2(-4.25f, 0f), 9, false, Target(handle, inverse: true, cable: handle));
 			AddGum(level, new Vector2(-3.5f, 1.5f));
 		},
 		["World2_Level_03"] = level =>
