@@ -272,6 +272,7 @@ public static partial class Scenes
 		Transform t = bar.transform;
 		MedalBar.MedalInfo info = bar.medalInfo;
 		info.root = Obj("MedalRoot", t);
+		t = info.root.transform; // the bar's parts, hidden with it on a level without a medal
 		info.frame = Add<UISprite>("Frame", t);
 		info.goalOffset = 60f;
 		info.sizes = new List<MedalBar.FrameSizes>
@@ -287,14 +288,18 @@ public static partial class Scenes
 		info.medalNotCollectedRoot = Obj("MedalNotCollected", t).transform;
 		info.medalAnimation = Clip(Add<Animation>("MedalCollected", t), "MedalCollected", 1f);
 		info.medalFrame = Obj("MedalFrame", t).transform;
-		info.timeGoal = new MedalBar.TimeInfo { timeRoot = Obj("TimeGoal", t).transform, timeLabel = Add<UILabel>("TimeLabel", t) };
-		info.scoreGoal = new MedalBar.ScoreInfo { scoreRoot = Obj("ScoreGoal", t).transform, scoreLabel = Add<UILabel>("ScoreLabel", t) };
-		info.sliderGoal = new MedalBar.SliderInfo { sliderRoot = Obj("SliderGoal", t).transform, sliderLabel = Add<UILabel>("SliderLabel", t) };
-		info.gumGoal = new MedalBar.GumInfo { gumRoot = Obj("GumGoal", t).transform, gumLabel = Add<UILabel>("GumLabel", t) };
-		info.buttonGoal = new MedalBar.ButtonInfo { buttonRoot = Obj("ButtonGoal", t).transform, buttonLabel = Add<UILabel>("ButtonLabel", t) };
-		info.balloonGoal = new MedalBar.BalloonInfo { balloonRoot = Obj("BalloonGoal", t).transform, balloonLabel = Add<UILabel>("BalloonLabel", t) };
-		info.spiderGoal = new MedalBar.SpiderInfo { spiderRoot = Obj("SpiderGoal", t).transform, spiderLabel = Add<UILabel>("SpiderLabel", t) };
-		info.wheelGoal = new MedalBar.WheelInfo { wheelRoot = Obj("WheelGoal", t).transform, wheelLabel = Add<UILabel>("WheelLabel", t) };
+		// each goal's label under its goal's root, as the goal popup has it
+		UILabel Goal(string name) => Add<UILabel>("Label", Obj(name, t).transform);
+		UILabel time = Goal("TimeGoal"), score = Goal("ScoreGoal"), slider = Goal("SliderGoal"), gum = Goal("GumGoal"), button = Goal("ButtonGoal"),
+			balloon = Goal("BalloonGoal"), spider = Goal("SpiderGoal"), wheel = Goal("WheelGoal");
+		info.timeGoal = new MedalBar.TimeInfo { timeRoot = time.transform.parent, timeLabel = time };
+		info.scoreGoal = new MedalBar.ScoreInfo { scoreRoot = score.transform.parent, scoreLabel = score };
+		info.sliderGoal = new MedalBar.SliderInfo { sliderRoot = slider.transform.parent, sliderLabel = slider };
+		info.gumGoal = new MedalBar.GumInfo { gumRoot = gum.transform.parent, gumLabel = gum };
+		info.buttonGoal = new MedalBar.ButtonInfo { buttonRoot = button.transform.parent, buttonLabel = button };
+		info.balloonGoal = new MedalBar.BalloonInfo { balloonRoot = balloon.transform.parent, balloonLabel = balloon };
+		info.spiderGoal = new MedalBar.SpiderInfo { spiderRoot = spider.transform.parent, spiderLabel = spider };
+		info.wheelGoal = new MedalBar.WheelInfo { wheelRoot = wheel.transform.parent, wheelLabel = wheel };
 		info.starGoals = Enumerable.Range(0, 4).Select(i => Obj("StarGoal" + i, t).transform).ToList();
 		return bar;
 	}

@@ -317,7 +317,8 @@ public class SolutionTests : GameTest
 		StartGame();
 		GameManager.Instance.worlds[1].levels[1].medal = new GameManager.Medal { hasMedal = true, starsAsGoal = true, starGoal = 2, useBalloons = true, balloons = 0 };
 		Open(Level, WithBalloon);
-		Assert.Equal("x 0", GameObject.Find("UI/Ingame/MedalBar/BalloonLabel").GetComponent<UILabel>().text);
+		Assert.Equal("x 0", GameObject.Find("UI/Ingame/MedalBar/MedalRoot/BalloonGoal/Label").GetComponent<UILabel>().text);
+		Assert.False(Shown("UI/Ingame/MedalBar/MedalRoot/WheelGoal/Label"));
 		Click("Ingame_Pause");
 		Click("Pause_MedalGoal");
 		Assert.Equal("Medal goal", GameObject.Find("UI/MedalGoal/Title").GetComponent<UILabel>().text);
