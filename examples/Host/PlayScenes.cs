@@ -287,6 +287,7 @@ public static partial class Scenes
 		info.medalRoot = Obj("Medal", t).transform;
 		info.medalNotCollectedRoot = Obj("MedalNotCollected", t).transform;
 		info.medalAnimation = Clip(Add<Animation>("MedalCollected", t), "MedalCollected", 1f);
+		LegacyEvents.For(info.medalAnimation).At("MedalCollected", 0.5f, () => info.medalRoot.localScale = Vector3.one); // a won medal grows in
 		info.medalFrame = Obj("MedalFrame", t).transform;
 		// each goal's label under its goal's root, as the goal popup has it
 		UILabel Goal(string name) => Add<UILabel>("Label", Obj(name, t).transform);

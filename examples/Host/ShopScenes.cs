@@ -293,7 +293,9 @@ public static partial class Scenes
 		world.worldIcon = Add<UITexture>("Icon", world.transform);
 	}
 
-	// the popups TransactionManager shows while a purchase runs, each closed by its animator's "active"
+	// the popups TransactionManager shows while a purchase runs: each one's clip ("active" on) brings it in from scale 0
+	// (its events kept on the root, which stays active while the popup is hidden, so the first "active" counts), and
+	// "active" off closes it
 	static void AddPurchasePopups(Transform ui, TransactionManager transactions)
 	{
 		transactions.fade = UIAnimator(Obj("PurchaseFade", ui));
@@ -302,6 +304,9 @@ public static partial class Scenes
 		{
 			GameObject go = Obj("Purchase_" + type, root);
 			var popup = new TransactionManager.PurchasePopup { type = type, root = go, animator = UIAnimator(go) };
+			ClipEvents clip = root.gameObject.AddComponent<ClipEvents>();
+			clip.animator = popup.animator;
+			clip.On("active", true, 0.3f, () => go.transform.localScale = Vector3.one);
 			if (type == TransactionManager.PopupType.Initiating)
 			{
 				popup.initiateTransaction = go.AddComponent<Purchase_InitiatingTransaction>();

@@ -254,6 +254,7 @@ public class ShopTests : GameTest
 		Assert.True(GameManager.Instance.premiumPurchased);
 		Assert.True(GameManager.Instance.worlds[1].unlocked);
 		Assert.Equal("Thank you!", Text("UI/Purchases/Purchase_Successful/Title"));
+		Assert.Equal(Vector3.one, Find("UI/Purchases/Purchase_Successful").transform.localScale);
 		Assert.Equal("All worlds are unlocked and ads are removed.", Text("UI/Purchases/Purchase_Successful/Description"));
 		// the unlocks tab hears it and shows the world buttons
 		Assert.Equal("Unlock all worlds", Text("UI/Shop/Unlocks/UnlockAll/Label"));

@@ -337,11 +337,12 @@ public class SolutionTests : GameTest
 		Assert.Equal(2, Gameplay.starsCollected);
 		Assert.False(Shown("CharacterMedal"));
 		Click("EndScreen_LevelSelect", 3f);
-		// two stars and no balloon: the medal, shown and kept
+		// two stars and no balloon: the medal, shown (the bar's medal grows in) and kept
 		Open(Level, WithBalloon);
 		DragTongue(Scenes.StandardPopcorn);
 		EngineLoop.Run(4f);
 		Assert.True(Shown("CharacterMedal"));
+		Assert.Equal(Vector3.one, GameObject.Find("UI/EndScreen/MedalBar/MedalRoot/Medal").transform.localScale);
 		Click("EndScreen_MedalGoal");
 		Assert.Equal("Medal collected!", GameObject.Find("UI/MedalGoal/Title").GetComponent<UILabel>().text);
 		Assert.True(Shown("UI/MedalGoal/MedalCollectedFrame"));
