@@ -286,7 +286,8 @@ public static partial class Scenes
 		return body;
 	}
 
-	/// <summary>The main menu's character: it idles, and the player may poke it (CharacterInteraction with the menu's camera).</summary>
+	/// <summary>The main menu's character: it idles, and the player may poke it (CharacterInteraction with the menu's camera);
+	/// its poke clip ends with RESETINTERACTIONS, so it can be poked again.</summary>
 	public static MainScreenCharacter AddMainScreenCharacter(Vector2 at)
 	{
 		Transform root = Obj("MainScreenCharacter").transform;
@@ -296,6 +297,7 @@ public static partial class Scenes
 		character.idleAnimations = 6;
 		character.tongue = Obj("Tongue", root).transform;
 		AddInteraction(root, animator, at, CharacterInteraction.NeededToActivate.Tap, "Poke Right Eye", "Idles");
+		ClipEvents.For(animator).On("Poke Right Eye", true, 1f, () => character.SendEvent("RESETINTERACTIONS"));
 		return character;
 	}
 }

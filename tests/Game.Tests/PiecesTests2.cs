@@ -365,8 +365,11 @@ public class PiecesTests2 : GameTest
 		Assert.True(animator.GetFloat("IdleIndex") > 0f);
 		Player.Tap(character.transform.parent.position);
 		Assert.True(animator.GetBool("Poke Right Eye"));
-		character.SendEvent("RESETINTERACTIONS");
+		// the poke clip ends with RESETINTERACTIONS: a second tap pokes again
+		EngineLoop.Run(1.2f);
 		Assert.False(animator.GetBool("Poke Right Eye"));
+		Player.Tap(character.transform.parent.position);
+		Assert.True(animator.GetBool("Poke Right Eye"));
 		NoErrors();
 	}
 }
