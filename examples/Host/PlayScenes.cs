@@ -367,6 +367,9 @@ public static partial class Scenes
 		medal.springAnchor.isKinematic = true;
 		end.endscreenMedal = medal;
 		end.medalBar = AddMedalBar(t);
+		SeasonMenuReskinn skin = Add<SeasonMenuReskinn>("SeasonSkin", t); // the season's end screen asset in place of the default
+		skin.placement = SeasonManager.ResourcePlacement.endscreen;
+		skin.defaultAsset = Obj("DefaultSkin", skin.transform);
 		CountScore count = end.gameObject.AddComponent<CountScore>();
 		count.endScreen = end;
 		LegacyEvents.For(end.GetComponent<Animation>())

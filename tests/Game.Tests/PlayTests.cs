@@ -98,6 +98,7 @@ public class PlayTests : GameTest
 		Assert.InRange(score - 5000, 1, 2500);
 		Assert.Equal(score.ToString(), GameObject.Find("EndScreen_Score").GetComponent<UILabel>().text);
 		Assert.True(GameObject.Find("EndScreenCharacter").GetComponent<Animator>().GetBool("Active"));
+		Assert.True(Shown("UI/EndScreen/SeasonSkin/easter_Endscreen(Clone)")); // the host's season (easter) skins it
 		Assert.False(GameObject.Find("GameplayCamera").GetComponent<Camera>().enabled);
 		NoErrors();
 
