@@ -33,7 +33,7 @@ public static partial class Scenes
 		["World1_Level_02"] = level =>
 		{
 			HostLevel(level, StandardStars);
-			AddTutorial(level, new Vector2(-3f, -0.9f), level.root.Find("Character/Animator").GetComponent<Animator>(), "Idle").showSolution = false;
+			AddTutorial(level, new Vector2(-3f, -0.9f), level.root.Find("Character/Animator").GetComponent<Animator>(), "Holding Tongue").showSolution = false;
 			AddTack(level.root, new Vector2(-2f, -0.67f));
 			AddFly(level);
 		},

@@ -43,6 +43,7 @@ public static partial class Scenes
 		activator.gameObject.AddComponent<UniqueId>().SetId(id);
 		activator.targets = new List<ActivatorObject.Target>(targets);
 		activator.activatorLights.on = Sprite("LightOn", activator.transform);
+		activator.activatorLights.on.enabled = false; // released: only the off light
 		activator.activatorLights.off = Sprite("LightOff", activator.transform);
 		activator.antenna = Obj("Antenna", activator.transform).transform;
 		activator.antenna.localPosition = new Vector3(0, 1f, 0);
@@ -209,6 +210,7 @@ public static partial class Scenes
 		tutorial.labelToChange = Add<UILabel>("Label", tutorial.transform);
 		tutorial.textIdToChangeTo = "TUTORIAL_RELEASE";
 		tutorial.defaultTextId = "TUTORIAL_PULL";
+		tutorial.labelToChange.text = Language.Get(tutorial.defaultTextId);
 		return tutorial;
 	}
 

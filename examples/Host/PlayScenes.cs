@@ -162,7 +162,8 @@ public static partial class Scenes
 		zapped.steamObject = Obj("Steam", zapped.transform);
 		zapped.dustParticle = Add<ParticleSystem>("Dust", zapped.transform);
 
-		// the character's clips: the level start shows the tongue; the others end a pull, a chew and a reset
+		// the character's clips: the level start shows the tongue; holding the tongue is a state of its own until it is
+		// let go; the others end a pull, a chew and a reset
 		tongueAnimator.gameObject.AddComponent<CharacterAnimatorEvents>();
 		animator.Play("LevelStart");
 		StateEvents.For(animator)
@@ -171,7 +172,9 @@ public static partial class Scenes
 			.End("LevelStart", 1f, "Idle");
 		ClipEvents.For(animator)
 			.On("Start Pull", true, 0.2f, () => relay.SendEvent("PULLSTARTEDDONE"))
-			.On("Chew Popcorn", true, 1f, () => relay.SendEvent("ATEPOPCORN"));
+			.On("Chew Popcorn", true, 1f, () => relay.SendEvent("ATEPOPCORN"))
+			.On("Holding Tongue", true, 0f, () => animator.Play("Holding Tongue"))
+			.On("Holding Tongue", false, 0f, () => { if (animator.CurrentState() == "Holding Tongue") animator.Play("Idle"); });
 		ClipEvents.For(tongueAnimator).On("Reset", true, 0.3f, () => relay.SendEvent("TONGUERESET"));
 		level.handles.Add(handle);
 		return handle;

@@ -137,6 +137,8 @@ public static partial class Scenes
 			new AdManager.WorldItem { worldId = "World_02", levels = new List<AdManager.LevelItem>
 			{
 				new AdManager.LevelItem { levelId = "World2_Level_01", waitTime = 60f, timeReward = 30f },
+				new AdManager.LevelItem { levelId = "World2_Level_02", waitTime = 10f, timeReward = 10f },
+				new AdManager.LevelItem { levelId = "World2_Level_03", waitTime = 10f, timeReward = 10f },
 			} },
 		};
 		Add<QualityManager>("QualityManager");

@@ -61,6 +61,7 @@ public class PiecesTests2 : GameTest
 		Star star = level.stars[2];
 		Assert.Equal(new Vector3(-3, 4, 0), tween.transform.position);
 		Assert.True(Gameplay.MedalCollectionCheck());
+		Assert.False(button.activatorLights.on.enabled);
 
 		Pull(level, new Vector2(1, -1.5f), 2f, letGo: false);
 		Assert.True(button.activatorLights.on.enabled);
@@ -93,7 +94,7 @@ public class PiecesTests2 : GameTest
 		{
 			slider = Scenes.AddSlider(l, new Vector2(-1, 3), new Vector2(3, 3), 0.5f, true);
 			Transform character = l.root.Find("Character");
-			CharacterInteraction poke = Scenes.AddInteraction(character, character.Find("Animator").GetComponent<Animator>(), new Vector2(-7, 2), CharacterInteraction.NeededToActivate.Tap, "Poke Right Eye", "Idle", l.handles[0].transform);
+			CharacterInteraction poke = Scenes.AddInteraction(character, character.Find("Animator").GetComponent<Animator>(), new Vector2(-7, 2), CharacterInteraction.NeededToActivate.Tap, "Poke Right Eye", "Holding Tongue", l.handles[0].transform);
 			button = Scenes.AddButton(l, new Vector2(-2, -1.4f), 7, false, Scenes.Target(slider.target, inverse: true), Scenes.Target(poke));
 			Scenes.RegisterSolution(0, 2, false, Scenes.Step(SolutionManager.SolutionStepType.ButtonPress, 7, button.transform.position, 0.5f), Scenes.StandardTongueStep(0, 2f));
 		});
@@ -250,15 +251,16 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
-	public void TutorialPlaysItsHintsFadesInAndHidesWhileATongueIsInItsTrigger()
+	public void TutorialPlaysItsHintsFadesInHidesWhileATongueIsInItsTriggerAndSaysLetGoOnceItIsHeld()
 	{
-		Tutorial tutorial = null;
-		Scenes.Level level = Open(l => tutorial = Scenes.AddTutorial(l, new Vector2(-1, -1.5f), l.root.Find("Character/Animator").GetComponent<Animator>(), "Idle"));
+		Scenes.Level level = Host("World1_Level_02");
+		Tutorial tutorial = level.root.GetComponentInChildren<Tutorial>();
 		UIPanel panel = tutorial.GetComponent<UIPanel>();
 		Assert.True(panel.alpha > 0.99f);
-		Assert.Equal("Let go!", tutorial.labelToChange.text);
+		Assert.Equal("Pull the tongue", tutorial.labelToChange.text);
 		Pull(level, new Vector2(1, -1.5f), 2f, letGo: false);
 		Assert.True(panel.alpha < 0.01f);
+		Assert.Equal("Let go!", tutorial.labelToChange.text);
 		LetGo(new Vector2(1, -1.5f));
 		Assert.True(panel.alpha > 0.99f);
 		Assert.True(Player.Click("Ingame_Restart"));

@@ -118,7 +118,7 @@ public class ProgressTests : GameTest
 		Game.UpdateCurrentUnlockTime(-31f);
 		Assert.True(Game.IsLevelTimeUnlocked("World2_Level_01"));
 
-		// the next level of a later world waits too: AdManager has no time for it, so the default 10 minutes
+		// the next level of a later world waits too: AdManager's 10 minutes for it
 		Complete("World_02", "World2_Level_01", 1, 10);
 		Assert.Equal(1, Game.lastPlayedWorld);
 		Assert.True(Level(1, 1).unlocked);
