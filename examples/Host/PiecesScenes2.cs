@@ -43,6 +43,7 @@ public static partial class Scenes
 		activator.gameObject.AddComponent<UniqueId>().SetId(id);
 		activator.targets = new List<ActivatorObject.Target>(targets);
 		activator.activatorLights.on = Sprite("LightOn", activator.transform);
+		activator.activatorLights.on.enabled = false; // released: only the off light
 		activator.activatorLights.off = Sprite("LightOff", activator.transform);
 		activator.antenna = Obj("Antenna", activator.transform).transform;
 		activator.antenna.localPosition = new Vector3(0, 1f, 0);
@@ -116,12 +117,13 @@ public static partial class Scenes
 	}
 
 	/// <summary>A zapper between two points: it warns, then its line turns on and kills a tongue that touches it;
-	/// the zapper's animation (which ZapperOverride switches with the line) keeps it on.</summary>
+	/// the zapper's clip (its Animation, which ZapperOverride switches with the line) keeps the line on while it plays.</summary>
 	public static ZapperOverride AddZapper(Level level, Vector2 from, Vector2 to)
 	{
 		ZapperOverride zapper = Add<ZapperOverride>("Zapper", level.root);
 		Animation animation = zapper.gameObject.AddComponent<Animation>();
 		animation.AddClip(new AnimationClip { name = "Zapper", wrapMode = WrapMode.Loop }, "Zapper");
+		animation.Play("Zapper");
 		GameObject line = Obj("Line", zapper.transform);
 		line.tag = "Zapper";
 		line.AddComponent<LineRenderer>().positionCount = 2;
@@ -130,6 +132,7 @@ public static partial class Scenes
 		ZapperLine zapperLine = line.AddComponent<ZapperLine>();
 		zapperLine.point1 = ZapperPoint(zapper.transform, from);
 		zapperLine.point2 = ZapperPoint(zapper.transform, to);
+		LegacyEvents.For(animation).While("Zapper", () => zapperLine.enabled = true);
 		// the character's zapped clip ends the zap after a second; the tongue's pull-in clip then resets it
 		CharacterAnimatorEvents relay = level.root.Find("Character/Animator").GetComponent<CharacterAnimatorEvents>();
 		ClipEvents.For(relay.GetComponent<Animator>()).On("Zapped", true, 1f, () => relay.SendEvent("ENDZAPP"));
@@ -149,10 +152,11 @@ public static partial class Scenes
 		return point;
 	}
 
-	/// <summary>A spike piece with its four tips and four shadows.</summary>
+	/// <summary>A spike piece: a spike saw's killing spikes (see AddSpikeSaw), its four tips and four shadows.</summary>
 	public static Spike AddSpike(Level level, Vector2 at)
 	{
-		Spike spike = At(Add<Spike>("Spike", level.root), at);
+		Spike spike = AddSpikeSaw(level, at).gameObject.AddComponent<Spike>();
+		spike.name = "Spike";
 		spike.spikeLeft = Obj("Left", spike.transform);
 		spike.spikeRight = Obj("Right", spike.transform);
 		spike.spikeUp = Obj("Up", spike.transform);
@@ -206,6 +210,7 @@ public static partial class Scenes
 		tutorial.labelToChange = Add<UILabel>("Label", tutorial.transform);
 		tutorial.textIdToChangeTo = "TUTORIAL_RELEASE";
 		tutorial.defaultTextId = "TUTORIAL_PULL";
+		tutorial.labelToChange.text = Language.Get(tutorial.defaultTextId);
 		return tutorial;
 	}
 
@@ -283,7 +288,8 @@ public static partial class Scenes
 		return body;
 	}
 
-	/// <summary>The main menu's character: it idles, and the player may poke it (CharacterInteraction with the menu's camera).</summary>
+	/// <summary>The main menu's character: it idles, and the player may poke it (CharacterInteraction with the menu's camera);
+	/// its poke clip ends with RESETINTERACTIONS, so it can be poked again.</summary>
 	public static MainScreenCharacter AddMainScreenCharacter(Vector2 at)
 	{
 		Transform root = Obj("MainScreenCharacter").transform;
@@ -293,6 +299,7 @@ public static partial class Scenes
 		character.idleAnimations = 6;
 		character.tongue = Obj("Tongue", root).transform;
 		AddInteraction(root, animator, at, CharacterInteraction.NeededToActivate.Tap, "Poke Right Eye", "Idles");
+		ClipEvents.For(animator).On("Poke Right Eye", true, 1f, () => character.SendEvent("RESETINTERACTIONS"));
 		return character;
 	}
 }

@@ -162,7 +162,8 @@ public static partial class Scenes
 		zapped.steamObject = Obj("Steam", zapped.transform);
 		zapped.dustParticle = Add<ParticleSystem>("Dust", zapped.transform);
 
-		// the character's clips: the level start shows the tongue; the others end a pull, a chew and a reset
+		// the character's clips: the level start shows the tongue; holding the tongue is a state of its own until it is
+		// let go; the others end a pull, a chew and a reset
 		tongueAnimator.gameObject.AddComponent<CharacterAnimatorEvents>();
 		animator.Play("LevelStart");
 		StateEvents.For(animator)
@@ -171,7 +172,9 @@ public static partial class Scenes
 			.End("LevelStart", 1f, "Idle");
 		ClipEvents.For(animator)
 			.On("Start Pull", true, 0.2f, () => relay.SendEvent("PULLSTARTEDDONE"))
-			.On("Chew Popcorn", true, 1f, () => relay.SendEvent("ATEPOPCORN"));
+			.On("Chew Popcorn", true, 1f, () => relay.SendEvent("ATEPOPCORN"))
+			.On("Holding Tongue", true, 0f, () => animator.Play("Holding Tongue"))
+			.On("Holding Tongue", false, 0f, () => { if (animator.CurrentState() == "Holding Tongue") animator.Play("Idle"); });
 		ClipEvents.For(tongueAnimator).On("Reset", true, 0.3f, () => relay.SendEvent("TONGUERESET"));
 		level.handles.Add(handle);
 		return handle;
@@ -272,6 +275,7 @@ public static partial class Scenes
 		Transform t = bar.transform;
 		MedalBar.MedalInfo info = bar.medalInfo;
 		info.root = Obj("MedalRoot", t);
+		t = info.root.transform; // the bar's parts, hidden with it on a level without a medal
 		info.frame = Add<UISprite>("Frame", t);
 		info.goalOffset = 60f;
 		info.sizes = new List<MedalBar.FrameSizes>
@@ -286,15 +290,20 @@ public static partial class Scenes
 		info.medalRoot = Obj("Medal", t).transform;
 		info.medalNotCollectedRoot = Obj("MedalNotCollected", t).transform;
 		info.medalAnimation = Clip(Add<Animation>("MedalCollected", t), "MedalCollected", 1f);
+		LegacyEvents.For(info.medalAnimation).At("MedalCollected", 0.5f, () => info.medalRoot.localScale = Vector3.one); // a won medal grows in
 		info.medalFrame = Obj("MedalFrame", t).transform;
-		info.timeGoal = new MedalBar.TimeInfo { timeRoot = Obj("TimeGoal", t).transform, timeLabel = Add<UILabel>("TimeLabel", t) };
-		info.scoreGoal = new MedalBar.ScoreInfo { scoreRoot = Obj("ScoreGoal", t).transform, scoreLabel = Add<UILabel>("ScoreLabel", t) };
-		info.sliderGoal = new MedalBar.SliderInfo { sliderRoot = Obj("SliderGoal", t).transform, sliderLabel = Add<UILabel>("SliderLabel", t) };
-		info.gumGoal = new MedalBar.GumInfo { gumRoot = Obj("GumGoal", t).transform, gumLabel = Add<UILabel>("GumLabel", t) };
-		info.buttonGoal = new MedalBar.ButtonInfo { buttonRoot = Obj("ButtonGoal", t).transform, buttonLabel = Add<UILabel>("ButtonLabel", t) };
-		info.balloonGoal = new MedalBar.BalloonInfo { balloonRoot = Obj("BalloonGoal", t).transform, balloonLabel = Add<UILabel>("BalloonLabel", t) };
-		info.spiderGoal = new MedalBar.SpiderInfo { spiderRoot = Obj("SpiderGoal", t).transform, spiderLabel = Add<UILabel>("SpiderLabel", t) };
-		info.wheelGoal = new MedalBar.WheelInfo { wheelRoot = Obj("WheelGoal", t).transform, wheelLabel = Add<UILabel>("WheelLabel", t) };
+		// each goal's label under its goal's root, as the goal popup has it
+		UILabel Goal(string name) => Add<UILabel>("Label", Obj(name, t).transform);
+		UILabel time = Goal("TimeGoal"), score = Goal("ScoreGoal"), slider = Goal("SliderGoal"), gum = Goal("GumGoal"), button = Goal("ButtonGoal"),
+			balloon = Goal("BalloonGoal"), spider = Goal("SpiderGoal"), wheel = Goal("WheelGoal");
+		info.timeGoal = new MedalBar.TimeInfo { timeRoot = time.transform.parent, timeLabel = time };
+		info.scoreGoal = new MedalBar.ScoreInfo { scoreRoot = score.transform.parent, scoreLabel = score };
+		info.sliderGoal = new MedalBar.SliderInfo { sliderRoot = slider.transform.parent, sliderLabel = slider };
+		info.gumGoal = new MedalBar.GumInfo { gumRoot = gum.transform.parent, gumLabel = gum };
+		info.buttonGoal = new MedalBar.ButtonInfo { buttonRoot = button.transform.parent, buttonLabel = button };
+		info.balloonGoal = new MedalBar.BalloonInfo { balloonRoot = balloon.transform.parent, balloonLabel = balloon };
+		info.spiderGoal = new MedalBar.SpiderInfo { spiderRoot = spider.transform.parent, spiderLabel = spider };
+		info.wheelGoal = new MedalBar.WheelInfo { wheelRoot = wheel.transform.parent, wheelLabel = wheel };
 		info.starGoals = Enumerable.Range(0, 4).Select(i => Obj("StarGoal" + i, t).transform).ToList();
 		return bar;
 	}
@@ -361,6 +370,9 @@ public static partial class Scenes
 		medal.springAnchor.isKinematic = true;
 		end.endscreenMedal = medal;
 		end.medalBar = AddMedalBar(t);
+		SeasonMenuReskinn skin = Add<SeasonMenuReskinn>("SeasonSkin", t); // the season's end screen asset in place of the default
+		skin.placement = SeasonManager.ResourcePlacement.endscreen;
+		skin.defaultAsset = Obj("DefaultSkin", skin.transform);
 		CountScore count = end.gameObject.AddComponent<CountScore>();
 		count.endScreen = end;
 		LegacyEvents.For(end.GetComponent<Animation>())
@@ -420,17 +432,21 @@ public class StateEvents : MonoBehaviour
 	}
 }
 
-/// <summary>The host's part of a legacy Animation's clips: an event at a time into a clip while it plays.</summary>
+/// <summary>The host's part of a legacy Animation's clips: an event at a time into a clip while it plays, and
+/// what a clip's curve holds every frame while it plays on the enabled Animation.</summary>
 public class LegacyEvents : MonoBehaviour
 {
 	public Animation target;
 	readonly List<(string clip, float time, Action fire)> events = new List<(string, float, Action)>();
+	readonly List<(string clip, Action hold)> curves = new List<(string, Action)>();
 	readonly HashSet<int> fired = new HashSet<int>();
 
 	public LegacyEvents At(string clip, float time, Action fire) { events.Add((clip, time, fire)); return this; }
+	public LegacyEvents While(string clip, Action hold) { curves.Add((clip, hold)); return this; }
 
 	void LateUpdate()
 	{
+		foreach (var (clip, hold) in curves) if (target.enabled && target.IsPlaying(clip)) hold();
 		for (int i = 0; i < events.Count; i++)
 		{
 			AnimationState state = target[events[i].clip];

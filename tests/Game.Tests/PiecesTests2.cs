@@ -61,6 +61,7 @@ public class PiecesTests2 : GameTest
 		Star star = level.stars[2];
 		Assert.Equal(new Vector3(-3, 4, 0), tween.transform.position);
 		Assert.True(Gameplay.MedalCollectionCheck());
+		Assert.False(button.activatorLights.on.enabled);
 
 		Pull(level, new Vector2(1, -1.5f), 2f, letGo: false);
 		Assert.True(button.activatorLights.on.enabled);
@@ -93,7 +94,7 @@ public class PiecesTests2 : GameTest
 		{
 			slider = Scenes.AddSlider(l, new Vector2(-1, 3), new Vector2(3, 3), 0.5f, true);
 			Transform character = l.root.Find("Character");
-			CharacterInteraction poke = Scenes.AddInteraction(character, character.Find("Animator").GetComponent<Animator>(), new Vector2(-7, 2), CharacterInteraction.NeededToActivate.Tap, "Poke Right Eye", "Idle", l.handles[0].transform);
+			CharacterInteraction poke = Scenes.AddInteraction(character, character.Find("Animator").GetComponent<Animator>(), new Vector2(-7, 2), CharacterInteraction.NeededToActivate.Tap, "Poke Right Eye", "Holding Tongue", l.handles[0].transform);
 			button = Scenes.AddButton(l, new Vector2(-2, -1.4f), 7, false, Scenes.Target(slider.target, inverse: true), Scenes.Target(poke));
 			Scenes.RegisterSolution(0, 2, false, Scenes.Step(SolutionManager.SolutionStepType.ButtonPress, 7, button.transform.position, 0.5f), Scenes.StandardTongueStep(0, 2f));
 		});
@@ -118,7 +119,7 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
-	public void ZapperWarnsTurnsOnAndZapsATongueThatTouchesIt()
+	public void ZapperWarnsTurnsOnZapsATongueThatTouchesItAndComesBackAfterARestart()
 	{
 		ZapperOverride zapper = null;
 		Scenes.Level level = Open(l => zapper = Scenes.AddZapper(l, new Vector2(0, -0.5f), new Vector2(0, -2.5f)));
@@ -135,6 +136,10 @@ public class PiecesTests2 : GameTest
 		Assert.False(TransitionManager.Instance.zappedFade.activeSelf);
 		Assert.False(Body.GetBool("Zapped"));
 		Assert.Equal(CordManager.CordState.waiting, Cords.GetState(level.handles[0].transform));
+		// a restart turns the line off; the zapper's clip turns it back on after its warning
+		Assert.True(Player.Click("Ingame_Restart"));
+		EngineLoop.Run(3f);
+		Assert.True(line.GetComponent<LineRenderer>().enabled);
 		NoErrors();
 	}
 
@@ -182,16 +187,16 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
-	public void SpikesKillATongueAndTheSawShowsItsHit()
+	public void SpikesKillATongueAndShowTheirHit()
 	{
-		SpikeSaw saw = null;
-		Scenes.Level level = Open(l => saw = Scenes.AddSpikeSaw(l, new Vector2(-1.5f, -1.5f)));
+		Spike spike = null;
+		Scenes.Level level = Open(l => spike = Scenes.AddSpike(l, new Vector2(-1.5f, -1.5f)));
 		Pull(level, new Vector2(1, -1.5f), 0.7f, letGo: false);
 		Assert.Equal(CordManager.DeathType.spiked, Cords.GetHandleDeathState(level.handles[0].transform));
 		Assert.True(Body.GetBool("Spiked"));
 		GameObject ouch = GameObject.Find("Ouch(Clone)");
 		Assert.True(ouch.activeSelf);
-		Assert.Equal(saw.transform.position, ouch.transform.position);
+		Assert.Equal(spike.transform.position, ouch.transform.position);
 		NoErrors();
 	}
 
@@ -246,15 +251,16 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
-	public void TutorialPlaysItsHintsFadesInAndHidesWhileATongueIsInItsTrigger()
+	public void TutorialPlaysItsHintsFadesInHidesWhileATongueIsInItsTriggerAndSaysLetGoOnceItIsHeld()
 	{
-		Tutorial tutorial = null;
-		Scenes.Level level = Open(l => tutorial = Scenes.AddTutorial(l, new Vector2(-1, -1.5f), l.root.Find("Character/Animator").GetComponent<Animator>(), "Idle"));
+		Scenes.Level level = Host("World1_Level_02");
+		Tutorial tutorial = level.root.GetComponentInChildren<Tutorial>();
 		UIPanel panel = tutorial.GetComponent<UIPanel>();
 		Assert.True(panel.alpha > 0.99f);
-		Assert.Equal("Let go!", tutorial.labelToChange.text);
+		Assert.Equal("Pull the tongue", tutorial.labelToChange.text);
 		Pull(level, new Vector2(1, -1.5f), 2f, letGo: false);
 		Assert.True(panel.alpha < 0.01f);
+		Assert.Equal("Let go!", tutorial.labelToChange.text);
 		LetGo(new Vector2(1, -1.5f));
 		Assert.True(panel.alpha > 0.99f);
 		Assert.True(Player.Click("Ingame_Restart"));
@@ -361,8 +367,11 @@ public class PiecesTests2 : GameTest
 		Assert.True(animator.GetFloat("IdleIndex") > 0f);
 		Player.Tap(character.transform.parent.position);
 		Assert.True(animator.GetBool("Poke Right Eye"));
-		character.SendEvent("RESETINTERACTIONS");
+		// the poke clip ends with RESETINTERACTIONS: a second tap pokes again
+		EngineLoop.Run(1.2f);
 		Assert.False(animator.GetBool("Poke Right Eye"));
+		Player.Tap(character.transform.parent.position);
+		Assert.True(animator.GetBool("Poke Right Eye"));
 		NoErrors();
 	}
 }

@@ -149,10 +149,10 @@ public class SolutionTests : GameTest
 		Player.Drag(GameObject.Find("Spider").transform.position, new Vector2(2.5f, 2.2f), 60);
 		EngineLoop.Run(1f);
 		Assert.Equal(new[] { "WheelRight" }, Markers().Where(m => m.Value).Select(m => m.Key));
-		// three quarter turns clockwise: the wheel snaps to the recorded place, and half way ends before the tongue
+		// half a turn clockwise, the wheel's first turn counted whole: the wheel snaps to the recorded place, and half way ends before the tongue
 		Wheel wheel = GameObject.Find("Wheel").GetComponent<Wheel>();
 		Vector2 c = wheel.transform.position;
-		foreach (var (from, to) in new[] { (Vector2.right, Vector2.down), (Vector2.down, Vector2.left), (Vector2.left, Vector2.up) })
+		foreach (var (from, to) in new[] { (Vector2.right, Vector2.down), (Vector2.down, Vector2.left) })
 			Player.Drag(c + from * 0.6f, c + to * 0.6f, 30);
 		EngineLoop.Run(1f);
 		Assert.Equal(Scenes.WheelStarAlpha, wheel.GetCurrentAlpha());
@@ -318,7 +318,8 @@ public class SolutionTests : GameTest
 		StartGame();
 		GameManager.Instance.worlds[1].levels[1].medal = new GameManager.Medal { hasMedal = true, starsAsGoal = true, starGoal = 2, useBalloons = true, balloons = 0 };
 		Open(Level, WithBalloon);
-		Assert.Equal("x 0", GameObject.Find("UI/Ingame/MedalBar/BalloonLabel").GetComponent<UILabel>().text);
+		Assert.Equal("x 0", GameObject.Find("UI/Ingame/MedalBar/MedalRoot/BalloonGoal/Label").GetComponent<UILabel>().text);
+		Assert.False(Shown("UI/Ingame/MedalBar/MedalRoot/WheelGoal/Label"));
 		Click("Ingame_Pause");
 		Click("Pause_MedalGoal");
 		Assert.Equal("Medal goal", GameObject.Find("UI/MedalGoal/Title").GetComponent<UILabel>().text);
@@ -337,11 +338,12 @@ public class SolutionTests : GameTest
 		Assert.Equal(2, Gameplay.starsCollected);
 		Assert.False(Shown("CharacterMedal"));
 		Click("EndScreen_LevelSelect", 3f);
-		// two stars and no balloon: the medal, shown and kept
+		// two stars and no balloon: the medal, shown (the bar's medal grows in) and kept
 		Open(Level, WithBalloon);
 		DragTongue(Scenes.StandardPopcorn);
 		EngineLoop.Run(4f);
 		Assert.True(Shown("CharacterMedal"));
+		Assert.Equal(Vector3.one, GameObject.Find("UI/EndScreen/MedalBar/MedalRoot/Medal").transform.localScale);
 		Click("EndScreen_MedalGoal");
 		Assert.Equal("Medal collected!", GameObject.Find("UI/MedalGoal/Title").GetComponent<UILabel>().text);
 		Assert.True(Shown("UI/MedalGoal/MedalCollectedFrame"));
