@@ -44,15 +44,15 @@ public static class Program
 				else if (w[0] == "pause") Scenes.Focus(false);
 				else if (w[0] == "resume") { Scenes.Focus(true); Run(watch, 30); }
 				else if (w[0] == "click") { Player.Click(string.Join(" ", w.Skip(1))); Run(watch, 30); }
-				else if (w[0] == "tap") { Player.Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); Run(watch, 30); }
+				else if (w[0] == "tap") { Player.Tap(Point(w, 1)); Run(watch, 30); }
 				else if (w[0] == "drag")
 				{
-					Player.Drag(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])), w.Length > 5 ? int.Parse(w[5]) : 30);
+					Player.Drag(Point(w, 1), Point(w, 3), w.Length > 5 ? int.Parse(w[5]) : 30);
 					Run(watch, 30);
 				}
 				else if (w[0] == "hold")
 				{
-					Player.Hold(new Vector2(float.Parse(w[1]), float.Parse(w[2])), new Vector2(float.Parse(w[3]), float.Parse(w[4])), w.Length > 5 ? int.Parse(w[5]) : 30);
+					Player.Hold(Point(w, 1), Point(w, 3), w.Length > 5 ? int.Parse(w[5]) : 30);
 					Run(watch, 1);
 				}
 				else if (w[0] == "release") { Player.Release(); Run(watch, 30); }
@@ -64,6 +64,9 @@ public static class Program
 			}
 		}
 	}
+
+	// the world point typed at words i and i + 1
+	static Vector2 Point(string[] w, int i) => new Vector2(float.Parse(w[i]), float.Parse(w[i + 1]));
 
 	static void Run(Watcher watch, int frames)
 	{

@@ -91,8 +91,7 @@ public class Watcher
 			case SpriteRenderer renderer when renderer.sprite != null: return "sprite " + renderer.sprite.name + Materials(renderer);
 			case Renderer renderer: return "renderer" + Materials(renderer);
 			case Animator animator: return "animator " + (animator.CurrentState() ?? "no state") + (animator.BoolsOn().Any() ? " [" + string.Join(", ", animator.BoolsOn()) + "]" : "")
-				+ (animator.Floats().Any() ? " (" + string.Join(", ", animator.Floats().Select(f => f.Key + " " + Value(f.Value))) + ")" : "")
-				+ (animator.LayerWeights().Any() ? " (" + string.Join(", ", animator.LayerWeights().Select(w => "layer " + w.Key + " weight " + Value(w.Value))) + ")" : "");
+				+ Group(animator.Floats().Select(f => f.Key + " " + Value(f.Value))) + Group(animator.LayerWeights().Select(w => "layer " + w.Key + " weight " + Value(w.Value)));
 			case UIPanel panel: return "panel alpha " + Value(panel.alpha);
 			case Animation animation when animation.isPlaying: return "animation " + string.Join(", ", animation.Cast<AnimationState>().Where(a => a.enabled).Select(a => a.name + " speed " + Value(a.speed)));
 			default: return null;
@@ -100,13 +99,15 @@ public class Watcher
 	}
 
 	// the values the code set on the renderer's materials, a material each
-	static string Materials(Renderer renderer) => string.Concat(renderer.sharedMaterials.Where(m => m != null && m.Values().Any())
-		.Select(m => " (" + string.Join(", ", m.Values().Select(v => v.Key + " " + Value(v.Value))) + ")"));
+	static string Materials(Renderer renderer) => string.Concat(renderer.sharedMaterials.Where(m => m != null).Select(m => Group(m.Values().Select(v => v.Key + " " + Value(v.Value)))));
+
+	// named values in brackets, nothing where there are none
+	static string Group(IEnumerable<string> values) => values.Any() ? " (" + string.Join(", ", values) + ")" : "";
 
 	static string Value(object value) => value switch
 	{
 		float f => ((float)System.Math.Round(f, 2) + 0f).ToString("0.##"),
-		Vector2 v => "(" + v.x.ToString("0.##") + ", " + v.y.ToString("0.##") + ")",
+		Vector2 v => At(v),
 		Object o => o ? o.name : "none",
 		_ => value.ToString(),
 	};
