@@ -146,7 +146,9 @@ public static partial class Scenes
 		Animator animator = body.gameObject.AddComponent<Animator>();
 		CharacterAnimatorEvents relay = body.gameObject.AddComponent<CharacterAnimatorEvents>();
 		SkinnedMeshRenderer mesh = Add<SkinnedMeshRenderer>("Mesh", body);
-		mesh.sharedMaterials = new[] { new Material(Shader.Find("Character")), new Material(Shader.Find("Character")) };
+		// the character's art is a blank placeholder texture, which a zap swaps for the zapped one
+		Texture2D art = new Texture2D(1, 1) { name = "Character" };
+		mesh.sharedMaterials = new[] { new Material(Shader.Find("Character")) { mainTexture = art }, new Material(Shader.Find("Character")) { mainTexture = art } };
 		Character character = root.gameObject.AddComponent<Character>();
 		character.handleCollider = handleCollider;
 		character.blinkRandomMinMax = new Vector2(2f, 5f);
@@ -156,7 +158,7 @@ public static partial class Scenes
 
 		CharacterZapped zapped = Add<CharacterZapped>("Zapped", root);
 		Curve(Obj("ZappedTongue", zapped.transform), 64);
-		zapped.zappedTexture = new Texture2D(1, 1);
+		zapped.zappedTexture = new Texture2D(1, 1) { name = "CharacterZapped" };
 		zapped.glowParticle = Obj("Glow", zapped.transform);
 		zapped.tongueSparkParticle = Obj("Spark", zapped.transform);
 		zapped.steamObject = Obj("Steam", zapped.transform);

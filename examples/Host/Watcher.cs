@@ -109,6 +109,7 @@ public class Watcher
 		float f => ((float)System.Math.Round(f, 2) + 0f).ToString("0.##"),
 		Vector2 v => At(v),
 		Object o => o ? o.name : "none",
+		null => "none",
 		_ => value.ToString(),
 	};
 

@@ -131,8 +131,11 @@ public class PiecesTests2 : GameTest
 		Assert.True(Body.GetBool("Zapped"));
 		Assert.True(TransitionManager.Instance.zappedFade.activeSelf);
 		Assert.True(GameObject.Find("ZappedTongue").activeSelf);
+		Material skin = Body.GetComponentInChildren<SkinnedMeshRenderer>().sharedMaterial;
+		Assert.Equal("CharacterZapped", skin.mainTexture.name);
 		LetGo(new Vector2(1, -1.5f));
 		EngineLoop.Run(2f);
+		Assert.Equal("Character", skin.mainTexture.name);
 		Assert.False(TransitionManager.Instance.zappedFade.activeSelf);
 		Assert.False(Body.GetBool("Zapped"));
 		Assert.Equal(CordManager.CordState.waiting, Cords.GetState(level.handles[0].transform));
