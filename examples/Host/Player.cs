@@ -1,7 +1,6 @@
 // The host's player: taps, drags, a held finger and NGUI clicks as the device and NGUI's event camera would
 // deliver them; a click reaches only what the player sees on top: the open popup, and the menu screen the menu camera shows.
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public static class Player
@@ -41,11 +40,7 @@ public static class Player
 	}
 
 	// the root of the popup the manager shows (UIManager's and TransactionManager's keep it in "activePopup")
-	static GameObject OpenPopup(MonoBehaviour manager)
-	{
-		object popup = manager == null ? null : manager.GetType().GetField("activePopup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
-		return popup?.GetType().GetField("root").GetValue(popup) as GameObject;
-	}
+	static GameObject OpenPopup(MonoBehaviour manager) => manager == null ? null : Watcher.Field<GameObject>(manager, "activePopup", "root");
 
 	public static void Tap(Vector2 world, float hold = 0.05f)
 	{

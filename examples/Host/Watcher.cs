@@ -18,8 +18,8 @@ public class Watcher
 		UIManager ui = UIManager.Instance;
 		if (ui)
 		{
-			foreach (string change in Check("menu", Field(ui, "activeMenu", "menuID"))) yield return change;
-			foreach (string change in Check("popup", Field(ui, "activePopup", "popupID"))) yield return change;
+			foreach (string change in Check("menu", Field<string>(ui, "activeMenu", "menuID"))) yield return change;
+			foreach (string change in Check("popup", Field<string>(ui, "activePopup", "popupID"))) yield return change;
 			foreach (string change in Check("UI", ui.camerasEnabled ? "unblocked" : "blocked")) yield return change;
 		}
 		GameObject loadScreen = GameObject.Find("UI/LoadScreen");
@@ -49,10 +49,11 @@ public class Watcher
 		yield return what + ": " + now;
 	}
 
-	static string Field(object o, string field, string member)
+	/// <summary>The public member of the object that o keeps in its private field (null when there is none).</summary>
+	public static T Field<T>(object o, string field, string member) where T : class
 	{
 		object value = o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-		return value?.GetType().GetField(member).GetValue(value) as string;
+		return value?.GetType().GetField(member).GetValue(value) as T;
 	}
 
 	/// <summary>The named active object and its active children, one a line: path, position (rotation z and
