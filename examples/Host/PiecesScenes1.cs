@@ -7,7 +7,6 @@
 // PoolManager by AddPiecePools. A spike saw or zapper here is only its tagged collider.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
@@ -33,8 +32,7 @@ public static partial class Scenes
 		GameObject go = Obj(name, parent);
 		go.AddComponent<MeshFilter>();
 		go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Rope"));
-		RoundedCurveRenderer rope = go.AddComponent<RoundedCurveRenderer>();
-		typeof(RoundedCurveRenderer).GetField("maxVertices", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(rope, maxVertices);
+		RoundedCurveRenderer rope = Set(go.AddComponent<RoundedCurveRenderer>(), "maxVertices", maxVertices);
 		rope.normal = Vector3.forward;
 		return rope;
 	}

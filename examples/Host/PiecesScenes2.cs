@@ -3,17 +3,10 @@
 // zappers, spikes, flies and tacks, tutorials, popcorn steam, tongue wrap and the boss spline. Each builder adds
 // one piece under a level's root; the host's levels (LevelScenes.cs) and the tests' Scenes.CustomLevels use them.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public static partial class Scenes
 {
-	static T Field<T>(T component, string field, object value) where T : Component
-	{
-		typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(component, value);
-		return component;
-	}
-
 	static T At<T>(T component, Vector2 at) where T : Component
 	{
 		component.transform.position = at;
@@ -50,7 +43,7 @@ public static partial class Scenes
 		GameObject cable = Obj("Cable", activator.transform);
 		cable.AddComponent<MeshFilter>();
 		cable.AddComponent<MeshRenderer>();
-		Field(cable.AddComponent<RoundedCurveRenderer>(), "maxVertices", 16);
+		Set(cable.AddComponent<RoundedCurveRenderer>(), "maxVertices", 16);
 		foreach (string cap in new[] { "StartCap", "EndCap" })
 			Add<Rigidbody2D>(cap, cable.transform).isKinematic = true;
 		if (spider)
