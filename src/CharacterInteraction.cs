@@ -244,10 +244,12 @@ public class CharacterInteraction : MonoBehaviour
 		{
 			MasterAudio.PlaySound(scratchBackSound);
 			characterAnimator.SetFloat(scratchIntensity, scratchBlend);
+			active = true;
 		}
 		if (neededToActivate == NeededToActivate.Pull)
 		{
 			MasterAudio.PlaySound(tailPullSound);
+			active = true;
 		}
 
 		if (!String.IsNullOrEmpty(boolToActivate) && !characterAnimator.GetBool(boolToActivate))

@@ -424,7 +424,7 @@ public class CordManager : MonoBehaviour
     {
         Transform updated = IsMovingObject(cordIndex, hitIndex + offset);
         bool isRemoving = false;
-        if (hitIndex - 1 > 0 && hitIndex + 1 < cords[cordIndex].hits.Count)
+        if (hitIndex + offset >= 0 && hitIndex + offset < cords[cordIndex].hits.Count)
         {
             isRemoving = cords[cordIndex].hits[hitIndex + offset].remove;
         }
@@ -441,7 +441,7 @@ public class CordManager : MonoBehaviour
 
             if (hit.remove && hit.movingRaycast)
             {
-                if (cState != CordState.died || cState != CordState.pullBack)
+                if (cState != CordState.died && cState != CordState.pullBack)
                 {
                     Die(cord.handleTransform, DeathType.spiked);
                 }
@@ -1028,6 +1028,7 @@ public class CordManager : MonoBehaviour
 
                         chains.Add(chain);
                         chain = new MovingChain();
+                        chain.cordIndex = i;
                     }
                 }
                 else if (j == cords[i].hits.Count - 1 && chain.foundFirstPoint)
@@ -1040,8 +1041,9 @@ public class CordManager : MonoBehaviour
 
                     chains.Add(chain);
                     chain = new MovingChain();
+                    chain.cordIndex = i;
                 }
-                if (chains.Count != 0 && forcePullBackTongue)
+                if (chains.Count != 0 && chains[chains.Count - 1].cordIndex == i && forcePullBackTongue)
                 {
                     Die(cords[i].handleTransform, DeathType.scared);
                 }
@@ -1062,7 +1064,7 @@ public class CordManager : MonoBehaviour
             {
                 if(j < cords[cordIndex].hits.Count) {
                     
-                    float perc = (j - firstIndex) / (lastIndex - 1f);
+                    float perc = (j - firstIndex) / Mathf.Max(lastIndex - firstIndex - 1f, 1f);
                     cords[cordIndex].hits[j].remove = true;
                     cords[cordIndex].hits[j].removeLerp = removeMovingPos.Evaluate(perc);
                     cords[cordIndex].hits[j].removeSpeed = removeMovingSpeed.Evaluate(perc);
@@ -1337,7 +1339,7 @@ public class CordManager : MonoBehaviour
             CordState state = GetState(cord.handleTransform);
             if (state == CordState.disabled || state == CordState.gameOver)
             {
-                return;
+                continue;
             }
 
             if (cord.deathType == DeathType.none)

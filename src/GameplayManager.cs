@@ -146,10 +146,10 @@ public class GameplayManager : MonoBehaviour {
         //If the solution manager limits the score we need to check if this solution is not greater than the medal
         if (SolutionManager.Instance.limitScore) {
             GameManager.Medal medal = GameManager.Instance.GetMedalGoals();
-            if (medal.scoreAsGoal) {
+            if (medal != null && medal.scoreAsGoal) {
                 score.totalScore = Mathf.Clamp(score.totalScore, 0, medal.scoreGoal);
                 score.timeBonus = score.totalScore - score.starBonus;
-            } else { //Set all bonuses to zero if the score doesn't matter for the medal
+            } else { //Set all bonuses to zero if the score doesn't matter for the medal or there is no medal
                 score.totalScore = score.starBonus;
                 score.timeBonus = 0;
             }
@@ -313,7 +313,7 @@ public class GameplayManager : MonoBehaviour {
         //If we try a solution for the medal and there are either a time score goal or a score goal we need to restart
         if (medalSolution) {
             GameManager.Medal medal = GameManager.Instance.GetMedalGoals();
-            if (medal.scoreAsGoal || medal.timeAsGoal) {
+            if (medal != null && (medal.scoreAsGoal || medal.timeAsGoal)) {
                 return true;
             }
         }

@@ -19,8 +19,8 @@ public class RoundedCurveRenderer : MonoBehaviour
     private const float epsilon = 0.0001f;
 
     /// <summary>
-    /// Capacity in points. It limits each SetVertices call and sizes every buffer in Awake, so it
-    /// must be positive.
+    /// Capacity in points. It limits each SetVertices call and, with the arc points that rounding
+    /// can add at each corner, sizes every buffer in Awake, so it must be positive.
     /// </summary>
     [SerializeField]
     private int maxVertices;
@@ -77,11 +77,14 @@ public class RoundedCurveRenderer : MonoBehaviour
 
         vertices = new List<Vector3>(maxVertices);
         roundedVertices = new List<Vector3>(maxVertices);
-        baseVertices = new Vector3[maxVertices * 2];
+        // Rounding turns each inner point into an arc of up to 180 / roundedAngle steps, each adding
+        // a point. For maxVertices 10 and roundedAngle 15 that is 10 + 8*12 = 106 rounded points.
+        int roundedCapacity = maxVertices + Mathf.Max(maxVertices - 2, 0) * (int)(180f / roundedAngle + 0.5f);
+        baseVertices = new Vector3[roundedCapacity * 2];
 
-        // Each of the maxVertices-1 segments is a quad of two triangles, so it needs six indices.
-        // For maxVertices 10 that is 9*6 = 54.
-        meshTriangles = new int[(maxVertices - 1) * 2 * 3];
+        // Each of the roundedCapacity-1 segments is a quad of two triangles, so it needs six indices.
+        // For 106 rounded points that is 105*6 = 630.
+        meshTriangles = new int[(roundedCapacity - 1) * 2 * 3];
         // The UV, vertex and color arrays hold three times as many entries as there are indices.
         // BuildMesh fills the first six per segment and zeroes the rest.
         meshUV = new Vector2[meshTriangles.Length * 3];
@@ -100,7 +103,7 @@ public class RoundedCurveRenderer : MonoBehaviour
 
         // The six UVs per segment follow the vertex order BuildMesh writes: bottom-left,
         // bottom-right, top-left, then top-left, bottom-right, top-right.
-        for (int i = 0; i < maxVertices - 1; i++)
+        for (int i = 0; i < roundedCapacity - 1; i++)
         {
             Vector2 bluv = new Vector2(0f, 0f);
             Vector2 bruv = new Vector2(1f, 0f);

@@ -131,7 +131,7 @@ public class SolutionManager : MonoBehaviour {
     if (medal)
     {
       GameManager.Medal goals = GameManager.Instance.GetMedalGoals();
-      if (goals.scoreAsGoal || goals.timeAsGoal) pauseForMedal = true;
+      if (goals != null && (goals.scoreAsGoal || goals.timeAsGoal)) pauseForMedal = true;
     }
     uniqueObjects = levelInfo.GetUniqueObjects();
     if(drawSteps == 0)
@@ -210,7 +210,7 @@ public class SolutionManager : MonoBehaviour {
         SolutionStep prevStep = activeLevelSolution.solutionSteps[currentSolutionStep - 1];
         if (prevStep.stepType == SolutionStepType.GumLetGo && prevStep.customEventNeeded) prevStep.customEventNeeded = false;
       }
-      else if (type == SolutionStepType.ButtonPress)
+      else if (type == SolutionStepType.ButtonPress && currentSolutionStep < activeLevelSolution.solutionSteps.Count)
       {
         SolutionStep buttonPressStep = activeLevelSolution.solutionSteps[currentSolutionStep];
         if (buttonPressStep.stepType == SolutionStepType.ButtonPress)

@@ -104,7 +104,8 @@ public class SplineAnimatorClosestPoint : MonoBehaviour
 
 		// set the positions
 		transform.position    = spline.GetPositionOnSpline(targetA);
-		tongueJoint.position = startCap.position;
+		if (tongueJoint)
+			tongueJoint.position = startCap.position;
 		// The offset is added in local space after the spline position is set.
 		transform.localPosition += offset; // adjust for the full body.
 		transform.rotation    = spline.GetOrientationOnSpline(targetA);

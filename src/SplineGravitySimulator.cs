@@ -27,6 +27,8 @@ public class SplineGravitySimulator : MonoBehaviour
 		Vector3 closestPoint = spline.GetPositionOnSpline(spline.GetClosestPointParam(GetComponent<Rigidbody>().position, iterations));
 		
 		Vector3 direction = closestPoint - GetComponent<Rigidbody>().position; // Find the direction from there current position to that point.
+		if (direction == Vector3.zero)
+			return;
 		
 		// Dividing by the cube of the distance leaves a force of gravityConstant × mass /
 		// distance² along the direction. At distance 2 with mass 1 that is 9.81 / 4, about 2.45.
