@@ -124,6 +124,24 @@ public class DesignerTests : GameTest
 	}
 
 	[Fact]
+	public void RoundedCornersOfAFullPathFitItsMesh()
+	{
+		RoundedCurveRenderer cable = Built(() =>
+		{
+			RoundedCurveRenderer r = Put<RoundedCurveRenderer>("Cable");
+			Field(r, "maxVertices", 4);
+			(r.normal, r.radius) = (Vector3.forward, 0.5f);
+			Scenes.Obj("EndCap", r.transform);
+			return r;
+		});
+		cable.SetVertices(Points(new float[] { 0, 0, 2, 0, 2, 2, 4, 2 }));
+		cable.Rebuild();
+		Assert.Equal(90, Drawn(MeshOf(cable))); // both right-angle corners become arcs of 6 steps: 16 points
+		Assert.Equal(new Vector3(4, 2), cable.transform.Find("EndCap").localPosition);
+		NoErrors();
+	}
+
+	[Fact]
 	public void MaterialAnimatorsScrollAndTurn()
 	{
 		Material shared = new Material(Shader.Find("Tongue"));

@@ -195,6 +195,31 @@ public class SolutionTests : GameTest
 	}
 
 	[Fact]
+	public void TheButtonPressedAgainAfterTheLastStepKeepsTheSolutionDone()
+	{
+		StartGame();
+		Scenes.RegisterSolution(1, 1, false, Scenes.Step(Type.ButtonPress, 7, new Vector3(-2, -1.4f), 0.5f));
+		Unibiller.CreditBalance("solutions", 3);
+		Open(Level, level => Scenes.AddButton(level, new Vector2(-2, -1.4f), 7, false));
+		Click("Ingame_Solution");
+		Click("BuyFullSolve", 2f);
+		Assert.True(Markers()["ButtonPress"]);
+		// the tongue pressed over the button and let go, twice
+		for (int press = 0; press < 2; press++)
+		{
+			Player.Touch(Tongue().handleTransform.position, TouchPhase.Began);
+			EngineLoop.Step();
+			Player.Touch(new Vector2(1, -1.5f), TouchPhase.Moved);
+			EngineLoop.Run(2f);
+			Player.Touch(new Vector2(1, -1.5f), TouchPhase.Ended);
+			EngineLoop.Run(2f);
+			Assert.False(Markers()["ButtonPress"]);
+		}
+		Assert.True(SolutionManager.Instance.showingSolution);
+		NoErrors();
+	}
+
+	[Fact]
 	public void TheThirdRestartGivesAFreeSolutionOnceThenPromptsToTheShop()
 	{
 		StartGame();
@@ -309,6 +334,35 @@ public class SolutionTests : GameTest
 		Assert.False(SolutionManager.Instance.slowMotionAnimator.GetBool("active"));
 		Assert.True(Shown("CharacterMedal"));
 		Assert.True(GameManager.Instance.GetLevel(Level).medalCollected);
+		NoErrors();
+	}
+
+	[Fact]
+	public void WithoutAMedalItsSolutionStillDrawsAndAPausingOneScoresTheStarsOnly()
+	{
+		StartGame();
+		GameManager.Instance.GetLevel(Level).medal = null;
+		Scenes.RegisterSolution(1, 1, true, Scenes.StandardTongueStep(0, 2f));
+		Unibiller.CreditBalance("solutions", 3);
+		Open(Level);
+		Click("Ingame_Solution");
+		Click("BuyMedal", 2f);
+		Assert.True(Markers()["Tongue"]);
+		NoErrors();
+
+		// a level that pauses its timed stars for a solution restarts, stops at the step and keeps the stars' score only
+		Restart();
+		StartGame();
+		GameManager.Instance.GetLevel(Level).medal = null;
+		Scenes.RegisterSolution(1, 1, true, Scenes.StandardTongueStep(0, 2f));
+		Open(Level, level => level.info.solutionInfo.pauseOnlyTimedStars = true);
+		Click("Ingame_Solution");
+		Click("ShowMedal", 5f);
+		Assert.True(SolutionManager.Instance.limitScore);
+		DragTongue(Scenes.StandardPopcorn);
+		EngineLoop.Run(4f);
+		Assert.Equal(5000, Gameplay.ReturnScore().totalScore);
+		Assert.True(Shown("EndScreen_Next"));
 		NoErrors();
 	}
 

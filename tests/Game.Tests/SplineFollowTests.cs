@@ -60,4 +60,22 @@ public class SplineFollowTests : GameTest
 		Assert.Equal(330f, joint.eulerAngles.x, 1);
 		NoErrors();
 	}
+
+	[Fact]
+	public void BossWithoutATongueJointStillFollowsTheTongueEnd()
+	{
+		SplineAnimatorClosestPoint boss = null;
+		Scenes.Level level = null;
+		Scenes.CustomLevels["World1_Level_03"] = l => { Scenes.StandardLevel(l); boss = Scenes.AddBoss(l, new Vector2(-4, 3), new Vector2(4, 3)); boss.tongueJoint = null; level = l; };
+		StartGame();
+		Scenes.OpenLevel("World1_Level_03");
+		EngineLoop.Run(4f);
+		Near(new Vector3(-4, 3.5f), boss.transform.position, 0.01f);
+		Player.Touch(level.handles[0].transform.position, TouchPhase.Began);
+		EngineLoop.Step();
+		Player.Touch(new Vector2(2, 2), TouchPhase.Moved);
+		EngineLoop.Run(4f);
+		Assert.Equal(0.75f, boss.GetAlpha(), 2);
+		NoErrors();
+	}
 }
