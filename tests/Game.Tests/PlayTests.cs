@@ -1,6 +1,7 @@
 // Playing a level: loading it (and the first level's intro), dragging the tongue to the popcorn through
 // stars, the end screen's score and what it saves, pause and restart, and a tongue held at its cordLength.
 using System.Linq;
+using DarkTonic.MasterAudio;
 using UnityEngine;
 using Xunit;
 
@@ -116,6 +117,28 @@ public class PlayTests : GameTest
 		Assert.Equal(2, level.collectedStars);
 		Assert.Equal(score, level.highScore);
 		Assert.True(GameManager.Instance.IsLevelUnlocked("World1_Level_03"));
+	}
+
+	[Fact]
+	public void HeldTailIsPulledOnceEachTimeItIsTaken()
+	{
+		StartGame();
+		Open("World1_Level_02");
+		Vector2 tail = Scenes.StandardMouth + new Vector2(-2f, -2.5f);
+		Animator body = Object.FindObjectsOfType<CharacterInteraction>().First(i => i.neededToActivate == CharacterInteraction.NeededToActivate.Pull).characterAnimator;
+		for (int take = 1; take <= 2; take++)
+		{
+			Player.Touch(tail, TouchPhase.Began);
+			EngineLoop.Step();
+			Player.Touch(tail + new Vector2(0.5f, 0), TouchPhase.Moved);
+			EngineLoop.Run(0.5f);
+			Assert.True(body.GetBool("Pull Tail"));
+			Assert.Equal(take, MasterAudio.playedSounds.Count(s => s == "sfx_character_pulltail"));
+			Player.Touch(tail + new Vector2(0.5f, 0), TouchPhase.Ended);
+			EngineLoop.Run(0.5f);
+			Assert.False(body.GetBool("Pull Tail"));
+		}
+		NoErrors();
 	}
 
 	[Fact]
