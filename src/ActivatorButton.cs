@@ -75,7 +75,8 @@ public class ActivatorButton : MonoBehaviour
 			if (!usedOnce)
 			{
 				usedOnce = true;
-				gameplayManager.UsedButton();
+				if (gameplayManager)
+					gameplayManager.UsedButton();
 			}
 
 			MasterAudio.PlaySound(buttonInSound);

@@ -46,7 +46,8 @@ public class ActivatorButtonSpider : MonoBehaviour
 			if (!usedOnce)
 			{
 				usedOnce = true;
-				gameplayManager.UsedButton();
+				if (gameplayManager)
+					gameplayManager.UsedButton();
 			}
 
 			MasterAudio.PlaySound(buttonInSound);

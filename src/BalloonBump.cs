@@ -54,7 +54,7 @@ public class BalloonBump : MonoBehaviour
             balloonAnimator.SetFloat(reflectionYID, dir.y * reflectForce);
 
 
-            if (dir.x < 0.7f || dir.x > 0.7f || dir.y < 0.7f || dir.y > 0.7f)
+            if (dir.x < -0.7f || dir.x > 0.7f || dir.y < -0.7f || dir.y > 0.7f)
             {
                 if (col.attachedRigidbody.velocity.magnitude > 4)
                 {

@@ -69,7 +69,8 @@ public class BalloonInput : MonoBehaviour
 
                 if (!usedOnce)
                 {
-                    gameplayManager.UsedBalloon();
+                    if (gameplayManager)
+                        gameplayManager.UsedBalloon();
                     usedOnce = true;
                 }
             }
@@ -86,7 +87,8 @@ public class BalloonInput : MonoBehaviour
 
                 if (!usedOnce)
                 {
-                    gameplayManager.UsedBalloon();
+                    if (gameplayManager)
+                        gameplayManager.UsedBalloon();
                     usedOnce = true;
                 }
             }

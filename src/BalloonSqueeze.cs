@@ -24,6 +24,7 @@ public class BalloonSqueeze : MonoBehaviour
             {
                 interactionColliders.RemoveAt(i);
                 activeColliders--;
+                i--;
             }
         }
         if (activeColliders == 1)
@@ -57,10 +58,9 @@ public class BalloonSqueeze : MonoBehaviour
                 if (col == interactionColliders[i])
                 {
                     interactionColliders.RemoveAt(i);
-
+                    activeColliders--;
                 }
             }
-            activeColliders--;
         }
     }
 }

@@ -10,7 +10,7 @@ public class ConnectTransform : MonoBehaviour
 
 	void Awake()
 	{
-		if (keepOffset)
+		if (keepOffset && targetTransform)
 		{
 			offset =  targetTransform.position - transform.position;
 		}
@@ -30,7 +30,7 @@ public class ConnectTransform : MonoBehaviour
 			targetTransform.position = transform.position;
 		}
 
-		if (keepOffset)
+		if (keepOffset && targetTransform)
 		{
 			targetTransform.position = transform.position + offset;
 		}

@@ -188,7 +188,8 @@ public class Gum : MonoBehaviour
 					sway2.localPosition = sway2Start;
 					sway3.localPosition = sway3Start;
 					if (!usedOnce) {
-						gameplayManager.UsedGum ();
+						if (gameplayManager)
+							gameplayManager.UsedGum ();
 						usedOnce = true;
 					}
 					DarkTonic.MasterAudio.MasterAudio.PlaySound (attachSound);

@@ -48,10 +48,10 @@ public class ObjectAnimation : MonoBehaviour {
 				offset.x -= uvSpeedU * Time.deltaTime;
 				offset.y -= uvSpeedV * Time.deltaTime;
 				
-				if (offset.x > 1f) {
+				if (Mathf.Abs(offset.x) > 1f) {
 					offset.x -= Mathf.Floor(offset.x);
 				}
-				if (offset.y > 1f) {
+				if (Mathf.Abs(offset.y) > 1f) {
 					offset.y -= Mathf.Floor(offset.y);
 				}
 

@@ -89,6 +89,7 @@ public class Slider : MonoBehaviour
 
 		if (state == GameplayState.restart || state == GameplayState.died) {
 			target.position = Vector3.Lerp (sliderLeft.position, sliderRight.position, startAlpha);
+			target.position += new Vector3 (0, 0, -1);
 		}
 	}
 }

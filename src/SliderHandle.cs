@@ -131,7 +131,8 @@ public class SliderHandle : MonoBehaviour
             {
                 if (!usedOnce)
                 {
-                    gameplayManager.UsedSlider();
+                    if (gameplayManager)
+                        gameplayManager.UsedSlider();
                     usedOnce = true;
                 }
 

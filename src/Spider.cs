@@ -109,7 +109,8 @@ public class Spider : MonoBehaviour
 
         if (!usedOnce)
         {
-            gameplayManager.UsedSpider();
+            if (gameplayManager)
+                gameplayManager.UsedSpider();
             usedOnce = true;
         }
 

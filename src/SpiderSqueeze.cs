@@ -18,6 +18,7 @@ public class SpiderSqueeze : MonoBehaviour
             {
                 interactionColliders.RemoveAt(i);
                 activeColliders--;
+                i--;
             }
         }
 
@@ -53,10 +54,9 @@ public class SpiderSqueeze : MonoBehaviour
                 if (col == interactionColliders[i])
                 {
                     interactionColliders.RemoveAt(i);
+                    activeColliders--;
                 }
             }
-
-            activeColliders--;
         }
     }
 }

@@ -32,8 +32,8 @@ public class Star : MonoBehaviour {
 	int colliders;
 	bool paused;
 	/// <summary>
-	/// pauseTime totals the seconds the collider was off or the star was paused. It is subtracted
-	/// from the elapsed time, so the UV countdown stands still meanwhile.
+	/// pauseTime totals the seconds the collider was off or the star was paused since the countdown
+	/// started. It is subtracted from the elapsed time, so the UV countdown stands still meanwhile.
 	/// </summary>
 	float startTime, timeSinceStart, pauseTime;
 	bool removed;
@@ -122,6 +122,7 @@ public class Star : MonoBehaviour {
 				delay += Time.deltaTime;
 				if (delay > 2f) {
 					startTime = Time.time;
+					pauseTime = 0;
 				}
 			}
 		}

@@ -22,11 +22,11 @@ public class Translator : MonoBehaviour {
 	private int currentStep;
 
 	void Start () {
-		// Example: local x 0, translateOffset (1,0,0) and startStep 2 give startPosition x 2.
-		// Stepping to 3 sets target x to 2 + 1*(2-3) = 1, so a higher step moves by minus the
-		// offset.
-		startPosition = transform.localPosition + (translateOffset * startStep);
-		startRotation = transform.localEulerAngles + (rotationOffset * startStep);
+		// startPosition is where the object stands at startStep. Example: local x 0, translateOffset
+		// (1,0,0) and startStep 2 give startPosition x 0. Stepping to 3 sets target x to
+		// 0 + 1*(2-3) = -1, so a higher step moves by minus the offset.
+		startPosition = transform.localPosition;
+		startRotation = transform.localEulerAngles;
 
 		targetPosition = transform.localPosition;
 		targetRotation = transform.localEulerAngles;

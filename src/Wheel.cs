@@ -168,7 +168,8 @@ public class Wheel : MonoBehaviour {
                 // Let gameplay manager know that the wheel was used
                 if (!usedOnce) {
                     usedOnce = true;
-                    this.gameplayManager.UsedWheel();
+                    if (this.gameplayManager)
+                        this.gameplayManager.UsedWheel();
                 }
             }
         }

@@ -164,13 +164,13 @@ public class ZapperLine : MonoBehaviour {
             Restart();
         }
         else if (state == GameplayState.reachedPopcorn) {
-            MasterAudio.StopAllOfSound("sfx_laser_loop");
+            MasterAudio.StopAllOfSound(this.audioName);
         }
     }
 
     void Restart() {
         // Turn off audio instantly
-        MasterAudio.StopAllOfSound("sfx_laser_loop");
+        MasterAudio.StopAllOfSound(this.audioName);
 
         // Turn off components
         this.lineCollider.enabled = false;

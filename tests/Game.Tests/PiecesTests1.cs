@@ -161,6 +161,30 @@ public class PiecesTests1 : GameTest
 	}
 
 	[Fact]
+	public void NeighbourPoppedAndBackAfterARestartHoldsTheSqueezeAgain()
+	{
+		Balloon balloon = null, neighbour = null;
+		Transform saw = null;
+		Play(level =>
+		{
+			balloon = Scenes.AddBalloon(level, new Vector2(0, 0.5f));
+			neighbour = Scenes.AddBalloon(level, new Vector2(0.75f, 0.5f));
+			saw = Scenes.AddSawBlade(level, new Vector2(0, 5f));
+		});
+		Balloon.SqueezeObject right = balloon.squeezeObjects[1];
+		Assert.True(right.hold);
+		saw.position = neighbour.moveRigidbody.position + new Vector2(0.3f, 0);
+		EngineLoop.Run(0.5f);
+		Assert.True(neighbour.balloonAnimator.GetBool("Popped"));
+		Assert.False(right.hold);
+
+		saw.position = new Vector2(0, 5f);
+		QuickRestart();
+		Assert.True(right.active && right.hold);
+		NoErrors();
+	}
+
+	[Fact]
 	public void TurningTheWheelWindsItsRopeCountsAsAWheelAndStopsAtTheRopesEnd()
 	{
 		Wheel wheel = null;

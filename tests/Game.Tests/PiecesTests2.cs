@@ -190,6 +190,17 @@ public class PiecesTests2 : GameTest
 	}
 
 	[Fact]
+	public void TranslatorStartingAtALaterStepStaysWhereItStoodOnARestart()
+	{
+		Translator mover = null;
+		Open(l => { mover = Scenes.AddTranslator(l, new Vector2(3, -3), new Vector3(1, 0, 0)); mover.startStep = 2; });
+		Assert.True(Player.Click("Ingame_Restart"));
+		EngineLoop.Run(3f);
+		Assert.Equal(new Vector3(3, -3, 0), mover.transform.position);
+		NoErrors();
+	}
+
+	[Fact]
 	public void SpikesKillATongueAndShowTheirHit()
 	{
 		Spike spike = null;
@@ -322,6 +333,29 @@ public class PiecesTests2 : GameTest
 		EngineLoop.Run(3f);
 		Assert.Equal("Removed", star.GetComponent<Animator>().CurrentState());
 		Assert.False(star.GetComponent<CircleCollider2D>().enabled);
+		NoErrors();
+	}
+
+	[Fact]
+	public void StarThatAButtonSwitchesOnLaterCountsDownFromThen()
+	{
+		Star star = null;
+		Scenes.Level level = Open(l =>
+		{
+			star = l.stars[2];
+			star.startActive = false;
+			star.timer = 3f;
+			Scenes.Add<SpriteRenderer>("Counter", star.transform).sharedMaterial = new Material(Shader.Find("Star"));
+			star.gameObject.AddComponent<AnimateUV>().target = star.transform.Find("Counter").gameObject;
+			Scenes.AddButton(l, new Vector2(-2, -1.4f), 7, false, Scenes.Target(star, toggle: true));
+		});
+		AnimateUV uv = star.GetComponent<AnimateUV>();
+		EngineLoop.Run(3f);
+		Pull(level, new Vector2(1, -1.5f), 1f, letGo: false);
+		Assert.True(star.GetComponent<CircleCollider2D>().enabled);
+		// two seconds' grace, then half of the three-second countdown
+		EngineLoop.Run(3.5f);
+		Assert.InRange(uv.UVOffset.x, -0.35f, -0.15f);
 		NoErrors();
 	}
 
