@@ -150,9 +150,9 @@ public class BackgroundManager : MonoBehaviour {
 		else
 			activeAnimator = defaultLogoAnimator;
 
-		// Both logos are hidden here, whatever the language.
-		chineseLogoAnimator.gameObject.SetActive (false);
-		defaultLogoAnimator.gameObject.SetActive (false);
+		// Only the chosen language's logo is shown.
+		chineseLogoAnimator.gameObject.SetActive (activeAnimator == chineseLogoAnimator);
+		defaultLogoAnimator.gameObject.SetActive (activeAnimator == defaultLogoAnimator);
 	}
 		
 	Vector3 GetPos(Vector3 position){

@@ -98,7 +98,7 @@ public class CustomizationManager : MonoBehaviour {
                                 UnlockItem(customizationCategories[i].items[j].itemId, customizationCategories[i].type, true);
                             }
                         }
-                        else if (customizationCategories[i].items[j].unlockId == seasonId)
+                        else if (seasonId != string.Empty && customizationCategories[i].items[j].unlockId == seasonId)
                         {
                             UnlockItem(customizationCategories[i].items[j].itemId, customizationCategories[i].type, true);
                         }
@@ -263,7 +263,8 @@ public class CustomizationManager : MonoBehaviour {
             {
                 for (int j = 0; j < customizationCategories[i].items.Count; j++)
                 {
-                    GameObject newItem = Instantiate(Resources.Load(customizationCategories[i].items[j].itemIconResource, typeof(GameObject))) as GameObject;
+                    UnityEngine.Object iconResource = Resources.Load(customizationCategories[i].items[j].itemIconResource, typeof(GameObject));
+                    GameObject newItem = iconResource ? Instantiate(iconResource) as GameObject : null;
                     if (newItem) {
                         returnList.Add(newItem);
                     }

@@ -49,7 +49,7 @@ public class EndscreenMedal : MonoBehaviour {
 
 		if (!GameManager.Instance.inMainMenu) {
 			MedalFollow m = GameObject.FindObjectOfType<MedalFollow>();
-			GameObject medalFollow = m.gameObject;
+			GameObject medalFollow = m ? m.gameObject : null;
 			if (medalFollow) {
 				follow = medalFollow.transform;
 			}

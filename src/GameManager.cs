@@ -402,7 +402,7 @@ public class GameManager : MonoBehaviour {
         for(int w = 0; w < worlds.Count; w++)
         {
             //Set World IDs
-            if (w < 10)
+            if (w < 9)
             {
                 worlds[w].worldID = "World_0"+(w + 1);
             } else
@@ -442,7 +442,7 @@ public class GameManager : MonoBehaviour {
                     }
                     else if (string.IsNullOrEmpty(worlds[w].levels[l].levelID))
                     {
-                        worlds[w].levels[l].levelID = "Level_" + regularLevels;
+                        worlds[w].levels[l].levelID = "World" + (w + 1) + "_Level_" + regularLevels;
                     }
 
                     if(

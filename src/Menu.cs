@@ -55,6 +55,10 @@ public class Menu : MonoBehaviour
                 this.pushInTime = num;
             }
         }
+        if (this.pushInTime <= 0f)
+        {
+            this.pushInTime = Mathf.Epsilon;
+        }
     }
     public void PushOut()
     {
@@ -66,6 +70,10 @@ public class Menu : MonoBehaviour
             {
                 this.pushOutTime = num;
             }
+        }
+        if (this.pushOutTime <= 0f)
+        {
+            this.pushOutTime = Mathf.Epsilon;
         }
     }
     public bool isInTransition()

@@ -180,7 +180,7 @@ public class Menu3D_WorldSelect : MonoBehaviour
 
         if(purchaseState == UIState.UnlockedAllWorlds || purchaseState == UIState.RefreshWorldSelect)
         {
-            for (int i = 0; i < worlds.Count - 1; i++)
+            for (int i = 0; i < worlds.Count; i++)
             {
                 RefreshWorld(i);
                 SwitchWorldTitle();
@@ -190,7 +190,7 @@ public class Menu3D_WorldSelect : MonoBehaviour
         }
         else if(purchaseState == UIState.ClearProgress)
         {
-            for (int i = 0; i < worlds.Count - 1; i++)
+            for (int i = 0; i < worlds.Count; i++)
             {
                 GameManager.World world = GameManager.Instance.GetWorld(i);
                 GameManager.Instance.ResetStarsCollected();

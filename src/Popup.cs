@@ -84,10 +84,11 @@ public class Popup : MonoBehaviour
             // Make the fade in
             UIManager.Instance.popupFade.SetBool("active", true);
 
+			popInTime = Time.realtimeSinceStartup;
 			for (int i = 0; i < popupAnimations.Count; i++)
 			{
 				float time = popupAnimations[i].PlayAnimation(PopupAnimation.moveState.PopIn);
-				popInTime = Time.realtimeSinceStartup + time;
+				popInTime = Mathf.Max(popInTime, Time.realtimeSinceStartup + time);
 			}
 
 			MasterAudio.PlaySound(popInSound);
@@ -102,10 +103,11 @@ public class Popup : MonoBehaviour
 		// Make the fade out
 		UIManager.Instance.popupFade.SetBool("active", false);
 
+		popOutTime = Time.realtimeSinceStartup;
 		for (int i = 0; i < popupAnimations.Count; i++)
 		{
 			float time = popupAnimations[i].PlayAnimation(PopupAnimation.moveState.PopOut);
-			popOutTime = Time.realtimeSinceStartup + time;
+			popOutTime = Mathf.Max(popOutTime, Time.realtimeSinceStartup + time);
 		}
 	}
 

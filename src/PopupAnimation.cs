@@ -69,6 +69,7 @@ public class PopupAnimation : MonoBehaviour
 				estimatedTime = PopIn();
 			}else{
 				popInTimer = popInDelay;
+				estimatedTime = (myAnimation && !myAnimator) ? popInAnimation.length : myAnimator.GetCurrentAnimatorStateInfo(0).length + 0.1f;
 			}
 			return popInDelay + estimatedTime;
 		}else if (state == moveState.PopOut){
@@ -76,6 +77,7 @@ public class PopupAnimation : MonoBehaviour
 				estimatedTime = PopOut();
 			}else{
 				popOutTimer = popOutDelay;
+				estimatedTime = (myAnimation && !myAnimator) ? popOutAnimation.length : myAnimator.GetCurrentAnimatorStateInfo(0).length + 0.1f;
 			}
 			return popOutDelay + estimatedTime;
 		}else{

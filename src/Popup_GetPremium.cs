@@ -154,7 +154,7 @@ public class Popup_GetPremium : MonoBehaviour
 
 	void UpdateTime()
 	{
-		if(!GameManager.Instance)
+		if(!GameManager.Instance || !AdManager.Instance)
 			return;
 		System.DateTime timeNow = System.DateTime.UtcNow;
 		unlockTimestamp = GameManager.Instance.GetCurrentUnlockTime();
@@ -195,7 +195,7 @@ public class Popup_GetPremium : MonoBehaviour
 		}
         else
         {
-            if (waitingAnimator.GetBool("Waiting"))
+            if (waitingAnimator && waitingAnimator.GetBool("Waiting"))
             {
                 waitingAnimator.SetBool("Waiting", false);
             }

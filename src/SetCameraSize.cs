@@ -17,9 +17,9 @@ public class SetCameraSize : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        // With defaultSize 5 and 1080x1920, defaultYSize is about 8.89. On a 1080x2160 screen the
-        // size becomes about 17.8.
-        float defaultYSize = (defaultSize / (float)defaultResolution.x * defaultResolution.y);
+        // With defaultSize 5 and 1080x1920, defaultYSize is about 2.81. On a 1080x2160 screen the
+        // size becomes 5.625, and at 1080x1920 it stays 5.
+        float defaultYSize = (defaultSize / (float)defaultResolution.y * defaultResolution.x);
         float size = defaultYSize / (float)Screen.width * Screen.height;
 
         if (cameraType == CameraType.Orthohraphic)

@@ -1,9 +1,9 @@
 /*
  * Shows a world-selection tile only while its own box collider overlaps the scroll area's box
  * collider, two levels up the hierarchy. Start gathers every child collider except the tile's own,
- * and each frame CheckColliders compares the bounds. SetCollidersEnabled runs only when visibility
- * flips: it toggles those colliders and the "Root" child, restarts the progress fill and loads the
- * icon from Resources on show, and on hide clears and unloads the icon.
+ * and each frame CheckColliders compares the bounds. SetCollidersEnabled runs at Start and then only
+ * when visibility flips: it toggles those colliders and the "Root" child, restarts the progress fill
+ * and loads the icon from Resources on show, and on hide clears and unloads the icon.
  */
 using UnityEngine;
 using System.Collections.Generic;
@@ -28,8 +28,7 @@ public class WorldInfo : MonoBehaviour
 	List<Collider> worldColliders = new List<Collider>();
 
 	/// <summary>
-	/// Starts true, so the first check acts only when the tile begins out of view, in which case it
-	/// hides the tile.
+	/// Whether the tile is shown; Start sets it by showing or hiding the tile as it begins.
 	/// </summary>
 	bool active = true;
 	
@@ -51,7 +50,7 @@ public class WorldInfo : MonoBehaviour
 				worldColliders.Add(collider);
 			}
 		}
-		CheckColliders();
+		SetCollidersEnabled(visibilityCollider.bounds.Intersects(scrollCollider.bounds));
 	}
 	
 	

@@ -344,8 +344,9 @@ public class DesignerTests : GameTest
 		});
 		EngineLoop.Step();
 		Assert.Equal(new[] { 1f, 1.5f, 1.5f }, cameras.Select(c => c.transform.localScale.y));
-		Assert.Equal(17.78f, cameras[1].orthographicSize, 2);
-		Assert.Equal(17.78f, cameras[2].fieldOfView, 2);
+		Assert.Equal(5f, cameras[0].orthographicSize, 4); // the default size at the default resolution
+		Assert.Equal(5.625f, cameras[1].orthographicSize, 4);
+		Assert.Equal(5.625f, cameras[2].fieldOfView, 4);
 		Assert.Equal(cameras[0].orthographicSize / 1920, cameras[1].orthographicSize / 2160, 4); // the same width in view
 		Assert.Null(GameObject.Find("AnchorCamera"));
 		Assert.Equal(new Vector3(4, 7, 2), corner.transform.localPosition);

@@ -171,10 +171,22 @@ public class MenuTests : GameTest
 		Assert.True(GameManager.Instance.worlds[1].unlocked);
 		Assert.False(GameObject.Find("Button_UnlockAllWorlds"));
 		Assert.True(GameObject.Find("Button_WorldShop"));
+		// every tile is refreshed, the last one too
+		WorldInfo last = Find<WorldInfo>("world3");
+		Assert.True(last.playButton.activeSelf && !last.lockedRoot.activeSelf);
 
 		Key(KeyCode.Escape);
 		Click("Button_WorldShop");
 		Assert.Equal(Popup_Shop.ShopState.hats, GameManager.Instance.shopState);
+
+		// clearing the progress locks every world but the first again, the last one too
+		Key(KeyCode.Escape);
+		UIManager.Instance.PopIn("DebugMenu");
+		EngineLoop.Run(0.5f);
+		Click("Button_ClearProgress");
+		Assert.Equal(new[] { true, false, false }, GameManager.Instance.worlds.Select(w => w.unlocked));
+		Assert.True(!last.playButton.activeSelf && last.lockedRoot.activeSelf);
+		Assert.True(GameObject.Find("Button_UnlockAllWorlds"));
 	}
 
 	[Fact]

@@ -85,6 +85,9 @@ public class OptionsTests : GameTest
 	public void LanguageSwitchesFontButtonsAndLogo()
 	{
 		StartGame();
+		// only the language's logo is shown: the default one at the start
+		Transform menu = GameObject.Find("MenuBackground").transform;
+		Assert.True(menu.Find("Logo").gameObject.activeSelf && !menu.Find("Logo_ZH").gameObject.activeSelf);
 		FontSwitcher fonts = GameObject.Find("FontSwitcher").GetComponent<FontSwitcher>();
 		Assert.Equal("Font_Latin", fonts.referenceFontAtlas.replacement.name);
 		GoToOptions();
@@ -109,7 +112,8 @@ public class OptionsTests : GameTest
 
 		// back at the main menu the Chinese logo plays
 		Click(Options + "Button_Back", 4f);
-		Assert.True(GameObject.Find("MenuBackground").transform.Find("Logo_ZH").GetComponent<Animator>().GetBool("Active"));
+		Assert.True(menu.Find("Logo_ZH").GetComponent<Animator>().GetBool("Active"));
+		Assert.True(menu.Find("Logo_ZH").gameObject.activeSelf && !menu.Find("Logo").gameObject.activeSelf);
 
 		GoToOptions();
 		Click(Options + "Button_Language");

@@ -62,6 +62,21 @@ public class ProgressTests : GameTest
 	}
 
 	[Fact]
+	public void TenthLevelsKeepTheirWorldInTheirIds()
+	{
+		Scenes.RegisterUpdatedWorlds(worlds =>
+		{
+			for (int w = 0; w < 2; w++)
+				while (worlds[w].levels.Count < 11) worlds[w].levels.Add(new GameManager.Level { levelName = "More", medal = new GameManager.Medal() });
+		});
+		StartGame();
+		Assert.Equal("World1_Level_10", Level(0, 10).levelID);
+		Assert.Equal("World2_Level_10", Level(1, 9).levelID);
+		Assert.Same(Level(1, 9), Game.GetLevel("World2_Level_10"));
+		NoErrors();
+	}
+
+	[Fact]
 	public void CompletingALevelKeepsItsBestRunAndOpensTheNext()
 	{
 		StartGame();

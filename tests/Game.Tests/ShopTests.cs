@@ -315,6 +315,23 @@ public class ShopTests : GameTest
 	}
 
 	[Fact]
+	public void WithNoSeasonOnAHatWithNoUnlockIdStaysLocked()
+	{
+		StartGame();
+		SeasonManager.Instance.seasons.ForEach(s => s.seasonDurations.Clear());
+		CustomizationManager.Instance.customizationCategories[0].items.Add(new CustomizationManager.CustomizationItem
+		{
+			itemName = "PAID", itemId = "hat_paid", itemResource = "Hats/hat_top", itemIconResource = "Hats/Icons/hat_top", unlockId = "",
+		});
+		// the manager looks again every 1800 s
+		EngineLoop.Step(1900f);
+		EngineLoop.Run(1f);
+		Assert.False(Unlocked("hat_paid"));
+		Assert.Null(Find("UI/CustomizationUnlocked"));
+		NoErrors();
+	}
+
+	[Fact]
 	public void TheSeasonOnAtStartUnlocksItsHatAndReskinsTheMenuAndTheNextOneFollows()
 	{
 		SceneManager.LoadScene("Startup");
