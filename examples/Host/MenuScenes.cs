@@ -53,11 +53,12 @@ public static partial class Scenes
 		select.youtubeUrl = "https://www.youtube.com/";
 
 		// the scroll view: a fixed area (its box decides which tile is in view) holding the panel that
-		// scrolls, which is also the grid of tiles; it starts off to the side until the screen lays it out
+		// scrolls, which is also the grid of tiles; it starts with the first world's cell (the second, after
+		// the tile the screen copies) in view
 		BoxCollider area = Add<BoxCollider>("ScrollArea", t);
 		area.size = new Vector3(10f, 8f, 1f);
 		GameObject panel = Obj("Worlds", area.transform);
-		panel.transform.localPosition = new Vector3(1000f, 0f, 0f);
+		panel.transform.localPosition = new Vector3(-12f, 0f, 0f);
 		panel.AddComponent<UIPanel>();
 		select.centerOnChild = panel.AddComponent<UICenterOnChild>();
 		select.scrollViewGrid = panel.AddComponent<UIGrid>();

@@ -111,6 +111,7 @@ public class MenuTests : GameTest
 		WorldInfo first = GameObject.Find("world1").GetComponent<WorldInfo>();
 		WorldInfo second = GameObject.Find("world2").GetComponent<WorldInfo>();
 		Assert.True(first.playButton.activeInHierarchy);
+		// the first tile is in view from the start: its icon is loaded
 		Assert.NotNull(first.icon.mainTexture);
 		Assert.False(second.transform.Find("Root").gameObject.activeSelf);
 		Assert.True(GameObject.Find("dot1").GetComponent<Animator>().GetBool("active"));
@@ -379,6 +380,7 @@ public class MenuTests : GameTest
 			Object.DontDestroyOnLoad(root.gameObject);
 			Scenes.AddMenu<UIPanel>("First", root, 0.5f);
 			Scenes.AddMenu<UIPanel>("Second", root, 1f);
+			Scenes.Obj("Bare", root).AddComponent<Menu>().menuID = "Bare";
 		});
 		StartGame();
 		UIManager ui = UIManager.Instance;
@@ -405,6 +407,55 @@ public class MenuTests : GameTest
 		Assert.Null(ActiveMenu());
 		Assert.False(GameObject.Find("Second"));
 		Assert.True(ui.camerasEnabled);
+
+		// a menu with no move animation is in, and out, on the next frame
+		ui.PushIn("Bare");
+		EngineLoop.Run(0.05f);
+		Assert.Equal("Bare", ActiveMenu());
+		Assert.True(ui.camerasEnabled);
+		ui.PushOut();
+		EngineLoop.Run(0.05f);
+		Assert.Null(ActiveMenu());
+		Assert.False(GameObject.Find("Bare"));
+		Assert.True(ui.camerasEnabled);
+		NoErrors();
+	}
+
+	// a part of a popup with its own pop animation, started after a delay
+	static void PopupPart(Transform popup, float length, float delay)
+	{
+		GameObject part = Scenes.Obj("Part", popup);
+		part.AddComponent<Animation>();
+		PopupAnimation pop = part.AddComponent<PopupAnimation>();
+		pop.popInAnimation = new AnimationClip { name = "Part_In", length = length };
+		pop.popOutAnimation = new AnimationClip { name = "Part_Out", length = length };
+		pop.popInDelay = delay;
+	}
+
+	[Fact]
+	public void UIManagerWaitsForAPopupsLongestAndDelayedAnimations()
+	{
+		EngineLoop.Build(() =>
+		{
+			Transform root = Scenes.Obj("TestPopups").transform;
+			Object.DontDestroyOnLoad(root.gameObject);
+			// the longest animation first, a shorter one last
+			PopupPart(Scenes.AddPopup<UIPanel>("Slow", root, 1f).transform, 0.2f, 0f);
+			// a part that starts late: it ends at 0.8 s
+			PopupPart(Scenes.AddPopup<UIPanel>("Late", root, 0.2f).transform, 0.5f, 0.3f);
+		});
+		StartGame();
+		UIManager ui = UIManager.Instance;
+		foreach (string id in new[] { "Slow", "Late" })
+		{
+			ui.PopIn(id);
+			EngineLoop.Run(0.6f);
+			Assert.False(ui.camerasEnabled, id);
+			EngineLoop.Run(0.5f);
+			Assert.True(ui.camerasEnabled, id);
+			Key(KeyCode.Escape, 1.5f);
+			Assert.Null(ActivePopup());
+		}
 		NoErrors();
 	}
 }
