@@ -111,6 +111,7 @@ public class MenuTests : GameTest
 		WorldInfo first = GameObject.Find("world1").GetComponent<WorldInfo>();
 		WorldInfo second = GameObject.Find("world2").GetComponent<WorldInfo>();
 		Assert.True(first.playButton.activeInHierarchy);
+		// the first tile is in view from the start: its icon is loaded
 		Assert.NotNull(first.icon.mainTexture);
 		Assert.False(second.transform.Find("Root").gameObject.activeSelf);
 		Assert.True(GameObject.Find("dot1").GetComponent<Animator>().GetBool("active"));
@@ -171,10 +172,22 @@ public class MenuTests : GameTest
 		Assert.True(GameManager.Instance.worlds[1].unlocked);
 		Assert.False(GameObject.Find("Button_UnlockAllWorlds"));
 		Assert.True(GameObject.Find("Button_WorldShop"));
+		// every tile is refreshed, the last one too
+		WorldInfo last = Find<WorldInfo>("world3");
+		Assert.True(last.playButton.activeSelf && !last.lockedRoot.activeSelf);
 
 		Key(KeyCode.Escape);
 		Click("Button_WorldShop");
 		Assert.Equal(Popup_Shop.ShopState.hats, GameManager.Instance.shopState);
+
+		// clearing the progress locks every world but the first again, the last one too
+		Key(KeyCode.Escape);
+		UIManager.Instance.PopIn("DebugMenu");
+		EngineLoop.Run(0.5f);
+		Click("Button_ClearProgress");
+		Assert.Equal(new[] { true, false, false }, GameManager.Instance.worlds.Select(w => w.unlocked));
+		Assert.True(!last.playButton.activeSelf && last.lockedRoot.activeSelf);
+		Assert.True(GameObject.Find("Button_UnlockAllWorlds"));
 	}
 
 	[Fact]
@@ -367,6 +380,7 @@ public class MenuTests : GameTest
 			Object.DontDestroyOnLoad(root.gameObject);
 			Scenes.AddMenu<UIPanel>("First", root, 0.5f);
 			Scenes.AddMenu<UIPanel>("Second", root, 1f);
+			Scenes.Obj("Bare", root).AddComponent<Menu>().menuID = "Bare";
 		});
 		StartGame();
 		UIManager ui = UIManager.Instance;
@@ -393,6 +407,55 @@ public class MenuTests : GameTest
 		Assert.Null(ActiveMenu());
 		Assert.False(GameObject.Find("Second"));
 		Assert.True(ui.camerasEnabled);
+
+		// a menu with no move animation is in, and out, on the next frame
+		ui.PushIn("Bare");
+		EngineLoop.Run(0.05f);
+		Assert.Equal("Bare", ActiveMenu());
+		Assert.True(ui.camerasEnabled);
+		ui.PushOut();
+		EngineLoop.Run(0.05f);
+		Assert.Null(ActiveMenu());
+		Assert.False(GameObject.Find("Bare"));
+		Assert.True(ui.camerasEnabled);
+		NoErrors();
+	}
+
+	// a part of a popup with its own pop animation, started after a delay
+	static void PopupPart(Transform popup, float length, float delay)
+	{
+		GameObject part = Scenes.Obj("Part", popup);
+		part.AddComponent<Animation>();
+		PopupAnimation pop = part.AddComponent<PopupAnimation>();
+		pop.popInAnimation = new AnimationClip { name = "Part_In", length = length };
+		pop.popOutAnimation = new AnimationClip { name = "Part_Out", length = length };
+		pop.popInDelay = delay;
+	}
+
+	[Fact]
+	public void UIManagerWaitsForAPopupsLongestAndDelayedAnimations()
+	{
+		EngineLoop.Build(() =>
+		{
+			Transform root = Scenes.Obj("TestPopups").transform;
+			Object.DontDestroyOnLoad(root.gameObject);
+			// the longest animation first, a shorter one last
+			PopupPart(Scenes.AddPopup<UIPanel>("Slow", root, 1f).transform, 0.2f, 0f);
+			// a part that starts late: it ends at 0.8 s
+			PopupPart(Scenes.AddPopup<UIPanel>("Late", root, 0.2f).transform, 0.5f, 0.3f);
+		});
+		StartGame();
+		UIManager ui = UIManager.Instance;
+		foreach (string id in new[] { "Slow", "Late" })
+		{
+			ui.PopIn(id);
+			EngineLoop.Run(0.6f);
+			Assert.False(ui.camerasEnabled, id);
+			EngineLoop.Run(0.5f);
+			Assert.True(ui.camerasEnabled, id);
+			Key(KeyCode.Escape, 1.5f);
+			Assert.Null(ActivePopup());
+		}
 		NoErrors();
 	}
 }
