@@ -157,6 +157,11 @@ public class PiecesTests1 : GameTest
 		Assert.True(balloon.balloonAnimator.GetBool("Popped"));
 		Assert.Equal(CordManager.CordState.pullBack, tongue.cordState);
 		Assert.Equal(CordManager.DeathType.spiked, tongue.deathType);
+		// the one point it wrapped slides off the popped balloon and the tongue comes home whole
+		EngineLoop.Run(2f);
+		Assert.Equal(CordManager.CordState.waiting, tongue.cordState);
+		Assert.Empty(tongue.hits);
+		Near(handle, tongue.handleTransform.position, 0.2f);
 		NoErrors();
 	}
 
@@ -367,6 +372,36 @@ public class PiecesTests1 : GameTest
 		Release(toA);
 		EngineLoop.Run(2f);
 		Assert.Equal(0f, spider.spiderAnimator.GetFloat("Squeeze"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void SpiderKilledUnderOneTongueScaresThatTongueOnly()
+	{
+		Spider spider = null;
+		Transform saw = null;
+		Play(level =>
+		{
+			spider = Scenes.AddSpiderWeb(level, new Vector2(0, 3), 1.5f, new Vector2(0, 0.3f));
+			Scenes.AddCharacter(level, new Vector2(5f, -1.5f), 12f);
+			Scenes.AddBalloon(level, new Vector2(3f, -1f));
+			saw = Scenes.AddSawBlade(level, new Vector2(-4f, 5f));
+		});
+		CordManager.Cords[] tongues = GameObject.Find("_CordManager").GetComponent<CordManager>().GetTongues().ToArray();
+		Vector2 a = tongues[0].handleTransform.position, b = tongues[1].handleTransform.position;
+		Vector2 toA = new Vector2(1.5f, 4.7f), toB = new Vector2(1f, 3f);
+		Fingers(TouchPhase.Began, a, b);
+		for (int i = 1; i <= 100; i++) Fingers(TouchPhase.Moved, Vector2.Lerp(a, toA, i / 40f), Vector2.Lerp(b, toB, i / 40f));
+		// the first tongue wraps the spider, the second only the balloon
+		CircleCollider2D body = spider.GetComponent<CircleCollider2D>();
+		Assert.Contains(tongues[0].hits, h => h.movingCollider == body);
+		Assert.NotEmpty(tongues[1].hits);
+		Assert.DoesNotContain(tongues[1].hits, h => h.movingCollider == body);
+		saw.position = spider.transform.position;
+		for (int i = 0; i < 10; i++) Fingers(TouchPhase.Stationary, toA, toB);
+		Assert.True(spider.spiderAnimator.GetBool("Spiked"));
+		Assert.Equal(CordManager.DeathType.scared, tongues[0].deathType);
+		Assert.Equal(CordManager.CordState.update, tongues[1].cordState);
 		NoErrors();
 	}
 
