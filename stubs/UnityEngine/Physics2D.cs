@@ -165,9 +165,30 @@ namespace UnityEngine
 				{
 					float t = (float)i / Math.Min(steps, 2000);
 					if (best.HasValue && t >= best) break;
-					if (Distance(Vector2.LerpUnclamped(a, b, t)) <= radius) { best = t; break; }
+					if (Distance(Vector2.LerpUnclamped(a, b, t)) > radius) continue;
+					// the rim lies between the last step outside and this one
+					float outside = (float)(i - 1) / Math.Min(steps, 2000);
+					for (int k = 0; k < 20; k++)
+					{
+						float m = (outside + t) / 2;
+						if (Distance(Vector2.LerpUnclamped(a, b, m)) <= radius) t = m; else outside = m;
+					}
+					best = t;
+					break;
 				}
 			return best;
+		}
+		// the outward surface normal where a ray a→b meets the shape at p; a ray that starts inside gets its own direction reversed
+		public Vector2 Normal(Vector2 p, Vector2 a, Vector2 b)
+		{
+			if (Contains(a)) return -(b - a).normalized;
+			var (s, e) = Segments().OrderBy(seg => PointSegment(p, seg.Item1, seg.Item2)).First();
+			Vector2 se = e - s;
+			float l = se.sqrMagnitude;
+			Vector2 rim = s + se * (l < 1e-12f ? 0 : Mathf.Clamp01(Vector2.Dot(p - s, se) / l));
+			if ((p - rim).sqrMagnitude > 1e-10f) return (p - rim).normalized;
+			Vector2 n = new Vector2(-se.y, se.x).normalized;
+			return Vector2.Dot(n, a - p) < 0 ? -n : n;
 		}
 		static float? Intersect(Vector2 a, Vector2 b, Vector2 p, Vector2 q)
 		{
@@ -315,9 +336,13 @@ namespace UnityEngine
 			float length = (b - a).magnitude;
 			foreach (Collider2D c in Colliders(layerMask))
 			{
-				float? t = c.WorldShape().Cast(a, b);
+				Shape2D shape = c.WorldShape();
+				float? t = shape.Cast(a, b);
 				if (t.HasValue)
-					hits.Add(new RaycastHit2D { collider = c, fraction = t.Value, distance = t.Value * length, point = Vector2.LerpUnclamped(a, b, t.Value), normal = -(b - a).normalized });
+				{
+					Vector2 point = Vector2.LerpUnclamped(a, b, t.Value);
+					hits.Add(new RaycastHit2D { collider = c, fraction = t.Value, distance = t.Value * length, point = point, normal = shape.Normal(point, a, b) });
+				}
 			}
 			return hits.OrderBy(h => h.fraction);
 		}
