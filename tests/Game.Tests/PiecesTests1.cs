@@ -406,6 +406,48 @@ public class PiecesTests1 : GameTest
 	}
 
 	[Fact]
+	public void BalloonPoppedUnderTheSecondTongueLoopedTwiceAroundItFreesThatTongueOnly()
+	{
+		Balloon balloon = null;
+		Transform saw = null;
+		Play(level =>
+		{
+			balloon = Scenes.AddBalloon(level, new Vector2(0, 0));
+			Scenes.AddBalloon(level, new Vector2(0, -3));
+			Scenes.AddBalloon(level, new Vector2(-3.5f, 0));
+			Scenes.AddCharacter(level, new Vector2(5f, -1.5f), 20f);
+			saw = Scenes.AddSawBlade(level, new Vector2(-4f, 5f));
+		});
+		CordManager.Cords[] tongues = GameObject.Find("_CordManager").GetComponent<CordManager>().GetTongues().ToArray();
+		Vector2 a = tongues[0].handleTransform.position, b = tongues[1].handleTransform.position;
+		// the first tongue winds one and a half times around its balloon; the second goes over the top balloon, around
+		// the one below it and back around the top one
+		Vector2[] pathA = { a, new Vector2(-4.5f, 3.2f), new Vector2(-2.5f, 3.2f), new Vector2(-2.5f, 0.8f), new Vector2(-4.5f, 0.8f), new Vector2(-4.5f, 3.2f), new Vector2(-2.5f, 3.2f), new Vector2(-2.5f, 1f) };
+		Vector2[] pathB = { b, new Vector2(2.5f, -2f), new Vector2(1.5f, 3.5f), new Vector2(-1.5f, 3.5f), new Vector2(-1.5f, 0.5f), new Vector2(1.5f, 0.5f), new Vector2(1.5f, -2.5f),
+			new Vector2(-1.5f, -2.5f), new Vector2(-1.5f, 0.5f), new Vector2(1.5f, 0.5f), new Vector2(1.5f, 3f), new Vector2(-1f, 3.5f) };
+		Vector2 toA = pathA[pathA.Length - 1], toB = pathB[pathB.Length - 1];
+		Fingers(TouchPhase.Began, a, b);
+		for (int s = 1; s < pathA.Length; s++)
+			for (int i = 1; i <= 30; i++) Fingers(TouchPhase.Moved, Vector2.Lerp(pathA[s - 1], pathA[s], i / 30f), b);
+		for (int s = 1; s < pathB.Length; s++)
+			for (int i = 1; i <= 30; i++) Fingers(TouchPhase.Moved, toA, Vector2.Lerp(pathB[s - 1], pathB[s], i / 30f));
+		CircleCollider2D ring = tongues[1].hits[0].movingCollider;
+		Assert.Same(balloon.moveRigidbody.transform, ring.transform.parent.parent);
+		Assert.Same(ring, tongues[1].hits.Last().movingCollider);
+		Assert.Contains(tongues[1].hits, h => h.movingCollider != ring);
+		int held = tongues[0].hits.Count;
+		Assert.True(held > tongues[1].hits.Count);
+		saw.position = balloon.moveRigidbody.position;
+		for (int i = 0; i < 60; i++) Fingers(TouchPhase.Stationary, toA, toB);
+		Assert.True(balloon.balloonAnimator.GetBool("Popped"));
+		Assert.Equal(CordManager.CordState.waiting, tongues[1].cordState);
+		Assert.Empty(tongues[1].hits);
+		Assert.Equal(CordManager.CordState.update, tongues[0].cordState);
+		Assert.Equal(held, tongues[0].hits.Count);
+		NoErrors();
+	}
+
+	[Fact]
 	public void GumCatchesTheTongueOnlyWhenItPullsBackAndLetsGoWhenDraggedAroundForTheSolutionToGoOn()
 	{
 		Gum gum = null;
