@@ -183,11 +183,9 @@ namespace UnityEngine
 		{
 			if (Contains(a)) return -(b - a).normalized;
 			var (s, e) = Segments().OrderBy(seg => PointSegment(p, seg.Item1, seg.Item2)).First();
-			Vector2 se = e - s;
-			float l = se.sqrMagnitude;
-			Vector2 rim = s + se * (l < 1e-12f ? 0 : Mathf.Clamp01(Vector2.Dot(p - s, se) / l));
+			Vector2 rim = Closest(p, s, e);
 			if ((p - rim).sqrMagnitude > 1e-10f) return (p - rim).normalized;
-			Vector2 n = new Vector2(-se.y, se.x).normalized;
+			Vector2 n = new Vector2(s.y - e.y, e.x - s.x).normalized;
 			return Vector2.Dot(n, a - p) < 0 ? -n : n;
 		}
 		static float? Intersect(Vector2 a, Vector2 b, Vector2 p, Vector2 q)
@@ -199,12 +197,14 @@ namespace UnityEngine
 			float t = (ap.x * s.y - ap.y * s.x) / d, u = (ap.x * r.y - ap.y * r.x) / d;
 			return t >= 0 && t <= 1 && u >= 0 && u <= 1 ? t : (float?)null;
 		}
-		static float PointSegment(Vector2 p, Vector2 a, Vector2 b)
+		static float PointSegment(Vector2 p, Vector2 a, Vector2 b) => (p - Closest(p, a, b)).magnitude;
+		// the point of the segment a→b nearest to p
+		static Vector2 Closest(Vector2 p, Vector2 a, Vector2 b)
 		{
 			Vector2 ab = b - a;
 			float l = ab.sqrMagnitude;
 			float t = l < 1e-12f ? 0 : Mathf.Clamp01(Vector2.Dot(p - a, ab) / l);
-			return (p - (a + ab * t)).magnitude;
+			return a + ab * t;
 		}
 		static float SegmentSegment(Vector2 a, Vector2 b, Vector2 c, Vector2 d)
 		{
