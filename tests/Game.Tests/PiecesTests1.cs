@@ -65,7 +65,7 @@ public class PiecesTests1 : GameTest
 		EngineLoop.Run(2f);
 	}
 
-	static CordManager.Cords Tongue() => GameObject.Find("_CordManager").GetComponent<CordManager>().GetTongues()[0];
+	static CordManager.Cords Tongue(int i = 0) => GameObject.Find("_CordManager").GetComponent<CordManager>().GetTongues()[i];
 
 	[Fact]
 	public void BalloonGrowsByTapsShrinksWhileHeldWithinItsLimitsAndIsRestoredOnRestart()
@@ -357,7 +357,7 @@ public class PiecesTests1 : GameTest
 			spider = Scenes.AddSpiderWeb(level, new Vector2(0, 3), 1.5f, new Vector2(0, 0.3f));
 			Scenes.AddCharacter(level, new Vector2(5f, -1.5f), 12f);
 		});
-		CordManager.Cords[] tongues = GameObject.Find("_CordManager").GetComponent<CordManager>().GetTongues().ToArray();
+		CordManager.Cords[] tongues = { Tongue(0), Tongue(1) };
 		Vector2 a = tongues[0].handleTransform.position, b = tongues[1].handleTransform.position;
 		Vector2 toA = new Vector2(1.5f, 4.7f), toB = new Vector2(-1.5f, 4.7f);
 		Fingers(TouchPhase.Began, a, b);
@@ -387,7 +387,7 @@ public class PiecesTests1 : GameTest
 			Scenes.AddBalloon(level, new Vector2(3f, -1f));
 			saw = Scenes.AddSawBlade(level, new Vector2(-4f, 5f));
 		});
-		CordManager.Cords[] tongues = GameObject.Find("_CordManager").GetComponent<CordManager>().GetTongues().ToArray();
+		CordManager.Cords[] tongues = { Tongue(0), Tongue(1) };
 		Vector2 a = tongues[0].handleTransform.position, b = tongues[1].handleTransform.position;
 		Vector2 toA = new Vector2(1.5f, 4.7f), toB = new Vector2(1f, 3f);
 		Fingers(TouchPhase.Began, a, b);
@@ -418,7 +418,7 @@ public class PiecesTests1 : GameTest
 			Scenes.AddCharacter(level, new Vector2(5f, -1.5f), 20f);
 			saw = Scenes.AddSawBlade(level, new Vector2(-4f, 5f));
 		});
-		CordManager.Cords[] tongues = GameObject.Find("_CordManager").GetComponent<CordManager>().GetTongues().ToArray();
+		CordManager.Cords[] tongues = { Tongue(0), Tongue(1) };
 		Vector2 a = tongues[0].handleTransform.position, b = tongues[1].handleTransform.position;
 		// the first tongue winds one and a half times around its balloon; the second goes over the top balloon, around
 		// the one below it and back around the top one

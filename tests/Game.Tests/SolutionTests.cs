@@ -207,11 +207,7 @@ public class SolutionTests : GameTest
 		// the tongue pressed over the button and let go, twice
 		for (int press = 0; press < 2; press++)
 		{
-			Player.Touch(Tongue().handleTransform.position, TouchPhase.Began);
-			EngineLoop.Step();
-			Player.Touch(new Vector2(1, -1.5f), TouchPhase.Moved);
-			EngineLoop.Run(2f);
-			Player.Touch(new Vector2(1, -1.5f), TouchPhase.Ended);
+			DragTongue(new Vector2(1, -1.5f));
 			EngineLoop.Run(2f);
 			Assert.False(Markers()["ButtonPress"]);
 		}
