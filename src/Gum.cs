@@ -102,11 +102,11 @@ public class Gum : MonoBehaviour
 		stickPoint.z = root.position.z;
 
 		float tongueDist = Vector2.Distance (sway3.position, sway1.position);
-		float t1 = Mathf.Lerp (1f, 0.2f, tongueDist-0.1f);
-		float t2 = Mathf.Lerp (1f, 0.9f, tongueDist - 0.3f);
+		float tongueSize = Mathf.Lerp (1f, 0.2f, tongueDist-0.1f);
+		float gumSize = Mathf.Lerp (1f, 0.9f, tongueDist - 0.3f);
 
-		Vector3 tongueScale = new Vector3 (t1, t1, t1);
-		Vector3 gumScale = new Vector3 (t2, t2, t2);
+		Vector3 tongueScale = new Vector3 (tongueSize, tongueSize, tongueSize);
+		Vector3 gumScale = new Vector3 (gumSize, gumSize, gumSize);
 
 		sway2.localScale = tongueScale;
 		baseSprite.localScale = gumScale;
@@ -129,8 +129,8 @@ public class Gum : MonoBehaviour
 			handleFollowRigidbody.AddForce (followForce, ForceMode2D.Impulse);
 		}
 
-		float val = cordManager.GetTongueLengthleft (activeHandle);
-		handleFollowSpring.frequency = Mathf.Lerp (0.1f, 3f, val);
+		float tongueLengthLeft = cordManager.GetTongueLengthleft (activeHandle);
+		handleFollowSpring.frequency = Mathf.Lerp (0.1f, 3f, tongueLengthLeft);
 	}
 
 	void OnGameEvent (GameplayState state)
