@@ -125,8 +125,8 @@ public class Balloon : MonoBehaviour
 
         randomZOrder = Vector3.zero;
 
-        float value = Mathf.InverseLerp(-12, 12, balloonColliderTransform.position.y);
-        randomZOrder.z = Mathf.Lerp(value, -0.01f, 0.1f);
+        float heightAlpha = Mathf.InverseLerp(-12, 12, balloonColliderTransform.position.y);
+        randomZOrder.z = Mathf.Lerp(heightAlpha, -0.01f, 0.1f);
 
         float randomValue = UnityEngine.Random.Range(-0.0005f, 0.0005f);
         randomZOrder.z += randomValue;
