@@ -35,21 +35,21 @@ public class Slider : MonoBehaviour
 			mousePos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 		}
 
-		float segmentLength = sliderRight.position.x - sliderLeft.position.x;
+		float xSegmentLength = sliderRight.position.x - sliderLeft.position.x;
 		float ySegmentlength = sliderRight.position.y - sliderLeft.position.y;
 
 		float posX = mousePos.x - sliderLeft.position.x;
 		float posY = mousePos.y - sliderLeft.position.y;
 
-		float dot = segmentLength * posX + ySegmentlength * posY;
+		float dot = xSegmentLength * posX + ySegmentlength * posY;
 
-		float length = segmentLength * segmentLength + ySegmentlength * ySegmentlength;
+		float sqrLength = xSegmentLength * xSegmentLength + ySegmentlength * ySegmentlength;
 
-		float newPos = dot / length;
+		float newPos = dot / sqrLength;
 
 		newPos = Mathf.Clamp (newPos, 0, 1);
 
-		float updateXpos = sliderLeft.position.x + segmentLength * newPos;
+		float updateXpos = sliderLeft.position.x + xSegmentLength * newPos;
 
 		float updateYpos = sliderLeft.position.y + ySegmentlength * newPos;
 
