@@ -41,9 +41,9 @@ public class ActivatorButton : MonoBehaviour
 		onPos = new Vector3(0, OnPosition, 0);
 		offPos = new Vector3(0, OffPosition, 0);
 
-		GameObject go = GameObject.Find("_GameplayManager");
-		if (go)
-			gameplayManager = go.GetComponent<GameplayManager>();
+		GameObject gameplayManagerObj = GameObject.Find("_GameplayManager");
+		if (gameplayManagerObj)
+			gameplayManager = gameplayManagerObj.GetComponent<GameplayManager>();
 
 		outerCollider = transform.Find("OuterCollider").GetComponent<Collider2D>();
 		activator = transform.parent.GetComponent<ActivatorObject>();

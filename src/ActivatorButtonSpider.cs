@@ -23,9 +23,9 @@ public class ActivatorButtonSpider : MonoBehaviour
 	{
 		Messenger.AddListener<GameplayState>("Gameplay Event", OnGameEvent);
 
-		GameObject go = GameObject.Find("_GameplayManager");
-		if (go)
-			gameplayManager = go.GetComponent<GameplayManager>();
+		GameObject gameplayManagerObj = GameObject.Find("_GameplayManager");
+		if (gameplayManagerObj)
+			gameplayManager = gameplayManagerObj.GetComponent<GameplayManager>();
 
 		activator = transform.parent.GetComponent<ActivatorObject>();
 		onLight.SetActive(false);
