@@ -85,9 +85,9 @@ public class SpiderWeb : MonoBehaviour
         float maxDist = 2f;
         float outMax = 2f;
 
-        float add = Mathf.InverseLerp(maxDist, 0f, distance) * outMax;
+        float pullFactor = Mathf.InverseLerp(maxDist, 0f, distance) * outMax;
 
-        centerRigidbody.AddForce(velocity * add);
+        centerRigidbody.AddForce(velocity * pullFactor);
     }
 
     public Triangle GetSpiderTriangle(Transform spiderTransform)
