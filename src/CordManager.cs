@@ -132,26 +132,26 @@ public class CordManager : MonoBehaviour
         //for loop in fixed for placing cords
         //for loop in update for pulling back
 
-        List<GoalObject> lO = new List<GoalObject>();
-        List<Handle> lC = new List<Handle>();
+        List<GoalObject> levelOutlets = new List<GoalObject>();
+        List<Handle> levelCords = new List<Handle>();
 
-        lO.AddRange(levelInfo.GetLevelOutlets());
-        for(int i = 0; i < lO.Count; i++)
+        levelOutlets.AddRange(levelInfo.GetLevelOutlets());
+        for(int i = 0; i < levelOutlets.Count; i++)
         {
             Outlets outlet = new Outlets();
-            outlet.outlet = lO[i];
-            outlet.position = lO[i].transform.position;
+            outlet.outlet = levelOutlets[i];
+            outlet.position = levelOutlets[i].transform.position;
             outlets.Add(outlet);
         }
         //get all cords in the level
-        lC.AddRange(levelInfo.GetLevelCords());
+        levelCords.AddRange(levelInfo.GetLevelCords());
         
-        for(int i = 0; i < lC.Count; i++)
+        for(int i = 0; i < levelCords.Count; i++)
         {
             Cords cord = new Cords();
-            cord.handleCollider = lC[i].transform.GetComponent<CircleCollider2D>();
-            cord.handleRigidBody = lC[i].transform.GetComponent<Rigidbody2D>();
-            cord.handleJoint = lC[i].transform.GetComponent<SpringJoint2D>();
+            cord.handleCollider = levelCords[i].transform.GetComponent<CircleCollider2D>();
+            cord.handleRigidBody = levelCords[i].transform.GetComponent<Rigidbody2D>();
+            cord.handleJoint = levelCords[i].transform.GetComponent<SpringJoint2D>();
 
             cord.handleRigidBody.isKinematic = true;
 
@@ -222,9 +222,8 @@ public class CordManager : MonoBehaviour
     private void Stuck(int index)
     {
         Cords cord = cords[index];
-        Vector2 v = (cord.followPoint.position - cord.handleRigidBody.position) * moveSpeed * 20 * Time.fixedDeltaTime;
+        Vector3 velocity = (cord.followPoint.position - cord.handleRigidBody.position) * moveSpeed * 20 * Time.fixedDeltaTime;
 
-        Vector3 velocity = (Vector3)(v);
         velocity = Vector3.ClampMagnitude(velocity, maxVelocity);
         cord.handleRigidBody.velocity = velocity;
         CalculateCordLength(index);
@@ -242,8 +241,8 @@ public class CordManager : MonoBehaviour
 
         CalculateCordLength(index);
         //Pitch stuff
-        float v = cord.maxCordLength - cord.cordLength;
-        float dist = Mathf.InverseLerp(0, cord.maxCordLength, v);
+        float lengthLeft = cord.maxCordLength - cord.cordLength;
+        float dist = Mathf.InverseLerp(0, cord.maxCordLength, lengthLeft);
         float pitch = Mathf.Lerp(3, 0, dist);
 
         MasterAudio.SetBusVolumeByName(tonguePullBuss, 1);
@@ -363,21 +362,21 @@ public class CordManager : MonoBehaviour
 
         Vector3 lastPoint = ReturnLastPoint(index);
 
-        float cRadius = cord.handleCollider.radius;
+        float handleRadius = cord.handleCollider.radius;
 
-        float touchLerp = Mathf.Clamp(Vector2.Distance(lastPoint, touchPosition) + cRadius, 0, 1);
-        lastPoint += (touchPosition - lastPoint).normalized * ((cRadius * 4) * touchLerp);
+        float touchLerp = Mathf.Clamp(Vector2.Distance(lastPoint, touchPosition) + handleRadius, 0, 1);
+        lastPoint += (touchPosition - lastPoint).normalized * ((handleRadius * 4) * touchLerp);
 
-        float v = Mathf.Lerp(0, touchOffset, GetTongueLength(cords[index].handleTransform));
+        float offset = Mathf.Lerp(0, touchOffset, GetTongueLength(cords[index].handleTransform));
 
-        touchPosition = Vector3.MoveTowards(touchPosition, lastPoint, v);
+        touchPosition = Vector3.MoveTowards(touchPosition, lastPoint, offset);
 
         CalculateCordLength(index);
         float tongueLength = cords[index].maxCordLength - cords[index].cordLength;
-        float pCord = cords[index].cordLimitLength;
+        float cordLimitLength = cords[index].cordLimitLength;
 
         lastPoint = ReturnLastPoint(index);
-        Vector3 restrictPos = lastPoint + ((touchPosition - lastPoint).normalized * (pCord - touchOffset));
+        Vector3 restrictPos = lastPoint + ((touchPosition - lastPoint).normalized * (cordLimitLength - touchOffset));
 
         float dist = Vector2.Distance(cord.handleRigidBody.position, touchPosition);
         float radius = Mathf.Clamp(tongueLength, 0.5f, 1.5f);
@@ -559,9 +558,9 @@ public class CordManager : MonoBehaviour
     /// <summary>
     /// Returns the position of the last point.
     /// </summary>
-    private Vector3 ReturnLastPoint(int chordIndex)
+    private Vector3 ReturnLastPoint(int cordIndex)
     {
-        Cords cord = cords[chordIndex];
+        Cords cord = cords[cordIndex];
         if (cord.hits.Count != 0)
         {
             if (cord.hits[cord.hits.Count - 1].movingRaycast != null)
@@ -637,8 +636,8 @@ public class CordManager : MonoBehaviour
 
             if (i > 0)
             {
-                float dot = Vector3.Angle(lastDirection, curDirection);
-                if (Mathf.Abs(dot) > 125)
+                float angle = Vector3.Angle(lastDirection, curDirection);
+                if (Mathf.Abs(angle) > 125)
                 {
 
                     RemoveHit(cordIndex, i);
@@ -712,8 +711,8 @@ public class CordManager : MonoBehaviour
                 !IsInsideCollider(lastPoint, curPosition) && 
                 Vector2.Distance(lastPoint, curPosition) > dist)
             {
-                int c = RayCastTowards(cordIndex, lastPoint, curPosition, i);
-                i = Mathf.Clamp(i - c, 0, cord.hits.Count);
+                int collisions = RayCastTowards(cordIndex, lastPoint, curPosition, i);
+                i = Mathf.Clamp(i - collisions, 0, cord.hits.Count);
             }
         }
         for (int i = 1; i <= iterations; i++) //For checking current position 
@@ -727,12 +726,12 @@ public class CordManager : MonoBehaviour
                 Vector3 pos = Vector3.Lerp(checkPos, curPosition, (float)i / iterations);
 
 
-                int c = RayCastTowards(cordIndex, lastPoint, pos, cord.hits.Count);
-                if (c > 0) i = 100;
-                for(int j = 0;  c > 0 && j < 2; j++)
+                int collisions = RayCastTowards(cordIndex, lastPoint, pos, cord.hits.Count);
+                if (collisions > 0) i = 100;
+                for(int j = 0;  collisions > 0 && j < 2; j++)
                 {
                     lastPoint = ReturnLastPoint(cordIndex);
-                    c = RayCastTowards(cordIndex, lastPoint, curPosition, cord.hits.Count);
+                    collisions = RayCastTowards(cordIndex, lastPoint, curPosition, cord.hits.Count);
                 }
             }
         }
@@ -750,7 +749,7 @@ public class CordManager : MonoBehaviour
         }
 
         int collisions = 0;
-        Vector3 mid = target - source;
+        Vector3 direction = target - source;
 
         collisions = Physics2D.LinecastNonAlloc(source, target, results, layerMask);
 
@@ -766,9 +765,9 @@ public class CordManager : MonoBehaviour
 
             h.dotAngle = GetDotAngle(source, target, hitPoint, hit.collider, addToIndex, cordIndex);
 
-            float r = Vector2.Distance(hit.transform.position, hit.point + hit.normal) - 1 + rayCastOffset;
+            float avoidDistance = Vector2.Distance(hit.transform.position, hit.point + hit.normal) - 1 + rayCastOffset;
 
-            Vector3 avoidPosition = Vector3.Cross(mid.normalized, Vector3.forward).normalized * r;
+            Vector3 avoidPosition = Vector3.Cross(direction.normalized, Vector3.forward).normalized * avoidDistance;
 
             if (h.dotAngle < 0) avoidPosition = -avoidPosition;
 
