@@ -41,10 +41,10 @@ public class Character : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		GameObject obj = GameObject.Find ("_CordManager");
-		if (obj)
+		GameObject cordManagerObject = GameObject.Find ("_CordManager");
+		if (cordManagerObject)
 		{
-			cordManager = obj.GetComponent<CordManager>();
+			cordManager = cordManagerObject.GetComponent<CordManager>();
 		}
 
 		characterAnimator = transform.Find("Animator").GetComponent<Animator>();
@@ -111,8 +111,7 @@ public class Character : MonoBehaviour
 
 		if (length < 2.0f && state == CordManager.CordState.update)
 		{
-			float alpha = Vector2.Distance(handleCollider.transform.position, tongueFollow.transform.position);
-			float blend = alpha;
+			float blend = Vector2.Distance(handleCollider.transform.position, tongueFollow.transform.position);
 			blend = Mathf.Clamp(blend, 0.0f, 0.7f);
 			blend = Mathf.InverseLerp(0.0f, 0.5f, blend);
 

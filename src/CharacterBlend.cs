@@ -18,10 +18,10 @@ public class CharacterBlend : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		GameObject obj = GameObject.Find ("_CordManager");
-		if (obj)
+		GameObject cordManagerObject = GameObject.Find ("_CordManager");
+		if (cordManagerObject)
 		{
-			cordManager = obj.GetComponent<CordManager>();
+			cordManager = cordManagerObject.GetComponent<CordManager>();
 		}
 
 		Messenger.AddListener<GameplayState>("Gameplay Event", new Callback<GameplayState>(OnGameEvent));

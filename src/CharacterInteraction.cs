@@ -51,16 +51,16 @@ public class CharacterInteraction : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		GameObject obj = GameObject.Find ("_GameplayManager");
-		if (obj)
+		GameObject managerObject = GameObject.Find ("_GameplayManager");
+		if (managerObject)
 		{
-			gameplayManager = obj.GetComponent<GameplayManager>();
+			gameplayManager = managerObject.GetComponent<GameplayManager>();
 		}
 
-		obj = GameObject.Find ("_CordManager");
-		if (obj)
+		managerObject = GameObject.Find ("_CordManager");
+		if (managerObject)
 		{
-			cordManager = obj.GetComponent<CordManager>();
+			cordManager = managerObject.GetComponent<CordManager>();
 		}
 
 		GetCamera ();
@@ -116,11 +116,11 @@ public class CharacterInteraction : MonoBehaviour
 
 			if (scratchCooldown <= 0.1f)
 			{
-				cur = (scratchBlend = cur - Time.deltaTime);
+				scratchBlend = cur - Time.deltaTime;
 			}
 			else if (scratchCooldown > 0.3f)
 			{
-				cur = (scratchBlend = cur + Time.deltaTime);
+				scratchBlend = cur + Time.deltaTime;
 			}
 
 			scratchBlend = Mathf.Clamp01(scratchBlend);
