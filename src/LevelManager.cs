@@ -94,8 +94,8 @@ public class LevelManager : MonoBehaviour {
         PoolManager.Instance.ResetAll();
         GameManager.Instance.currentLevelRestarts = 0;
         //QualityNames
-        string backgroundQuality = QualityManager.Instance.quality;
-        string levelQuality = QualityManager.Instance.backgroundQuality;
+        string quality = QualityManager.Instance.quality;
+        string backgroundQuality = QualityManager.Instance.backgroundQuality;
         //Load
         if (loadState == LoadState.LoadLevel) {
             //Destroy background so we can load new one
@@ -103,7 +103,7 @@ public class LevelManager : MonoBehaviour {
             Destroy(introRoot);
             Destroy(GameObject.Find("_GameplayManager"));
             SceneManager.LoadScene(loadLevelID, LoadSceneMode.Single);
-            SceneManager.LoadScene(loadWorldID + levelQuality, LoadSceneMode.Additive);
+            SceneManager.LoadScene(loadWorldID + backgroundQuality, LoadSceneMode.Additive);
             SceneManager.LoadScene("Gameplay", LoadSceneMode.Additive);
             UIManager.Instance.FindCameras();
             UIManager.Instance.PushOut();
@@ -131,7 +131,7 @@ public class LevelManager : MonoBehaviour {
             MusicManager.Instance.SwitchToIntro();
             Destroy(menuBackground);
             Destroy(GameObject.Find("_GameplayManager"));
-            SceneManager.LoadScene("Intro"+backgroundQuality, LoadSceneMode.Single);
+            SceneManager.LoadScene("Intro"+quality, LoadSceneMode.Single);
             //Load Intro
             introRoot = GameObject.Find("Intro");
             UIManager.Instance.PushOut();
