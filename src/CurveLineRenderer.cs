@@ -225,7 +225,7 @@ public class CurveLineRenderer : MonoBehaviour
 
 		// Lengths use only x and y. For points (0,0), (1,0) and (3,0) the total is 3, so point 1
 		// sits at 1/3, and with widths 0.1 and 1.0 its width is 0.4.
-		float segmentLength = GetTotalLength(vertices);
+		float totalLength = GetTotalLength(vertices);
 		float currentDist = 0.0f;
 
 		int target = vertices.Count - 1;
@@ -253,7 +253,7 @@ public class CurveLineRenderer : MonoBehaviour
 			var distance = Vector2.Distance(vertices[i - 1], vertices[i]);
 
 			currentDist += distance;
-			var pos = currentDist / segmentLength;
+			var pos = currentDist / totalLength;
 			
 
 			// The side offset runs along the bisector of the incoming and outgoing side directions

@@ -189,7 +189,7 @@ public class RoundedCurveRenderer : MonoBehaviour
 
         Vector3 normalizedNormal = normal.normalized;
 
-        List<Vector3> rounded = getRoundedVertices();
+        List<Vector3> rounded = GetRoundedVertices();
 
         // The start pair uses the reversed first direction, so this side vector is the negation of
         // the forward one. Half the width goes on each side.
@@ -304,18 +304,18 @@ public class RoundedCurveRenderer : MonoBehaviour
     /// </summary>
     private void BuildMesh(Mesh mesh, int segmentCount)
     {
-        int kmeshVert = 0;
+        int meshVertexIndex = 0;
         for (int i = 0; i < segmentCount; i++)
         {
-            meshVertices[kmeshVert++] = baseVertices[i * 2];
-            meshVertices[kmeshVert++] = baseVertices[i * 2 + 1];
-            meshVertices[kmeshVert++] = baseVertices[i * 2 + 2];
-            meshVertices[kmeshVert++] = baseVertices[i * 2 + 2];
-            meshVertices[kmeshVert++] = baseVertices[i * 2 + 1];
-            meshVertices[kmeshVert++] = baseVertices[i * 2 + 3];
+            meshVertices[meshVertexIndex++] = baseVertices[i * 2];
+            meshVertices[meshVertexIndex++] = baseVertices[i * 2 + 1];
+            meshVertices[meshVertexIndex++] = baseVertices[i * 2 + 2];
+            meshVertices[meshVertexIndex++] = baseVertices[i * 2 + 2];
+            meshVertices[meshVertexIndex++] = baseVertices[i * 2 + 1];
+            meshVertices[meshVertexIndex++] = baseVertices[i * 2 + 3];
         }
 
-        for (int i = kmeshVert; i < meshVertices.Length; i++)
+        for (int i = meshVertexIndex; i < meshVertices.Length; i++)
         {
             meshVertices[i] = Vector3.zero;
         }
@@ -350,20 +350,20 @@ public class RoundedCurveRenderer : MonoBehaviour
     /// </summary>
     private float GetTotalLength(List<Vector3> points)
     {
-        float res = 0f;
+        float totalLength = 0f;
 
         for (int i = 1; i < points.Count; i++)
         {
-            res += Vector2.Distance(points[i - 1], points[i]);
+            totalLength += Vector2.Distance(points[i - 1], points[i]);
         }
 
-        return res;
+        return totalLength;
     }
 
     /// <summary>
     /// Vertices with rounded corners. 
     /// </summary>
-    private List<Vector3> getRoundedVertices()
+    private List<Vector3> GetRoundedVertices()
     {
         // Refills and returns the shared roundedVertices list. Endpoints and corners that turn by
         // less than 1 degree are copied as they are; every other corner is replaced by an arc
@@ -388,7 +388,7 @@ public class RoundedCurveRenderer : MonoBehaviour
 
             // If the turn axis is within 1 degree of perpendicular to the normal, the previous
             // side vector is kept; otherwise the side is recomputed from the outgoing direction.
-            Vector3 normal = Mathf.Abs(angle - 90f) < 1f ? sideBefore : Vector3.Cross(vertex, normalizedNormal).normalized;
+            Vector3 side = Mathf.Abs(angle - 90f) < 1f ? sideBefore : Vector3.Cross(vertex, normalizedNormal).normalized;
             vertex.Normalize();
 
             if (Vector3.Angle(vertex, beforeVertex) < 1f)
@@ -416,10 +416,10 @@ public class RoundedCurveRenderer : MonoBehaviour
 
                 // Fallback bisector for when the two directions cancel, as on a full reversal, or
                 // when the side vector has not changed.
-                if (average.magnitude < epsilon || (sideBefore - normal).magnitude < epsilon)
+                if (average.magnitude < epsilon || (sideBefore - side).magnitude < epsilon)
                 {
                     Vector3 crossBW = -Vector3.Cross(beforeVertex, sideBefore);
-                    Vector3 crossV = -Vector3.Cross(vertex, normal);
+                    Vector3 crossV = -Vector3.Cross(vertex, side);
 
                     average = (crossBW + crossV).normalized;
                 }
@@ -444,38 +444,38 @@ public class RoundedCurveRenderer : MonoBehaviour
 
                 Vector3 origin = vertices[i] + average * hypotenuse;
                 Vector3 originTurn = vertices[i] - average * hypotenuse;
-                Vector3 arc = vertices[i] + vertex * shortLeg;
-                Vector3 theradius = vertices[i] + beforeVertex * -shortLeg;
+                Vector3 arcEnd = vertices[i] + vertex * shortLeg;
+                Vector3 arcStart = vertices[i] + beforeVertex * -shortLeg;
 
                 // Of the two candidate centers on the bisector line, the one whose offset to the
                 // arc start is perpendicular to the incoming direction is used. A negative
                 // hypotenuse simply swaps the two candidates.
-                Vector3 center = Mathf.Abs(Vector3.Dot(theradius - origin, beforeVertex)) < epsilon ? origin : originTurn;
+                Vector3 center = Mathf.Abs(Vector3.Dot(arcStart - origin, beforeVertex)) < epsilon ? origin : originTurn;
 
                 Vector3 up = Vector3.Cross(beforeVertex, vertex);
 
-                Vector3 startVector = theradius - center;
-                angle = Vector3.Angle(theradius - center, arc - center);
+                Vector3 startVector = arcStart - center;
+                angle = Vector3.Angle(arcStart - center, arcEnd - center);
 
                 // The arc is split into whole steps of about roundedAngle degrees, rounded to the
                 // nearest. A 90 degree arc with roundedAngle 15 gives 6 steps: the start point, 5
                 // interior points and the end point.
-                int intAngle = (int)((angle / roundedAngle) + 0.5f);
-                float floatAngle = angle / intAngle;
+                int stepCount = (int)((angle / roundedAngle) + 0.5f);
+                float stepAngle = angle / stepCount;
 
-                Quaternion rotAngle = Quaternion.AngleAxis(floatAngle, up);
+                Quaternion rotAngle = Quaternion.AngleAxis(stepAngle, up);
 
-                roundedVertices.Add(theradius);
-                for (int j = 0; j < intAngle - 1; j++)
+                roundedVertices.Add(arcStart);
+                for (int j = 0; j < stepCount - 1; j++)
                 {
                     startVector = rotAngle * startVector;
                     roundedVertices.Add(center + startVector);
                 }
-                roundedVertices.Add(arc);
+                roundedVertices.Add(arcEnd);
             }
             // The normalized direction and the chosen side carry over to the next corner.
             beforeVertex = vertex;
-            sideBefore = normal;
+            sideBefore = side;
         }
 
         roundedVertices.Add(vertices[vertices.Count - 1]);
