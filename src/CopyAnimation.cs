@@ -19,18 +19,18 @@ public class CopyAnimation : MonoBehaviour
 		// GameObject.Find only searches active objects, so the named object must be active when
 		// Start runs.
 		GameObject found = GameObject.Find(objectToCopy);
-		Transform o = found ? found.transform : null;
+		Transform source = found ? found.transform : null;
 		if(copyScale)
 		{
-			if(o)
-				animationObjectTransform = o;
+			if(source)
+				animationObjectTransform = source;
 		}
 		
 		if(copyAlpha)
 		{
-			if(o)
+			if(source)
 			{
-				animationObjectAlpha = o.gameObject.GetComponent<AnimatedAlpha>();
+				animationObjectAlpha = source.gameObject.GetComponent<AnimatedAlpha>();
 				animatedAlpha = gameObject.GetComponent<AnimatedAlpha>();
 			}
 		}

@@ -40,10 +40,10 @@ public class Handle : MonoBehaviour
 
 		for (int i = 0; i < Input.touchCount; i++) {
 			if (!moving) {
-				Vector3 screenPoint = Camera.main.ScreenToWorldPoint (Input.GetTouch (i).position);
-				Vector2 mopoint = new Vector2 (screenPoint.x, screenPoint.y);
+				Vector3 worldPoint = Camera.main.ScreenToWorldPoint (Input.GetTouch (i).position);
+				Vector2 touchPoint = new Vector2 (worldPoint.x, worldPoint.y);
 
-				if (handleCollider == Physics2D.OverlapPoint (mopoint)) {
+				if (handleCollider == Physics2D.OverlapPoint (touchPoint)) {
 					gameplayManager.InteractedWithLevel ();
 					cordManager.SetTouchID (transform, Input.touches [i].fingerId);
 					cordManager.SetState (CordManager.CordState.update, transform);

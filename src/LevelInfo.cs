@@ -58,9 +58,9 @@ public class LevelInfo : MonoBehaviour
 		}
 
 		for (int i = 0; i < uniqueObjects.Count; i++) {
-			SliderHandle s = uniqueObjects [i].transform.GetComponent<SliderHandle> ();
-			if (s) {
-				uniqueObjects [i].sliderHandle = s;
+			SliderHandle sliderHandle = uniqueObjects [i].transform.GetComponent<SliderHandle> ();
+			if (sliderHandle) {
+				uniqueObjects [i].sliderHandle = sliderHandle;
 			}
 
 			Spider spider = uniqueObjects [i].transform.GetComponent<Spider> ();
@@ -80,15 +80,15 @@ public class LevelInfo : MonoBehaviour
 	{
 		uniqueObjects.Clear ();
 
-		UniqueId[] id = GameObject.FindObjectsOfType<UniqueId> ();
+		UniqueId[] ids = GameObject.FindObjectsOfType<UniqueId> ();
 		int startId = 100;
 
-		for (int i = 0; i < id.Length; i++) {
+		for (int i = 0; i < ids.Length; i++) {
 			int uniqueId = startId + i;
 			UniqueObject uniqueObject = new UniqueObject ();
-			uniqueObject.transform = id [i].transform;
+			uniqueObject.transform = ids [i].transform;
 			uniqueObject.id = uniqueId;
-			id [i].SetId (uniqueId);
+			ids [i].SetId (uniqueId);
 			uniqueObjects.Add (uniqueObject);
 		}
 	}

@@ -57,11 +57,11 @@ public class PoolManager : MonoBehaviour
     {
         for (int i = 0; i < pools.Count; i++)
         {
-            GameObject obj = new GameObject();
-            obj.transform.parent = gameObject.transform;
-            obj.name = pools[i].poolName;
+            GameObject poolRoot = new GameObject();
+            poolRoot.transform.parent = gameObject.transform;
+            poolRoot.name = pools[i].poolName;
 
-            pools[i].root = obj.transform;
+            pools[i].root = poolRoot.transform;
 
             for (int r = 0; r < pools[i].prefabs.Count; r++)
             {

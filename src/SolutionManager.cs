@@ -476,8 +476,8 @@ public class SolutionManager : MonoBehaviour {
         else if (stepRef.stepType == SolutionStepType.Button)
         {
           //Set the position from solutionSteps[i].position
-          GameObject markerText = poolManager.ActivateFromPool(PoolManager.ItemType.SolutionObject, "Button", null, Vector3.zero);
-          stepRef.solutionVisualObjects.Add(markerText.GetComponent<SolutionObject>());
+          GameObject markerButton = poolManager.ActivateFromPool(PoolManager.ItemType.SolutionObject, "Button", null, Vector3.zero);
+          stepRef.solutionVisualObjects.Add(markerButton.GetComponent<SolutionObject>());
           stepRef.solutionVisualObjects[0].transform.position = stepRef.position;
           stepRef.solutionVisualObjects[0].transform.up = stepRef.direction;
         }
@@ -485,8 +485,8 @@ public class SolutionManager : MonoBehaviour {
         else if (stepRef.stepType == SolutionStepType.ButtonPress)
         {
           //Set the position from solutionSteps[i].position
-          GameObject markerText = poolManager.ActivateFromPool(PoolManager.ItemType.SolutionObject, "ButtonPress", null, Vector3.zero);
-          stepRef.solutionVisualObjects.Add(markerText.GetComponent<SolutionObject>());
+          GameObject markerButton = poolManager.ActivateFromPool(PoolManager.ItemType.SolutionObject, "ButtonPress", null, Vector3.zero);
+          stepRef.solutionVisualObjects.Add(markerButton.GetComponent<SolutionObject>());
           stepRef.solutionVisualObjects[0].transform.up = stepRef.direction;
           stepRef.solutionVisualObjects[0].transform.position = stepRef.position;
           stepRef.customEventNeeded = true;

@@ -45,11 +45,11 @@ public class TongueWrap : MonoBehaviour
         if (grabbedTongue && goalObject.IsCollected() && distance < 0.2f)
         {
             Vector3 gumPull = cordManager.ReturnGumPullPoint(grabbedTongue);
-            float AngleRad = Mathf.Atan2(gumPull.y - transform.position.y, gumPull.x - transform.position.x);
+            float angleRad = Mathf.Atan2(gumPull.y - transform.position.y, gumPull.x - transform.position.x);
 
             // Atan2 gives the direction to the pull point in radians. It is converted to degrees
             // and offset by 90 so the object's up axis faces the point.
-            float angle = (180 / Mathf.PI) * AngleRad;
+            float angle = (180 / Mathf.PI) * angleRad;
             transform.rotation = Quaternion.Euler(0, 0, angle + 90);
 
             transform.localScale = Vector3.MoveTowards(transform.localScale,
