@@ -121,7 +121,7 @@ public class LevelInfo : MonoBehaviour
 
 	void Stars (float timeScale)
 	{
-		bool pause = (timeScale < 0.05f) ? true : false;
+		bool pause = timeScale < 0.05f;
 
 		for (int i = 0; i < stars.Count; i++) {
 			stars [i].Pause (pause);

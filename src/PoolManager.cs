@@ -67,7 +67,7 @@ public class PoolManager : MonoBehaviour
             {
                 for (int n = 0; n < pools[i].prefabs[r].preloadAmount; n++)
                 {
-                    GameObject newobj = (GameObject)Object.Instantiate(pools[i].prefabs[r].prefab);
+                    GameObject newobj = Object.Instantiate(pools[i].prefabs[r].prefab);
                     newobj.transform.parent = pools[i].root;
                     pools[i].prefabs[r].inPool.Add(newobj);
                 }
@@ -85,7 +85,7 @@ public class PoolManager : MonoBehaviour
 				{
 					if (prefabName == pools[i].prefabs[r].name)
 					{						
-                        GameObject newobj = (GameObject)Instantiate(pools[i].prefabs[r].prefab);
+                        GameObject newobj = Instantiate(pools[i].prefabs[r].prefab);
                         newobj.transform.parent = pools[i].root;
 						newobj.gameObject.SetActive(false);
 						pools[i].prefabs[r].inPool.Add(newobj);

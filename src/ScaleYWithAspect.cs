@@ -12,7 +12,7 @@ public class ScaleYWithAspect : MonoBehaviour
 
     void Awake()
     {
-        float targetaspect = ((float)Screen.height / (float)Screen.width);
+        float targetaspect = ((float)Screen.height / Screen.width);
         float defaultAspect = defaultResolution.y / defaultResolution.x;
         float normalizedAspect = Mathf.InverseLerp(defaultAspect, 1.8f, targetaspect);
 

@@ -19,8 +19,8 @@ public class SetCameraSize : MonoBehaviour
     {
         // With defaultSize 5 and 1080x1920, defaultYSize is about 2.81. On a 1080x2160 screen the
         // size becomes 5.625, and at 1080x1920 it stays 5.
-        float defaultYSize = (defaultSize / (float)defaultResolution.y * defaultResolution.x);
-        float size = defaultYSize / (float)Screen.width * Screen.height;
+        float defaultYSize = (defaultSize / defaultResolution.y * defaultResolution.x);
+        float size = defaultYSize / Screen.width * Screen.height;
 
         if (cameraType == CameraType.Orthohraphic)
         {

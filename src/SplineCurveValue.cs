@@ -12,9 +12,7 @@ public class SplineCurveValue : MonoBehaviour
 	/* Returns a single number from the graph that correlates with the given value */ 
 	public float GetAngle (float value)
 	{
-		float returnValue = curve.Evaluate(value); // value will be between 0 and 1
-
-		return returnValue;
+		return curve.Evaluate(value); // value will be between 0 and 1
 	}
 	
 }

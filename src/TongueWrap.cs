@@ -49,7 +49,7 @@ public class TongueWrap : MonoBehaviour
 
             // Atan2 gives the direction to the pull point in radians. It is converted to degrees
             // and offset by 90 so the object's up axis faces the point.
-            float angle = (180 / Mathf.PI) * angleRad;
+            float angle = Mathf.Rad2Deg * angleRad;
             transform.rotation = Quaternion.Euler(0, 0, angle + 90);
 
             transform.localScale = Vector3.MoveTowards(transform.localScale,
