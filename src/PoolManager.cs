@@ -57,17 +57,17 @@ public class PoolManager : MonoBehaviour
     {
         for (int i = 0; i < pools.Count; i++)
         {
-            GameObject obj = new GameObject();
-            obj.transform.parent = gameObject.transform;
-            obj.name = pools[i].poolName;
+            GameObject poolRoot = new GameObject();
+            poolRoot.transform.parent = gameObject.transform;
+            poolRoot.name = pools[i].poolName;
 
-            pools[i].root = obj.transform;
+            pools[i].root = poolRoot.transform;
 
             for (int r = 0; r < pools[i].prefabs.Count; r++)
             {
                 for (int n = 0; n < pools[i].prefabs[r].preloadAmount; n++)
                 {
-                    GameObject newobj = (GameObject)Object.Instantiate(pools[i].prefabs[r].prefab);
+                    GameObject newobj = Object.Instantiate(pools[i].prefabs[r].prefab);
                     newobj.transform.parent = pools[i].root;
                     pools[i].prefabs[r].inPool.Add(newobj);
                 }
@@ -85,7 +85,7 @@ public class PoolManager : MonoBehaviour
 				{
 					if (prefabName == pools[i].prefabs[r].name)
 					{						
-                        GameObject newobj = (GameObject)Instantiate(pools[i].prefabs[r].prefab);
+                        GameObject newobj = Instantiate(pools[i].prefabs[r].prefab);
                         newobj.transform.parent = pools[i].root;
 						newobj.gameObject.SetActive(false);
 						pools[i].prefabs[r].inPool.Add(newobj);
