@@ -93,68 +93,68 @@ public class MedalBar : MonoBehaviour
                 this.medalInfo.root.SetActive(true);
                 this.SetupFrameSize(medal);
                 this.SetupGoals(medal);
-                int value = Mathf.Clamp(this.GetGoalAmount(medal), 1, 3);
-                List<Vector3> list = new List<Vector3>(3);
-                if (value == 1)
+                int goalCount = Mathf.Clamp(this.GetGoalAmount(medal), 1, 3);
+                List<Vector3> goalPositions = new List<Vector3>(3);
+                if (goalCount == 1)
                 {
-                    list.Add(Vector3.zero);
+                    goalPositions.Add(Vector3.zero);
                 }
-                else if (value == 2)
+                else if (goalCount == 2)
                 {
-                    list.Add(new Vector3(this.medalInfo.goalOffset, 0f, 0f));
-                    list.Add(new Vector3(-this.medalInfo.goalOffset, 0f, 0f));
+                    goalPositions.Add(new Vector3(this.medalInfo.goalOffset, 0f, 0f));
+                    goalPositions.Add(new Vector3(-this.medalInfo.goalOffset, 0f, 0f));
                 }
-                else if (value >= 3)
+                else if (goalCount >= 3)
                 {
-                    list.Add(new Vector3(this.medalInfo.goalOffset * 2f, 0f, 0f));
-                    list.Add(Vector3.zero);
-                    list.Add(new Vector3(-this.medalInfo.goalOffset * 2f, 0f, 0f));
+                    goalPositions.Add(new Vector3(this.medalInfo.goalOffset * 2f, 0f, 0f));
+                    goalPositions.Add(Vector3.zero);
+                    goalPositions.Add(new Vector3(-this.medalInfo.goalOffset * 2f, 0f, 0f));
                 }
-                int num = 0;
+                int goalIndex = 0;
                 if (medal.starsAsGoal)
                 {
-                    this.medalInfo.starGoals[medal.starGoal].localPosition = list[num];
-                    num++;
+                    this.medalInfo.starGoals[medal.starGoal].localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (medal.scoreAsGoal)
                 {
-                    this.medalInfo.scoreGoal.scoreRoot.localPosition = list[num];
-                    num++;
+                    this.medalInfo.scoreGoal.scoreRoot.localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (medal.timeAsGoal)
                 {
-                    this.medalInfo.timeGoal.timeRoot.localPosition = list[num];
-                    num++;
+                    this.medalInfo.timeGoal.timeRoot.localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (medal.useButtons)
                 {
-                    this.medalInfo.buttonGoal.buttonRoot.localPosition = list[num];
-                    num++;
+                    this.medalInfo.buttonGoal.buttonRoot.localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (medal.useSliders)
                 {
-                    this.medalInfo.sliderGoal.sliderRoot.localPosition = list[num];
-                    num++;
+                    this.medalInfo.sliderGoal.sliderRoot.localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (medal.useGums)
                 {
-                    this.medalInfo.gumGoal.gumRoot.localPosition = list[num];
-                    num++;
+                    this.medalInfo.gumGoal.gumRoot.localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (medal.useBalloons)
                 {
-                    this.medalInfo.balloonGoal.balloonRoot.localPosition = list[num];
-                    num++;
+                    this.medalInfo.balloonGoal.balloonRoot.localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (medal.useSpiders)
                 {
-                    this.medalInfo.spiderGoal.spiderRoot.localPosition = list[num];
-                    num++;
+                    this.medalInfo.spiderGoal.spiderRoot.localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (medal.useWheels)
                 {
-                    this.medalInfo.wheelGoal.wheelRoot.localPosition = list[num];
-                    num++;
+                    this.medalInfo.wheelGoal.wheelRoot.localPosition = goalPositions[goalIndex];
+                    goalIndex++;
                 }
                 if (this.medalInfo.medalFrame)
                 {
@@ -197,44 +197,44 @@ public class MedalBar : MonoBehaviour
     }
     private int GetGoalAmount(GameManager.Medal medal)
     {
-        int num = 0;
+        int goalAmount = 0;
         if (medal.starsAsGoal)
         {
-            num++;
+            goalAmount++;
         }
         if (medal.scoreAsGoal)
         {
-            num++;
+            goalAmount++;
         }
         if (medal.timeAsGoal)
         {
-            num++;
+            goalAmount++;
         }
         if (medal.useSliders)
         {
-            num++;
+            goalAmount++;
         }
         if (medal.useButtons)
         {
-            num++;
+            goalAmount++;
         }
         if (medal.useGums)
         {
-            num++;
+            goalAmount++;
         }
         if (medal.useBalloons)
         {
-            num++;
+            goalAmount++;
         }
         if (medal.useSpiders)
         {
-            num++;
+            goalAmount++;
         }
         if (medal.useWheels)
         {
-            num++;
+            goalAmount++;
         }
-        return num;
+        return goalAmount;
     }
     private void SetupFrameSize(GameManager.Medal medal)
     {
@@ -246,13 +246,13 @@ public class MedalBar : MonoBehaviour
         }
         this.medalInfo.twoGoalPluses.SetActive(goalAmount == 2);
         this.medalInfo.threeGoalPluses.SetActive(goalAmount == 3);
-        int x = (int)this.medalInfo.frame.localSize.y;
-        int num = 0;
+        int frameHeight = (int)this.medalInfo.frame.localSize.y;
+        int hiddenInfoWidth = 0;
         if (this.medalInfo.infoRoot && !this.medalInfo.infoRoot.gameObject.activeSelf)
         {
-            num = 150;
+            hiddenInfoWidth = 150;
         }
-        this.medalInfo.frame.SetDimensions(this.medalInfo.sizes[goalAmount - 1].frameSize - num, x);
+        this.medalInfo.frame.SetDimensions(this.medalInfo.sizes[goalAmount - 1].frameSize - hiddenInfoWidth, frameHeight);
         if (this.medalInfo.infoRoot != null)
         {
             this.medalInfo.infoRoot.localPosition = new Vector3(this.medalInfo.sizes[goalAmount - 1].badgeOffsets, -17f, 0f);
@@ -268,9 +268,9 @@ public class MedalBar : MonoBehaviour
         if (medal.timeAsGoal)
         {
             this.medalInfo.timeGoal.timeRoot.gameObject.SetActive(true);
-            int num = Mathf.FloorToInt(medal.timeGoal / 60f);
-            int num2 = Mathf.FloorToInt(medal.timeGoal - (float)(num * 60));
-            this.medalInfo.timeGoal.timeLabel.text = string.Format("{0:0}:{1:00}", num, num2);
+            int minutes = Mathf.FloorToInt(medal.timeGoal / 60f);
+            int seconds = Mathf.FloorToInt(medal.timeGoal - minutes * 60);
+            this.medalInfo.timeGoal.timeLabel.text = string.Format("{0:0}:{1:00}", minutes, seconds);
         }
         else
         {
