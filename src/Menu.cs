@@ -49,10 +49,10 @@ public class Menu : MonoBehaviour
         this.transitioning = true;
         for (int i = 0; i < this.menuAnimations.Count; i++)
         {
-            float num = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveIn);
-            if (num > this.pushInTime)
+            float animationTime = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveIn);
+            if (animationTime > this.pushInTime)
             {
-                this.pushInTime = num;
+                this.pushInTime = animationTime;
             }
         }
         if (this.pushInTime <= 0f)
@@ -65,10 +65,10 @@ public class Menu : MonoBehaviour
         this.transitioning = true;
         for (int i = 0; i < this.menuAnimations.Count; i++)
         {
-            float num = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveOut);
-            if (num > this.pushOutTime)
+            float animationTime = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveOut);
+            if (animationTime > this.pushOutTime)
             {
-                this.pushOutTime = num;
+                this.pushOutTime = animationTime;
             }
         }
         if (this.pushOutTime <= 0f)

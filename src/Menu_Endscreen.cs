@@ -81,9 +81,9 @@ public class Menu_EndScreen : MonoBehaviour
     }
     public void StartScoreCount()
     {
-        Heyzap.HZBannerShowOptions hZBannerShowOptions = new Heyzap.HZBannerShowOptions();
-        hZBannerShowOptions.Position = "top";
-        AdManager.Instance.ShowBanner(hZBannerShowOptions);
+        Heyzap.HZBannerShowOptions bannerOptions = new Heyzap.HZBannerShowOptions();
+        bannerOptions.Position = "top";
+        AdManager.Instance.ShowBanner(bannerOptions);
         if (this.backgroundCamera)
         {
             this.backgroundCamera.enabled = false;
@@ -190,7 +190,7 @@ public class Menu_EndScreen : MonoBehaviour
                 this.score = this.gameplayManager.ReturnScore();
                 int starsCollected = this.gameplayManager.starsCollected;
                 bool hasCollectedMedalBefore = GameManager.Instance.GetMedalStatus();
-                bool flag = this.gameplayManager.MedalCollectionCheck();
+                bool medalCollected = this.gameplayManager.MedalCollectionCheck();
                 int bestTimeScore = 0;
                 if (GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID) != null)
                 {
@@ -198,9 +198,9 @@ public class Menu_EndScreen : MonoBehaviour
                 }
                 this.newHighscore = (bestTimeScore < this.score.totalScore && bestTimeScore != 0);
                 this.hasOldHighscore = (!this.newHighscore && bestTimeScore != 0);
-                GameManager.Instance.LevelCompleted(starsCollected, this.score.totalScore, flag);
-                this.medalBar.Setup(flag, hasCollectedMedalBefore);
-                if (flag && !hasCollectedMedalBefore)
+                GameManager.Instance.LevelCompleted(starsCollected, this.score.totalScore, medalCollected);
+                this.medalBar.Setup(medalCollected, hasCollectedMedalBefore);
+                if (medalCollected && !hasCollectedMedalBefore)
                 {
                     this.characterMedal.SetActive(true);
                     this.endscreenMedal.MoveIn();

@@ -26,15 +26,15 @@ public class Menu_Ingame : MonoBehaviour
         this.menu = base.GetComponent<Menu>();
         if (DebugSettings.Instance.hideIngameUI)
         {
-            UISprite[] componentsInChildren = base.GetComponentsInChildren<UISprite>();
-            UILabel[] componentsInChildren2 = base.GetComponentsInChildren<UILabel>();
-            for (int i = 0; i < componentsInChildren.Length; i++)
+            UISprite[] sprites = base.GetComponentsInChildren<UISprite>();
+            UILabel[] labels = base.GetComponentsInChildren<UILabel>();
+            for (int i = 0; i < sprites.Length; i++)
             {
-                componentsInChildren[i].enabled = false;
+                sprites[i].enabled = false;
             }
-            for (int j = 0; j < componentsInChildren2.Length; j++)
+            for (int j = 0; j < labels.Length; j++)
             {
-                componentsInChildren2[j].enabled = false;
+                labels[j].enabled = false;
             }
         }
     }
@@ -85,10 +85,10 @@ public class Menu_Ingame : MonoBehaviour
                 this.SetupMedal();
                 int currentLevelIndex = GameManager.Instance.GetCurrentLevelIndex();
                 int currentWorldIndex = GameManager.Instance.GetCurrentWorldIndex();
-                bool flag = currentWorldIndex == 0 && currentLevelIndex < 3;
+                bool isIntroLevel = currentWorldIndex == 0 && currentLevelIndex < 3;
                 bool showingSolution = SolutionManager.Instance.showingSolution;
-                bool flag2 = SolutionManager.Instance.IsSolutionAvailable(false);
-                if (GameManager.Instance.hasShownHintPrompt > 0 && flag2 && !flag && !showingSolution)
+                bool solutionAvailable = SolutionManager.Instance.IsSolutionAvailable(false);
+                if (GameManager.Instance.hasShownHintPrompt > 0 && solutionAvailable && !isIntroLevel && !showingSolution)
                 {
                     int currentLevelRestarts = GameManager.Instance.currentLevelRestarts;
                     if (currentLevelRestarts % 3 == 2)
@@ -202,19 +202,19 @@ public class Menu_Ingame : MonoBehaviour
         this.solutionHighlight.Stop();
         bool reachedSolutionLimit = SolutionManager.Instance.reachedSolutionLimit;
         bool showingSolution = SolutionManager.Instance.showingSolution;
-        bool flag = SolutionManager.Instance.IsSolutionAvailable(false);
-        bool flag2 = !(currentWorldIndex == 0 && currentLevelIndex < 3);
-        if (flag2)
+        bool solutionAvailable = SolutionManager.Instance.IsSolutionAvailable(false);
+        bool isPastIntroLevels = !(currentWorldIndex == 0 && currentLevelIndex < 3);
+        if (isPastIntroLevels)
         {
             this.solutionButton.SetActive(true);
-            if (reachedSolutionLimit && flag2)
+            if (reachedSolutionLimit && isPastIntroLevels)
             {
                 this.solutionButtonAnimator.SetBool("Enabled", true);
                 this.SetHighlight();
                 this.UpdateSolutionAmount();
                 this.moreHelpTimer = 3f;
             }
-            else if (flag2 && !showingSolution && flag)
+            else if (isPastIntroLevels && !showingSolution && solutionAvailable)
             {
                 this.solutionButtonAnimator.SetBool("Enabled", true);
                 this.SetHighlight();
@@ -234,9 +234,9 @@ public class Menu_Ingame : MonoBehaviour
     {
         int currentWorldIndex = GameManager.Instance.GetCurrentWorldIndex();
         int currentLevelIndex = GameManager.Instance.GetCurrentLevelIndex();
-        bool flag = GameManager.Instance.worlds[currentWorldIndex].levels[currentLevelIndex].collectedStars < 3;
-        bool flag2 = GameManager.Instance.currentLevelRestarts > 2;
-        if (flag2 && flag)
+        bool starsMissing = GameManager.Instance.worlds[currentWorldIndex].levels[currentLevelIndex].collectedStars < 3;
+        bool restartedOften = GameManager.Instance.currentLevelRestarts > 2;
+        if (restartedOften && starsMissing)
         {
             this.solutionHighlight.Play();
         }
