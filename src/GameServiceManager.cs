@@ -183,9 +183,9 @@ public class GameServiceManager : MonoBehaviour {
             }
             //Report world leaderboard
             if (IsSignedIn()) {
-                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[worldIndex].ID, (long)(int)prev, string.Empty);
+                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[worldIndex].ID, (long)prev, string.Empty);
                 //Report total leaderboard
-                Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)(int)next, string.Empty);
+                Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)next, string.Empty);
             }
         }
     }
@@ -203,11 +203,11 @@ public class GameServiceManager : MonoBehaviour {
             }
             //Report world leaderboard
             if (IsSignedIn()) {
-                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[i].ID, (long)(int)world, string.Empty);
+                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[i].ID, (long)world, string.Empty);
             }
         }
         if (IsSignedIn()) {
-            Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)(int)total, string.Empty);
+            Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)total, string.Empty);
         }
     }
 

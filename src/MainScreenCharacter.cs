@@ -37,7 +37,7 @@ public class MainScreenCharacter : MonoBehaviour {
 					idleFrom = 1;
 				}
 
-				float newIndex = Mathf.Lerp((float)idleFrom, idleIndex, lerpParam);
+				float newIndex = Mathf.Lerp(idleFrom, idleIndex, lerpParam);
 				characterAnimator.SetFloat("IdleIndex", newIndex);
 			}
 			else {

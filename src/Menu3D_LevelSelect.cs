@@ -76,7 +76,7 @@ public class Menu3D_LevelSelect : MonoBehaviour
 
         for (int c = 0; c < 15; c++)
         {
-            GameObject _button = (GameObject)Instantiate(regularLevelButton);
+            GameObject _button = Instantiate(regularLevelButton);
             _button.transform.parent = regularLevelGrid.transform;
             _button.transform.localScale = Vector3.one;
             _button.transform.localPosition = Vector3.zero;
@@ -96,7 +96,7 @@ public class Menu3D_LevelSelect : MonoBehaviour
 
         for (int i = 0; i < 5; i++)
         {
-            GameObject _button = (GameObject)Instantiate(bonusLevelButton);
+            GameObject _button = Instantiate(bonusLevelButton);
             _button.transform.parent = bonusLevelGrid.transform;
             _button.transform.localScale = Vector3.one;
             _button.transform.localPosition = Vector3.zero;

@@ -73,11 +73,11 @@ public class Menu3D_WorldSelect : MonoBehaviour
 
             if(!isSocial)
             {
-                worldButton = (GameObject)Instantiate(worldPrefab.gameObject);
+                worldButton = Instantiate(worldPrefab);
             }
             else
             {
-                worldButton = (GameObject)Instantiate(socialPrefab.gameObject);
+                worldButton = Instantiate(socialPrefab);
             }
 
 
@@ -92,7 +92,7 @@ public class Menu3D_WorldSelect : MonoBehaviour
 
             RefreshWorld(i);
 
-            GameObject dotButton = (GameObject)Instantiate(dotPrefab.gameObject);
+            GameObject dotButton = Instantiate(dotPrefab);
             dotButton.transform.parent = dotPrefab.transform.parent;
             dotButton.transform.localPosition = Vector3.zero;
             dotButton.transform.localScale = Vector3.one;

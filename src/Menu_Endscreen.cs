@@ -49,7 +49,7 @@ public class Menu_EndScreen : MonoBehaviour
             {
                 if (this.countScoreCurrentScore < this.countScoreGoal)
                 {
-                    this.countScoreCurrentScore = Mathf.CeilToInt(Mathf.MoveTowards((float)this.countScoreCurrentScore, (float)this.countScoreGoal, Time.deltaTime * 5000f));
+                    this.countScoreCurrentScore = Mathf.CeilToInt(Mathf.MoveTowards(this.countScoreCurrentScore, this.countScoreGoal, Time.deltaTime * 5000f));
                     this.scoreLabel.text = string.Empty + this.countScoreCurrentScore;
                 }
                 else

@@ -131,7 +131,7 @@ public class SeasonManager : MonoBehaviour
                 path = "Seasons/" + activeSeason.endscreenResource;
             }
 
-            return (GameObject)Instantiate(Resources.Load(path, typeof(GameObject))) as GameObject;            
+            return Instantiate(Resources.Load(path, typeof(GameObject))) as GameObject;            
         }
 
         return null;
