@@ -171,21 +171,21 @@ public class GameServiceManager : MonoBehaviour {
             GameManager.Instance.uploadAllScores = false;
         } else {
             List<GameManager.World> worlds = GameManager.Instance.GetWorlds();
-            float prev = 0;
-            float next = 0;
+            float worldScore = 0;
+            float totalScore = 0;
             for (int i = 0; i < worlds.Count; i++) {
                 for (int j = 0; j < worlds[i].levels.Count; j++) {
-                    next += worlds[i].levels[j].highScore;
+                    totalScore += worlds[i].levels[j].highScore;
                     if (i == worldIndex) {
-                        prev += worlds[i].levels[j].highScore;
+                        worldScore += worlds[i].levels[j].highScore;
                     }
                 }
             }
             //Report world leaderboard
             if (IsSignedIn()) {
-                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[worldIndex].ID, (long)prev, string.Empty);
+                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[worldIndex].ID, (long)worldScore, string.Empty);
                 //Report total leaderboard
-                Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)next, string.Empty);
+                Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)totalScore, string.Empty);
             }
         }
     }
@@ -194,16 +194,16 @@ public class GameServiceManager : MonoBehaviour {
         List<GameManager.World> worlds = GameManager.Instance.GetWorlds();
         float total = 0;
         for (int i = 0; i < worlds.Count; i++) {
-            float world = 0;
+            float worldScore = 0;
             //World score
             for (int j = 0; j < worlds[i].levels.Count; j++) {
                 //Total score
                 total += worlds[i].levels[j].highScore;
-                world += worlds[i].levels[j].highScore;
+                worldScore += worlds[i].levels[j].highScore;
             }
             //Report world leaderboard
             if (IsSignedIn()) {
-                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[i].ID, (long)world, string.Empty);
+                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[i].ID, (long)worldScore, string.Empty);
             }
         }
         if (IsSignedIn()) {
