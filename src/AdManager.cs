@@ -5,12 +5,12 @@ using Heyzap;
 
 public class AdManager : MonoBehaviour {
 
-    static AdManager fr;
+    static AdManager instance;
 
     public static AdManager Instance
     {
-        get { return fr; }
-        private set { fr = value; }
+        get { return instance; }
+        private set { instance = value; }
     }
     
     public List<WorldItem> worldTimes = new List<WorldItem>();
@@ -193,40 +193,40 @@ public class AdManager : MonoBehaviour {
     
     public static void GetTransform(GameObject gameObject)
     {
-        string str1 = gameObject.name;
-        mLog(str1 + " GetTransform begin -----------------------------------");
-        int cout = gameObject.GetComponentsInChildren<Transform>(true).Length;
-        for (int i = 0; i < cout; i++)
+        string rootName = gameObject.name;
+        mLog(rootName + " GetTransform begin -----------------------------------");
+        int childCount = gameObject.GetComponentsInChildren<Transform>(true).Length;
+        for (int i = 0; i < childCount; i++)
         {
             Transform t = gameObject.GetComponentsInChildren<Transform>(true)[i].transform;
-            string str = t.name;
+            string path = t.name;
             while (t.parent != null)
             {
                 t = t.parent;
-                str = t.name + "/" + str;
+                path = t.name + "/" + path;
             }
-            mLog(str);
+            mLog(path);
         }
-        mLog(str1 + " GetTransform end -----------------------------------");
+        mLog(rootName + " GetTransform end -----------------------------------");
     }
 
     public static void GetUITextHave(GameObject gameObject)
     {
-        string str1 = gameObject.name;
-        mLog(str1 + " GetUITextHave----------------------- begin");
-        int cout = gameObject.GetComponentsInChildren<UILabel>(true).Length;
-        for (int i = 0; i < cout; i++)
+        string rootName = gameObject.name;
+        mLog(rootName + " GetUITextHave----------------------- begin");
+        int labelCount = gameObject.GetComponentsInChildren<UILabel>(true).Length;
+        for (int i = 0; i < labelCount; i++)
         {
             Transform t = gameObject.GetComponentsInChildren<UILabel>(true)[i].transform;
-            string str = t.name;
+            string path = t.name;
             while (t.parent != null)
             {
                 t = t.parent;
-                str = t.name + "/" + str;
+                path = t.name + "/" + path;
             }
-            mLog(gameObject.GetComponentsInChildren<UILabel>(true)[i].text + "--" + str);
+            mLog(gameObject.GetComponentsInChildren<UILabel>(true)[i].text + "--" + path);
         }
-        mLog(str1 + " GetUITextHave--------------------- end");
+        mLog(rootName + " GetUITextHave--------------------- end");
     }
 
     public static GameObject FindGameObject(GameObject parent,string name,int index)
@@ -235,9 +235,9 @@ public class AdManager : MonoBehaviour {
         {
             return parent;
         }
-        int cout = parent.GetComponentsInChildren<Transform>(true).Length;
+        int childCount = parent.GetComponentsInChildren<Transform>(true).Length;
         int curIndex = 0;
-        for (int i = 0; i < cout; i++)
+        for (int i = 0; i < childCount; i++)
         {
             Transform t = parent.GetComponentsInChildren<Transform>(true)[i].transform;
             if (t.name.Equals(name))
@@ -254,17 +254,17 @@ public class AdManager : MonoBehaviour {
 
     public static void SetGameObjectActive(GameObject parent, string name,int index = 0, bool active = false)
     {
-        GameObject g = FindGameObject(parent, name, index);
-        if (g != null)
+        GameObject target = FindGameObject(parent, name, index);
+        if (target != null)
         {
-            g.SetActive(active);
+            target.SetActive(active);
         }
     }
 
     public static void SetGameObjectActiveCircle(GameObject parent, string name, bool active)
     {
-        int cout = parent.GetComponentsInChildren<Transform>(true).Length;
-        for (int i = 0; i < cout; i++)
+        int childCount = parent.GetComponentsInChildren<Transform>(true).Length;
+        for (int i = 0; i < childCount; i++)
         {
             Transform t = parent.GetComponentsInChildren<Transform>(true)[i].transform;
             if (t.name.Equals(name))
