@@ -4,8 +4,8 @@ using Prime31;
 
 public class GameManager : MonoBehaviour {
 
-    private static GameManager fz;
-    public static GameManager Instance { get { return fz; } private set { fz = value; } }
+    private static GameManager instance;
+    public static GameManager Instance { get { return instance; } private set { instance = value; } }
 
     public float versionNumber = 1.1f;
 
@@ -201,18 +201,18 @@ public class GameManager : MonoBehaviour {
             int levelIndex = Instance.GetCurrentLevelIndex();
             int worldIndex = Instance.GetCurrentWorldIndex();
 
-            bool restarted5 = m_currentLevelRestarts == 3 || (m_currentLevelRestarts == 8 && hasShownHintPrompt == 0);
+            bool promptSolution = m_currentLevelRestarts == 3 || (m_currentLevelRestarts == 8 && hasShownHintPrompt == 0);
 
 			//Don't show solution prompt on levels 1-1 to 1-3:
 			if (levelIndex < 3 && worldIndex == 0) {return;}
 
             int stars = Instance.worlds[worldIndex].levels[levelIndex].collectedStars;
 
-            if (restarted5 && freeSolutionsAccuired == 0 && stars < 3)
+            if (promptSolution && freeSolutionsAccuired == 0 && stars < 3)
             {
                 UIManager.Instance.PopIn("FreeSolution", true);
             }
-            else if (restarted5 && stars < 3)
+            else if (promptSolution && stars < 3)
             {
                 UIManager.Instance.PopIn("BuySolutionsPrompt", true); // Buy sol 2, 3 or medal
             }
