@@ -51,10 +51,10 @@ public class SeasonManager : MonoBehaviour
                 Date start = seasons[i].seasonDurations[n].start;
                 Date end = seasons[i].seasonDurations[n].end;
 
-                System.DateTime sd = new System.DateTime(start.year, start.month, start.day);
-                System.DateTime ed = new System.DateTime(end.year, end.month, end.day);
+                System.DateTime seasonStart = new System.DateTime(start.year, start.month, start.day);
+                System.DateTime seasonEnd = new System.DateTime(end.year, end.month, end.day);
 
-                if (now >= sd && now <= ed)
+                if (now >= seasonStart && now <= seasonEnd)
                 {
                     activeSeason = seasons[i];
                     return true;
@@ -83,7 +83,7 @@ public class SeasonManager : MonoBehaviour
 
     public List<Season> GetUpcomingSeasons()
     {
-        List<Season> s = new List<Season>();
+        List<Season> upcomingSeasons = new List<Season>();
 
         System.DateTime now = System.DateTime.UtcNow;
         System.DateTime max = System.DateTime.UtcNow.AddDays(60);
@@ -93,22 +93,22 @@ public class SeasonManager : MonoBehaviour
             for(int n = 0; n < seasons[i].seasonDurations.Count; n++)
             {
                 Date start = seasons[i].seasonDurations[n].start;
-                System.DateTime sd = new System.DateTime(start.year, start.month, start.day);
-                if (sd > now && sd < max)
+                System.DateTime seasonStart = new System.DateTime(start.year, start.month, start.day);
+                if (seasonStart > now && seasonStart < max)
                 {
-                    Season newS = new Season();
-                    newS.endscreenResource = seasons[i].endscreenResource;
-                    newS.mainMenuResource = seasons[i].mainMenuResource;
-                    newS.seasonId = seasons[i].seasonId;
-                    newS.seasonDurations = new List<SeasonDuration>(1);
-                    newS.seasonDurations.Add(seasons[i].seasonDurations[n]);
-                    s.Add(newS);
+                    Season upcomingSeason = new Season();
+                    upcomingSeason.endscreenResource = seasons[i].endscreenResource;
+                    upcomingSeason.mainMenuResource = seasons[i].mainMenuResource;
+                    upcomingSeason.seasonId = seasons[i].seasonId;
+                    upcomingSeason.seasonDurations = new List<SeasonDuration>(1);
+                    upcomingSeason.seasonDurations.Add(seasons[i].seasonDurations[n]);
+                    upcomingSeasons.Add(upcomingSeason);
                     break;
                 }
             }            
         }
 
-        return s;
+        return upcomingSeasons;
     }
 
     public enum ResourcePlacement

@@ -70,11 +70,11 @@ namespace Prime31
                     if (!CustomizationManager.Instance.IsSeasonItemUnlocked(seasons[i].seasonId, CustomizationManager.CustomizationType.hat))
                     {
                         SeasonManager.Date start = seasons[i].seasonDurations[0].start;
-                        DateTime sd = new DateTime(start.year, start.month, start.day);
-                        TimeSpan span = sd - DateTime.UtcNow;
+                        DateTime seasonStart = new DateTime(start.year, start.month, start.day);
+                        TimeSpan span = seasonStart - DateTime.UtcNow;
 
-                        string sname = SeasonManager.Instance.GetLocalizedSeasonName(seasons[i].seasonId);
-                        AddMessage(sname, Language.Get("PUSH_SEASON").Replace("<SEASON>", sname), span.TotalSeconds);
+                        string seasonName = SeasonManager.Instance.GetLocalizedSeasonName(seasons[i].seasonId);
+                        AddMessage(seasonName, Language.Get("PUSH_SEASON").Replace("<SEASON>", seasonName), span.TotalSeconds);
                     }
                 }
             }
