@@ -28,10 +28,10 @@ public class IntroSequence : MonoBehaviour {
 	private LevelManager levelManager;
 
 	void Start() {
-		GameObject lvlManger = GameObject.Find("_LevelManager");
+		GameObject levelManagerObject = GameObject.Find("_LevelManager");
 		
-		if (lvlManger) {
-			levelManager = lvlManger.GetComponent<LevelManager>();
+		if (levelManagerObject) {
+			levelManager = levelManagerObject.GetComponent<LevelManager>();
 		}
 		
 		introAnimator = GetComponent<Animator>();

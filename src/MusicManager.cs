@@ -28,13 +28,13 @@ public class MusicManager : MonoBehaviour {
     }
 
     void Start () {
-        GameObject g1 = GameObject.Find(ingameController);
-        GameObject g2 = GameObject.Find(menuController);
-		if (g1) {
-			playlistControllerIngame = g1.GetComponent<PlaylistController> ();	
+        GameObject ingameControllerObject = GameObject.Find(ingameController);
+        GameObject menuControllerObject = GameObject.Find(menuController);
+		if (ingameControllerObject) {
+			playlistControllerIngame = ingameControllerObject.GetComponent<PlaylistController> ();	
 		}
-		if (g2) {
-			playlistControllerMenu = g2.GetComponent<PlaylistController> ();
+		if (menuControllerObject) {
+			playlistControllerMenu = menuControllerObject.GetComponent<PlaylistController> ();
 		}
 		if (playlistControllerMenu) {
 			playlistControllerMenu.StartPlaylist (menuPlaylist);
