@@ -76,11 +76,11 @@ public class Menu3D_LevelSelect : MonoBehaviour
 
         for (int c = 0; c < 15; c++)
         {
-            GameObject _button = Instantiate(regularLevelButton);
-            _button.transform.parent = regularLevelGrid.transform;
-            _button.transform.localScale = Vector3.one;
-            _button.transform.localPosition = Vector3.zero;
-            Button_LevelLoad button = _button.GetComponent<Button_LevelLoad>();
+            GameObject buttonObject = Instantiate(regularLevelButton);
+            buttonObject.transform.parent = regularLevelGrid.transform;
+            buttonObject.transform.localScale = Vector3.one;
+            buttonObject.transform.localPosition = Vector3.zero;
+            Button_LevelLoad button = buttonObject.GetComponent<Button_LevelLoad>();
 
             //Setup level Stars tween
             for (int i = 0; i < button.stars.Count; i++)
@@ -96,11 +96,11 @@ public class Menu3D_LevelSelect : MonoBehaviour
 
         for (int i = 0; i < 5; i++)
         {
-            GameObject _button = Instantiate(bonusLevelButton);
-            _button.transform.parent = bonusLevelGrid.transform;
-            _button.transform.localScale = Vector3.one;
-            _button.transform.localPosition = Vector3.zero;
-            Button_LevelLoad button = _button.GetComponent<Button_LevelLoad>();
+            GameObject buttonObject = Instantiate(bonusLevelButton);
+            buttonObject.transform.parent = bonusLevelGrid.transform;
+            buttonObject.transform.localScale = Vector3.one;
+            buttonObject.transform.localPosition = Vector3.zero;
+            Button_LevelLoad button = buttonObject.GetComponent<Button_LevelLoad>();
 
             //Setup level Stars tween
             for (int s = 0; s < button.stars.Count; s++)
