@@ -302,14 +302,14 @@ public class Menu3D_WorldSelect : MonoBehaviour
             GameManager.World world = GameManager.Instance.GetWorld(currentWorld);
             int collectedStars = GameManager.Instance.GetStarsCollected();
 
-            int worldIndex = world.worldIndex + 1;
+            int worldNumber = world.worldIndex + 1;
 
             if(world.unlocked)
             {
                 if(Language.CurrentLanguage() == LanguageCode.ZH)
-                    worldName.text =  worldIndex + "." + Language.Get(world.worldID.ToUpper());
+                    worldName.text =  worldNumber + "." + Language.Get(world.worldID.ToUpper());
                 else
-                    worldName.text =  worldIndex + ". " + Language.Get(world.worldID.ToUpper());
+                    worldName.text =  worldNumber + ". " + Language.Get(world.worldID.ToUpper());
             }
             else
             {
@@ -346,9 +346,9 @@ public class Menu3D_WorldSelect : MonoBehaviour
     {
         if(GameManager.Instance.GetWorld(currentWorld) != null)
         {
-            string worldName = GameManager.Instance.GetWorld(currentWorld).worldID;
+            string worldId = GameManager.Instance.GetWorld(currentWorld).worldID;
 
-            GameManager.Instance.currentWorldID = worldName;
+            GameManager.Instance.currentWorldID = worldId;
             levelSelect.RefreshLevelList();
 
             //Block all the UI elements
