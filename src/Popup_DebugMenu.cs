@@ -45,15 +45,15 @@ public class Popup_DebugMenu : MonoBehaviour
 	{
 		List<CustomizationManager.CustomizationCategory> categories = CustomizationManager.Instance.GetAllCustomizationItems();
 		
-		for (int index = 0; index < categories.Count; index++)
+		for (int categoryIndex = 0; categoryIndex < categories.Count; categoryIndex++)
 		{
-			if(categories[index].type == CustomizationManager.CustomizationType.hat)
+			if(categories[categoryIndex].type == CustomizationManager.CustomizationType.hat)
 			{
-				for (int index2 = 0; index2 < categories[index].items.Count; index2++)
+				for (int itemIndex = 0; itemIndex < categories[categoryIndex].items.Count; itemIndex++)
 				{
-					if(!categories[index].items[index2].unlocked)
+					if(!categories[categoryIndex].items[itemIndex].unlocked)
 					{		
-						CustomizationManager.Instance.UnlockItem(categories[index].items[index2].itemId, CustomizationManager.CustomizationType.hat, false);
+						CustomizationManager.Instance.UnlockItem(categories[categoryIndex].items[itemIndex].itemId, CustomizationManager.CustomizationType.hat, false);
 					}
 				}
 			}

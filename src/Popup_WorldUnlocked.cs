@@ -35,9 +35,9 @@ public class Popup_WorldUnlocked : MonoBehaviour
 		glowParticle.Stop();	
 		poffParticle.Stop();	
 		
-		int worldNumber = GameManager.Instance.GetLastUnlockedWorld();
-		GameManager.World world = GameManager.Instance.GetWorld(worldNumber);
-		if (worldNumber > 0){
+		int worldIndex = GameManager.Instance.GetLastUnlockedWorld();
+		GameManager.World world = GameManager.Instance.GetWorld(worldIndex);
+		if (worldIndex > 0){
 			worldNameLabel.text = Language.Get(world.worldID.ToUpper());
 			string quality = QualityManager.Instance.quality;
 			string spritePath = "WorldSprites/" + GameManager.Instance.worlds[GameManager.Instance.GetLastUnlockedWorld()].worldSprite + quality;
