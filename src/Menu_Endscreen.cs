@@ -191,13 +191,13 @@ public class Menu_EndScreen : MonoBehaviour
                 int starsCollected = this.gameplayManager.starsCollected;
                 bool hasCollectedMedalBefore = GameManager.Instance.GetMedalStatus();
                 bool medalCollected = this.gameplayManager.MedalCollectionCheck();
-                int bestTimeScore = 0;
+                int bestScore = 0;
                 if (GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID) != null)
                 {
-                    bestTimeScore = GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID).highScore;
+                    bestScore = GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID).highScore;
                 }
-                this.newHighscore = (bestTimeScore < this.score.totalScore && bestTimeScore != 0);
-                this.hasOldHighscore = (!this.newHighscore && bestTimeScore != 0);
+                this.newHighscore = (bestScore < this.score.totalScore && bestScore != 0);
+                this.hasOldHighscore = (!this.newHighscore && bestScore != 0);
                 GameManager.Instance.LevelCompleted(starsCollected, this.score.totalScore, medalCollected);
                 this.medalBar.Setup(medalCollected, hasCollectedMedalBefore);
                 if (medalCollected && !hasCollectedMedalBefore)
@@ -280,8 +280,8 @@ public class Menu_EndScreen : MonoBehaviour
             this.countScore = false;
             if (this.hasOldHighscore)
             {
-                int bestTimeScore = GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID).highScore;
-                this.highscoreSwitcher.StartToggle(bestTimeScore, this.score.totalScore);
+                int bestScore = GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID).highScore;
+                this.highscoreSwitcher.StartToggle(bestScore, this.score.totalScore);
             }
         }
     }

@@ -131,10 +131,10 @@ public class Menu_Ingame : MonoBehaviour
         GameManager.Instance.shopState = Popup_Shop.ShopState.solutions;
         UIManager.Instance.PopIn("Shop", false);
         string eventName = "openedSolutionsPopup";
-        Dictionary<string, object> dictionary = new Dictionary<string, object>();
-        dictionary.Add("levelIndex", GameManager.Instance.GetCurrentLevelIndex());
-        dictionary.Add("worldIndex", GameManager.Instance.GetCurrentWorldIndex());
-        UnityEngine.Analytics.Analytics.CustomEvent(eventName, dictionary);
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("levelIndex", GameManager.Instance.GetCurrentLevelIndex());
+        eventData.Add("worldIndex", GameManager.Instance.GetCurrentWorldIndex());
+        UnityEngine.Analytics.Analytics.CustomEvent(eventName, eventData);
     }
     public void OnClickQuickRestart()
     {
