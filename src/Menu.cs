@@ -9,11 +9,11 @@ public class Menu : MonoBehaviour
     private List<MenuAnimation> menuAnimations = new List<MenuAnimation>();
     private void Awake()
     {
-        MenuAnimation[] componentsInChildren = base.GetComponentsInChildren<MenuAnimation>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        MenuAnimation[] childAnimations = base.GetComponentsInChildren<MenuAnimation>();
+        for (int i = 0; i < childAnimations.Length; i++)
         {
-            MenuAnimation item = componentsInChildren[i];
-            this.menuAnimations.Add(item);
+            MenuAnimation menuAnimation = childAnimations[i];
+            this.menuAnimations.Add(menuAnimation);
         }
     }
     private void OnEnable()
