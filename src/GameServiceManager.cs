@@ -171,21 +171,21 @@ public class GameServiceManager : MonoBehaviour {
             GameManager.Instance.uploadAllScores = false;
         } else {
             List<GameManager.World> worlds = GameManager.Instance.GetWorlds();
-            float prev = 0;
-            float next = 0;
+            float worldScore = 0;
+            float totalScore = 0;
             for (int i = 0; i < worlds.Count; i++) {
                 for (int j = 0; j < worlds[i].levels.Count; j++) {
-                    next += worlds[i].levels[j].highScore;
+                    totalScore += worlds[i].levels[j].highScore;
                     if (i == worldIndex) {
-                        prev += worlds[i].levels[j].highScore;
+                        worldScore += worlds[i].levels[j].highScore;
                     }
                 }
             }
             //Report world leaderboard
             if (IsSignedIn()) {
-                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[worldIndex].ID, (long)(int)prev, string.Empty);
+                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[worldIndex].ID, (long)worldScore, string.Empty);
                 //Report total leaderboard
-                Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)(int)next, string.Empty);
+                Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)totalScore, string.Empty);
             }
         }
     }
@@ -194,20 +194,20 @@ public class GameServiceManager : MonoBehaviour {
         List<GameManager.World> worlds = GameManager.Instance.GetWorlds();
         float total = 0;
         for (int i = 0; i < worlds.Count; i++) {
-            float world = 0;
+            float worldScore = 0;
             //World score
             for (int j = 0; j < worlds[i].levels.Count; j++) {
                 //Total score
                 total += worlds[i].levels[j].highScore;
-                world += worlds[i].levels[j].highScore;
+                worldScore += worlds[i].levels[j].highScore;
             }
             //Report world leaderboard
             if (IsSignedIn()) {
-                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[i].ID, (long)(int)world, string.Empty);
+                Prime31.PlayGameServices.submitScore(playServicesLeaderboards[i].ID, (long)worldScore, string.Empty);
             }
         }
         if (IsSignedIn()) {
-            Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)(int)total, string.Empty);
+            Prime31.PlayGameServices.submitScore("YOUR_TOTAL_LEADERBOARD_ID", (long)total, string.Empty);
         }
     }
 

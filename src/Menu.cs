@@ -9,11 +9,11 @@ public class Menu : MonoBehaviour
     private List<MenuAnimation> menuAnimations = new List<MenuAnimation>();
     private void Awake()
     {
-        MenuAnimation[] componentsInChildren = base.GetComponentsInChildren<MenuAnimation>();
-        for (int i = 0; i < componentsInChildren.Length; i++)
+        MenuAnimation[] childAnimations = base.GetComponentsInChildren<MenuAnimation>();
+        for (int i = 0; i < childAnimations.Length; i++)
         {
-            MenuAnimation item = componentsInChildren[i];
-            this.menuAnimations.Add(item);
+            MenuAnimation menuAnimation = childAnimations[i];
+            this.menuAnimations.Add(menuAnimation);
         }
     }
     private void OnEnable()
@@ -49,10 +49,10 @@ public class Menu : MonoBehaviour
         this.transitioning = true;
         for (int i = 0; i < this.menuAnimations.Count; i++)
         {
-            float num = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveIn);
-            if (num > this.pushInTime)
+            float animationTime = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveIn);
+            if (animationTime > this.pushInTime)
             {
-                this.pushInTime = num;
+                this.pushInTime = animationTime;
             }
         }
         if (this.pushInTime <= 0f)
@@ -65,10 +65,10 @@ public class Menu : MonoBehaviour
         this.transitioning = true;
         for (int i = 0; i < this.menuAnimations.Count; i++)
         {
-            float num = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveOut);
-            if (num > this.pushOutTime)
+            float animationTime = this.menuAnimations[i].PlayAnimation(MenuAnimation.moveState.MoveOut);
+            if (animationTime > this.pushOutTime)
             {
-                this.pushOutTime = num;
+                this.pushOutTime = animationTime;
             }
         }
         if (this.pushOutTime <= 0f)

@@ -73,11 +73,11 @@ public class Menu3D_WorldSelect : MonoBehaviour
 
             if(!isSocial)
             {
-                worldButton = (GameObject)Instantiate(worldPrefab.gameObject);
+                worldButton = Instantiate(worldPrefab);
             }
             else
             {
-                worldButton = (GameObject)Instantiate(socialPrefab.gameObject);
+                worldButton = Instantiate(socialPrefab);
             }
 
 
@@ -92,7 +92,7 @@ public class Menu3D_WorldSelect : MonoBehaviour
 
             RefreshWorld(i);
 
-            GameObject dotButton = (GameObject)Instantiate(dotPrefab.gameObject);
+            GameObject dotButton = Instantiate(dotPrefab);
             dotButton.transform.parent = dotPrefab.transform.parent;
             dotButton.transform.localPosition = Vector3.zero;
             dotButton.transform.localScale = Vector3.one;
@@ -302,14 +302,14 @@ public class Menu3D_WorldSelect : MonoBehaviour
             GameManager.World world = GameManager.Instance.GetWorld(currentWorld);
             int collectedStars = GameManager.Instance.GetStarsCollected();
 
-            int worldIndex = world.worldIndex + 1;
+            int worldNumber = world.worldIndex + 1;
 
             if(world.unlocked)
             {
                 if(Language.CurrentLanguage() == LanguageCode.ZH)
-                    worldName.text =  worldIndex + "." + Language.Get(world.worldID.ToUpper());
+                    worldName.text =  worldNumber + "." + Language.Get(world.worldID.ToUpper());
                 else
-                    worldName.text =  worldIndex + ". " + Language.Get(world.worldID.ToUpper());
+                    worldName.text =  worldNumber + ". " + Language.Get(world.worldID.ToUpper());
             }
             else
             {
@@ -346,9 +346,9 @@ public class Menu3D_WorldSelect : MonoBehaviour
     {
         if(GameManager.Instance.GetWorld(currentWorld) != null)
         {
-            string worldName = GameManager.Instance.GetWorld(currentWorld).worldID;
+            string worldId = GameManager.Instance.GetWorld(currentWorld).worldID;
 
-            GameManager.Instance.currentWorldID = worldName;
+            GameManager.Instance.currentWorldID = worldId;
             levelSelect.RefreshLevelList();
 
             //Block all the UI elements

@@ -49,7 +49,7 @@ public class Menu_EndScreen : MonoBehaviour
             {
                 if (this.countScoreCurrentScore < this.countScoreGoal)
                 {
-                    this.countScoreCurrentScore = Mathf.CeilToInt(Mathf.MoveTowards((float)this.countScoreCurrentScore, (float)this.countScoreGoal, Time.deltaTime * 5000f));
+                    this.countScoreCurrentScore = Mathf.CeilToInt(Mathf.MoveTowards(this.countScoreCurrentScore, this.countScoreGoal, Time.deltaTime * 5000f));
                     this.scoreLabel.text = string.Empty + this.countScoreCurrentScore;
                 }
                 else
@@ -81,9 +81,9 @@ public class Menu_EndScreen : MonoBehaviour
     }
     public void StartScoreCount()
     {
-        Heyzap.HZBannerShowOptions hZBannerShowOptions = new Heyzap.HZBannerShowOptions();
-        hZBannerShowOptions.Position = "top";
-        AdManager.Instance.ShowBanner(hZBannerShowOptions);
+        Heyzap.HZBannerShowOptions bannerOptions = new Heyzap.HZBannerShowOptions();
+        bannerOptions.Position = "top";
+        AdManager.Instance.ShowBanner(bannerOptions);
         if (this.backgroundCamera)
         {
             this.backgroundCamera.enabled = false;
@@ -190,17 +190,17 @@ public class Menu_EndScreen : MonoBehaviour
                 this.score = this.gameplayManager.ReturnScore();
                 int starsCollected = this.gameplayManager.starsCollected;
                 bool hasCollectedMedalBefore = GameManager.Instance.GetMedalStatus();
-                bool flag = this.gameplayManager.MedalCollectionCheck();
-                int bestTimeScore = 0;
+                bool medalCollected = this.gameplayManager.MedalCollectionCheck();
+                int bestScore = 0;
                 if (GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID) != null)
                 {
-                    bestTimeScore = GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID).highScore;
+                    bestScore = GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID).highScore;
                 }
-                this.newHighscore = (bestTimeScore < this.score.totalScore && bestTimeScore != 0);
-                this.hasOldHighscore = (!this.newHighscore && bestTimeScore != 0);
-                GameManager.Instance.LevelCompleted(starsCollected, this.score.totalScore, flag);
-                this.medalBar.Setup(flag, hasCollectedMedalBefore);
-                if (flag && !hasCollectedMedalBefore)
+                this.newHighscore = (bestScore < this.score.totalScore && bestScore != 0);
+                this.hasOldHighscore = (!this.newHighscore && bestScore != 0);
+                GameManager.Instance.LevelCompleted(starsCollected, this.score.totalScore, medalCollected);
+                this.medalBar.Setup(medalCollected, hasCollectedMedalBefore);
+                if (medalCollected && !hasCollectedMedalBefore)
                 {
                     this.characterMedal.SetActive(true);
                     this.endscreenMedal.MoveIn();
@@ -280,8 +280,8 @@ public class Menu_EndScreen : MonoBehaviour
             this.countScore = false;
             if (this.hasOldHighscore)
             {
-                int bestTimeScore = GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID).highScore;
-                this.highscoreSwitcher.StartToggle(bestTimeScore, this.score.totalScore);
+                int bestScore = GameManager.Instance.GetLevel(GameManager.Instance.currentLevelID).highScore;
+                this.highscoreSwitcher.StartToggle(bestScore, this.score.totalScore);
             }
         }
     }
